@@ -1,0 +1,1060 @@
+#pragma warning disable 1591
+
+namespace DorriNix.ServiceFFFiscal {
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Name="DocumentoElectronico", Namespace="http://schemas.datacontract.org/2004/07/Services.ObjComprobante.v1_0")]
+    public class DocumentoElectronico : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string codigoSucursalEmisorField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string tipoSucursalField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.datosTransaccion datosTransaccionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaItems listaItemsField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.totalesSubTotales totalesSubTotalesField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.pedidoComercialGlobal pedidoComercialGlobalField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.infoLogistica infoLogisticaField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.infoEntrega infoEntregaField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.usoPosterior usoPosteriorField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaExtras listaExtrasField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string serialDispositivoField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string codigoSucursalEmisor {
+            get {
+                return this.codigoSucursalEmisorField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.codigoSucursalEmisorField, value) != true)) {
+                    this.codigoSucursalEmisorField = value;
+                    this.RaisePropertyChanged("codigoSucursalEmisor");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string tipoSucursal {
+            get {
+                return this.tipoSucursalField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.tipoSucursalField, value) != true)) {
+                    this.tipoSucursalField = value;
+                    this.RaisePropertyChanged("tipoSucursal");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=2)]
+        public DorriNix.ServiceFFFiscal.datosTransaccion datosTransaccion {
+            get {
+                return this.datosTransaccionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.datosTransaccionField, value) != true)) {
+                    this.datosTransaccionField = value;
+                    this.RaisePropertyChanged("datosTransaccion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=3)]
+        public DorriNix.ServiceFFFiscal.listaItems listaItems {
+            get {
+                return this.listaItemsField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaItemsField, value) != true)) {
+                    this.listaItemsField = value;
+                    this.RaisePropertyChanged("listaItems");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=4)]
+        public DorriNix.ServiceFFFiscal.totalesSubTotales totalesSubTotales {
+            get {
+                return this.totalesSubTotalesField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalesSubTotalesField, value) != true)) {
+                    this.totalesSubTotalesField = value;
+                    this.RaisePropertyChanged("totalesSubTotales");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=5)]
+        public DorriNix.ServiceFFFiscal.pedidoComercialGlobal pedidoComercialGlobal {
+            get {
+                return this.pedidoComercialGlobalField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.pedidoComercialGlobalField, value) != true)) {
+                    this.pedidoComercialGlobalField = value;
+                    this.RaisePropertyChanged("pedidoComercialGlobal");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=6)]
+        public DorriNix.ServiceFFFiscal.infoLogistica infoLogistica {
+            get {
+                return this.infoLogisticaField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.infoLogisticaField, value) != true)) {
+                    this.infoLogisticaField = value;
+                    this.RaisePropertyChanged("infoLogistica");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=7)]
+        public DorriNix.ServiceFFFiscal.infoEntrega infoEntrega {
+            get {
+                return this.infoEntregaField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.infoEntregaField, value) != true)) {
+                    this.infoEntregaField = value;
+                    this.RaisePropertyChanged("infoEntrega");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=8)]
+        public DorriNix.ServiceFFFiscal.usoPosterior usoPosterior {
+            get {
+                return this.usoPosteriorField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.usoPosteriorField, value) != true)) {
+                    this.usoPosteriorField = value;
+                    this.RaisePropertyChanged("usoPosterior");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=9)]
+        public DorriNix.ServiceFFFiscal.listaExtras listaExtras {
+            get {
+                return this.listaExtrasField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaExtrasField, value) != true)) {
+                    this.listaExtrasField = value;
+                    this.RaisePropertyChanged("listaExtras");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=10)]
+        public string serialDispositivo {
+            get {
+                return this.serialDispositivoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.serialDispositivoField, value) != true)) {
+                    this.serialDispositivoField = value;
+                    this.RaisePropertyChanged("serialDispositivo");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Name="datosTransaccion", Namespace="http://schemas.datacontract.org/2004/07/Services.ObjComprobante.v1_0")]
+    public class datosTransaccion : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string tipoEmisionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string fechaInicioContingenciaField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string motivoContingenciaField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string tipoDocumentoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string numeroDocumentoFiscalField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string puntoFacturacionFiscalField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string fechaEmisionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string fechaSalidaField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string naturalezaOperacionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string tipoOperacionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string destinoOperacionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string formatoCAFEField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string entregaCAFEField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string envioContenedorField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string procesoGeneracionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string tipoVentaField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string informacionInteresField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.cliente clienteField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.datosFacturaExportacion datosFacturaExportacionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaDocsFiscalReferenciados listaDocsFiscalReferenciadosField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaAutorizadosDescargaFEyEventos listaAutorizadosDescargaFEyEventosField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string tipoEmision {
+            get {
+                return this.tipoEmisionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.tipoEmisionField, value) != true)) {
+                    this.tipoEmisionField = value;
+                    this.RaisePropertyChanged("tipoEmision");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=1)]
+        public string fechaInicioContingencia {
+            get {
+                return this.fechaInicioContingenciaField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.fechaInicioContingenciaField, value) != true)) {
+                    this.fechaInicioContingenciaField = value;
+                    this.RaisePropertyChanged("fechaInicioContingencia");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=2)]
+        public string motivoContingencia {
+            get {
+                return this.motivoContingenciaField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.motivoContingenciaField, value) != true)) {
+                    this.motivoContingenciaField = value;
+                    this.RaisePropertyChanged("motivoContingencia");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=3)]
+        public string tipoDocumento {
+            get {
+                return this.tipoDocumentoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.tipoDocumentoField, value) != true)) {
+                    this.tipoDocumentoField = value;
+                    this.RaisePropertyChanged("tipoDocumento");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=4)]
+        public string numeroDocumentoFiscal {
+            get {
+                return this.numeroDocumentoFiscalField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.numeroDocumentoFiscalField, value) != true)) {
+                    this.numeroDocumentoFiscalField = value;
+                    this.RaisePropertyChanged("numeroDocumentoFiscal");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=5)]
+        public string puntoFacturacionFiscal {
+            get {
+                return this.puntoFacturacionFiscalField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.puntoFacturacionFiscalField, value) != true)) {
+                    this.puntoFacturacionFiscalField = value;
+                    this.RaisePropertyChanged("puntoFacturacionFiscal");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=6)]
+        public string fechaEmision {
+            get {
+                return this.fechaEmisionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.fechaEmisionField, value) != true)) {
+                    this.fechaEmisionField = value;
+                    this.RaisePropertyChanged("fechaEmision");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=7)]
+        public string fechaSalida {
+            get {
+                return this.fechaSalidaField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.fechaSalidaField, value) != true)) {
+                    this.fechaSalidaField = value;
+                    this.RaisePropertyChanged("fechaSalida");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=8)]
+        public string naturalezaOperacion {
+            get {
+                return this.naturalezaOperacionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.naturalezaOperacionField, value) != true)) {
+                    this.naturalezaOperacionField = value;
+                    this.RaisePropertyChanged("naturalezaOperacion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=9)]
+        public string tipoOperacion {
+            get {
+                return this.tipoOperacionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.tipoOperacionField, value) != true)) {
+                    this.tipoOperacionField = value;
+                    this.RaisePropertyChanged("tipoOperacion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=10)]
+        public string destinoOperacion {
+            get {
+                return this.destinoOperacionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.destinoOperacionField, value) != true)) {
+                    this.destinoOperacionField = value;
+                    this.RaisePropertyChanged("destinoOperacion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=11)]
+        public string formatoCAFE {
+            get {
+                return this.formatoCAFEField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.formatoCAFEField, value) != true)) {
+                    this.formatoCAFEField = value;
+                    this.RaisePropertyChanged("formatoCAFE");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=12)]
+        public string entregaCAFE {
+            get {
+                return this.entregaCAFEField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.entregaCAFEField, value) != true)) {
+                    this.entregaCAFEField = value;
+                    this.RaisePropertyChanged("entregaCAFE");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=13)]
+        public string envioContenedor {
+            get {
+                return this.envioContenedorField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.envioContenedorField, value) != true)) {
+                    this.envioContenedorField = value;
+                    this.RaisePropertyChanged("envioContenedor");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=14)]
+        public string procesoGeneracion {
+            get {
+                return this.procesoGeneracionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.procesoGeneracionField, value) != true)) {
+                    this.procesoGeneracionField = value;
+                    this.RaisePropertyChanged("procesoGeneracion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=15)]
+        public string tipoVenta {
+            get {
+                return this.tipoVentaField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.tipoVentaField, value) != true)) {
+                    this.tipoVentaField = value;
+                    this.RaisePropertyChanged("tipoVenta");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=16)]
+        public string informacionInteres {
+            get {
+                return this.informacionInteresField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.informacionInteresField, value) != true)) {
+                    this.informacionInteresField = value;
+                    this.RaisePropertyChanged("informacionInteres");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=17)]
+        public DorriNix.ServiceFFFiscal.cliente cliente {
+            get {
+                return this.clienteField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.clienteField, value) != true)) {
+                    this.clienteField = value;
+                    this.RaisePropertyChanged("cliente");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=18)]
+        public DorriNix.ServiceFFFiscal.datosFacturaExportacion datosFacturaExportacion {
+            get {
+                return this.datosFacturaExportacionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.datosFacturaExportacionField, value) != true)) {
+                    this.datosFacturaExportacionField = value;
+                    this.RaisePropertyChanged("datosFacturaExportacion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=19)]
+        public DorriNix.ServiceFFFiscal.listaDocsFiscalReferenciados listaDocsFiscalReferenciados {
+            get {
+                return this.listaDocsFiscalReferenciadosField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaDocsFiscalReferenciadosField, value) != true)) {
+                    this.listaDocsFiscalReferenciadosField = value;
+                    this.RaisePropertyChanged("listaDocsFiscalReferenciados");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=20)]
+        public DorriNix.ServiceFFFiscal.listaAutorizadosDescargaFEyEventos listaAutorizadosDescargaFEyEventos {
+            get {
+                return this.listaAutorizadosDescargaFEyEventosField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaAutorizadosDescargaFEyEventosField, value) != true)) {
+                    this.listaAutorizadosDescargaFEyEventosField = value;
+                    this.RaisePropertyChanged("listaAutorizadosDescargaFEyEventos");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Name="totalesSubTotales", Namespace="http://schemas.datacontract.org/2004/07/Services.ObjComprobante.v1_0")]
+    public class totalesSubTotales : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalPrecioNetoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalITBMSField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalISCField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalMontoGravadoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalDescuentoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalAcarreoCobradoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string valorSeguroCobradoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalFacturaField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalValorRecibidoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string vueltoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string tiempoPagoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string nroItemsField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string totalTodosItemsField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaDescBonificacion listaDescBonificacionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaFormaPago listaFormaPagoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.retencion retencionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaPagoPlazo listaPagoPlazoField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaTotalOTI listaTotalOTIField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string totalPrecioNeto {
+            get {
+                return this.totalPrecioNetoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalPrecioNetoField, value) != true)) {
+                    this.totalPrecioNetoField = value;
+                    this.RaisePropertyChanged("totalPrecioNeto");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=1)]
+        public string totalITBMS {
+            get {
+                return this.totalITBMSField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalITBMSField, value) != true)) {
+                    this.totalITBMSField = value;
+                    this.RaisePropertyChanged("totalITBMS");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=2)]
+        public string totalISC {
+            get {
+                return this.totalISCField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalISCField, value) != true)) {
+                    this.totalISCField = value;
+                    this.RaisePropertyChanged("totalISC");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=3)]
+        public string totalMontoGravado {
+            get {
+                return this.totalMontoGravadoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalMontoGravadoField, value) != true)) {
+                    this.totalMontoGravadoField = value;
+                    this.RaisePropertyChanged("totalMontoGravado");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=4)]
+        public string totalDescuento {
+            get {
+                return this.totalDescuentoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalDescuentoField, value) != true)) {
+                    this.totalDescuentoField = value;
+                    this.RaisePropertyChanged("totalDescuento");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=5)]
+        public string totalAcarreoCobrado {
+            get {
+                return this.totalAcarreoCobradoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalAcarreoCobradoField, value) != true)) {
+                    this.totalAcarreoCobradoField = value;
+                    this.RaisePropertyChanged("totalAcarreoCobrado");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=6)]
+        public string valorSeguroCobrado {
+            get {
+                return this.valorSeguroCobradoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.valorSeguroCobradoField, value) != true)) {
+                    this.valorSeguroCobradoField = value;
+                    this.RaisePropertyChanged("valorSeguroCobrado");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=7)]
+        public string totalFactura {
+            get {
+                return this.totalFacturaField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalFacturaField, value) != true)) {
+                    this.totalFacturaField = value;
+                    this.RaisePropertyChanged("totalFactura");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=8)]
+        public string totalValorRecibido {
+            get {
+                return this.totalValorRecibidoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalValorRecibidoField, value) != true)) {
+                    this.totalValorRecibidoField = value;
+                    this.RaisePropertyChanged("totalValorRecibido");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=9)]
+        public string vuelto {
+            get {
+                return this.vueltoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.vueltoField, value) != true)) {
+                    this.vueltoField = value;
+                    this.RaisePropertyChanged("vuelto");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=10)]
+        public string tiempoPago {
+            get {
+                return this.tiempoPagoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.tiempoPagoField, value) != true)) {
+                    this.tiempoPagoField = value;
+                    this.RaisePropertyChanged("tiempoPago");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=11)]
+        public string nroItems {
+            get {
+                return this.nroItemsField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.nroItemsField, value) != true)) {
+                    this.nroItemsField = value;
+                    this.RaisePropertyChanged("nroItems");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=12)]
+        public string totalTodosItems {
+            get {
+                return this.totalTodosItemsField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.totalTodosItemsField, value) != true)) {
+                    this.totalTodosItemsField = value;
+                    this.RaisePropertyChanged("totalTodosItems");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=13)]
+        public DorriNix.ServiceFFFiscal.listaDescBonificacion listaDescBonificacion {
+            get {
+                return this.listaDescBonificacionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaDescBonificacionField, value) != true)) {
+                    this.listaDescBonificacionField = value;
+                    this.RaisePropertyChanged("listaDescBonificacion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=14)]
+        public DorriNix.ServiceFFFiscal.listaFormaPago listaFormaPago {
+            get {
+                return this.listaFormaPagoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaFormaPagoField, value) != true)) {
+                    this.listaFormaPagoField = value;
+                    this.RaisePropertyChanged("listaFormaPago");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=15)]
+        public DorriNix.ServiceFFFiscal.retencion retencion {
+            get {
+                return this.retencionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.retencionField, value) != true)) {
+                    this.retencionField = value;
+                    this.RaisePropertyChanged("retencion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=16)]
+        public DorriNix.ServiceFFFiscal.listaPagoPlazo listaPagoPlazo {
+            get {
+                return this.listaPagoPlazoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaPagoPlazoField, value) != true)) {
+                    this.listaPagoPlazoField = value;
+                    this.RaisePropertyChanged("listaPagoPlazo");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=17)]
+        public DorriNix.ServiceFFFiscal.listaTotalOTI listaTotalOTI {
+            get {
+                return this.listaTotalOTIField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaTotalOTIField, value) != true)) {
+                    this.listaTotalOTIField = value;
+                    this.RaisePropertyChanged("listaTotalOTI");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Name="pedidoComercialGlobal", Namespace="http://schemas.datacontract.org/2004/07/Services.ObjComprobante.v1_0")]
+    public class pedidoComercialGlobal : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string nroPedidoCompraGlobalField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private DorriNix.ServiceFFFiscal.listaNumeroAceptacion listaNroAceptacionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string codigoReceptorField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string codigoSistemaEmisorField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string infoPedidoField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string nroPedidoCompraGlobal {
+            get {
+                return this.nroPedidoCompraGlobalField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.nroPedidoCompraGlobalField, value) != true)) {
+                    this.nroPedidoCompraGlobalField = value;
+                    this.RaisePropertyChanged("nroPedidoCompraGlobal");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=1)]
+        public DorriNix.ServiceFFFiscal.listaNumeroAceptacion listaNroAceptacion {
+            get {
+                return this.listaNroAceptacionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.listaNroAceptacionField, value) != true)) {
+                    this.listaNroAceptacionField = value;
+                    this.RaisePropertyChanged("listaNroAceptacion");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=2)]
+        public string codigoReceptor {
+            get {
+                return this.codigoReceptorField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.codigoReceptorField, value) != true)) {
+                    this.codigoReceptorField = value;
+                    this.RaisePropertyChanged("codigoReceptor");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=3)]
+        public string codigoSistemaEmisor {
+            get {
+                return this.codigoSistemaEmisorField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.codigoSistemaEmisorField, value) != true)) {
+                    this.codigoSistemaEmisorField = value;
+                    this.RaisePropertyChanged("codigoSistemaEmisor");
+                }
+            }
+        }
+        
+        /// <remarks/>
+        [System.Runtime.Serialization.DataMemberAttribute(Order=4)]
+        public string infoPedido {
+            get {
+                return this.infoPedidoField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.infoPedidoField, value) != true)) {
+                    this.infoPedidoField = value;
+                    this.RaisePropertyChanged("infoPedido");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+}
+
+#pragma warning restore 1591

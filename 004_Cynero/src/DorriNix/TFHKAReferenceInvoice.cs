@@ -1,0 +1,7 @@
+namespace DorriNix
+{
+    public class TFHKAReferenceInvoice
+    {
+        public string Cufe { get; set; }
+    }
+}
