@@ -1,4 +1,3 @@
-using KEXData;
 using Microsoft.Win32;
 using System;
 using System.Data.Common;
@@ -12,7 +11,7 @@ namespace Norletia
   /// const values are compiled into every caller, so changing one means rebuilding all code that
   /// uses it.
   /// </summary>
-  internal class Config : Form                   {
+  internal partial class ConfigForm : Form                   {
      /// <summary>
      /// This is a compile-time switch. Branches that test it are fixed when the program is built,
      /// not read from settings.
@@ -426,7 +425,7 @@ namespace Norletia
      /// throws, the runtime wraps it in TypeInitializationException, and every later use of Config
      /// fails as well.
      /// </summary>
-     internal static String nameSubService = FenviNia.App.getFileText( FenviNia.App.appDIR + @"\ID" );
+     internal static String nameSubService = FenviNia.AppHelper.ReadTextOrEmpty( FenviNia.AppHelper.AppDirectory + @"\ID" );
 
      /// <summary>
      /// Static fields are shared by the whole process and have no locking, so a write from one
@@ -443,9 +442,9 @@ namespace Norletia
                    {
       // The connection string is fetched on every call, so a changed setting applies to the next
       // connection opened here.
-      String sqlConnect = Iris.Kore.getSQLConnectFromConfig();
+      String sqlConnect = Iris.InvoicePrintService.BuildDefaultConnectionString();
 
-      return FenviNia.App.startSQLConFromStr(sqlConnect);
+      return FenviNia.AppHelper.OpenConnection(sqlConnect);
 
      }
      //precalculados
@@ -460,7 +459,7 @@ namespace Norletia
      /// This starts at 1 so that, if used as a multiplier before a rate is loaded, amounts pass
      /// through unchanged: 25.00 × 1 = 25.00. The backup starts at the same value.
      /// </summary>
-     internal static Decimal tasaChange = 1M;
+     internal static Decimal tasaCambioMain = 1M;
      internal static Decimal tasaChange_Backup = 1M;
 
      internal static String cierreToken = "";
@@ -470,7 +469,7 @@ namespace Norletia
      /// </summary>
      internal static String PROPINA_DEFAULT = "PropinaDefault";
 
-     public Config()
+     public ConfigForm()
                    {
                    }
                   }

@@ -227,7 +227,7 @@ namespace Cynero
             return true;
         }
 
-        internal override string FormatNumber(int number)
+        internal override string GetRateLabel(int number)
         {
             return number.ToString();
         }
@@ -252,7 +252,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool IsElectronic()
+        internal override bool PrintZReport()
         {
             return true;
         }

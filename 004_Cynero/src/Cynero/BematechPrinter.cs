@@ -62,7 +62,7 @@ namespace Cynero
             return true;
         }
 
-        internal override void PrintNonFiscalLine(string f)
+        internal override void PrintRawLine(string f)
         {
             List<string> vd = AppHelper.ChunkString(f, 618);
             foreach (string h in vd)
@@ -153,7 +153,7 @@ namespace Cynero
             memVv = memVv + f + "; ";
         }
 
-        internal override string GetTaxCode(int f)
+        internal override string GetRateLabel(int f)
         {
             return InvoicePrintService.FormatIntPadded(f, 2);
         }
@@ -306,7 +306,7 @@ namespace Cynero
             return retorno == 1;
         }
 
-        internal override bool ReprintDocument(PrinterOption f, string q)
+        internal override bool PrintCopy(PrinterOption f, string q)
         {
             BemaFI32.Bematech_FI_ImpresionCintaDetalle("02", q, q, "1");
             return retorno == 1;

@@ -51,7 +51,7 @@ namespace Cynero
             SendCatPosCommand(Commander.CAT_CbOpenDrawer);
         }
 
-        internal override string FormatNumber(int number)
+        internal override string GetRateLabel(int number)
         {
             return number.ToString();
         }
@@ -74,7 +74,7 @@ namespace Cynero
             Sequence = result[0];
             return true;
         }
-        internal override void PrintNonFiscalText(string text)
+        internal override void PrintRawLine(string text)
         {
             string[] result = SendCatPosCommand(Commander.CAT_CbPrintNonFiscalText, text, "0", "0", "0", "0", "0", "0");
         }
@@ -195,7 +195,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool FinishDocument(PrinterOption option, string text)
+        internal override bool PrintCopy(PrinterOption option, string text)
         {
             return true;
         }

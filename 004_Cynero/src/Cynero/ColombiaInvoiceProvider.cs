@@ -129,7 +129,7 @@ namespace Cynero
             invoice.discrepancyresponsedescription = Customer == PrinterOption.Invoice ? null : "ANULACIÓN DE LA FACTURA";
             invoice.number = int.Parse(FenviNia.AppHelper.KeepDigits(documentNumber)).ToString();
             invoice.type_document_id = (Customer == PrinterOption.Invoice ? "11" : "13");
-            invoice.resolution_number = ConfigForm.acz("elecColAuthSop", "0");
+            invoice.resolution_number = ConfigForm.GetSettingOrDefault("elecColAuthSop", "0");
             invoice.date = IssueDate.ToString("yyyy-MM-dd");
             invoice.time = IssueDate.ToString("HH:mm:ss");
             invoice.sendmail = true;
@@ -220,12 +220,12 @@ namespace Cynero
             else if (Customer == PrinterOption.Invoice)
             {
                 invoice.invoice_lines = InvoiceLines;
-                invoice.prefix = ConfigForm.adw("elecColFixSoporte");
+                invoice.prefix = ConfigForm.GetSetting("elecColFixSoporte");
             }
             else
             {
                 invoice.credit_note_lines = InvoiceLines;
-                invoice.prefix = ConfigForm.adw("elecColFixColSoporte");
+                invoice.prefix = ConfigForm.GetSetting("elecColFixColSoporte");
             }
 
             return true;
@@ -520,11 +520,11 @@ namespace Cynero
                
 
                 FenviNia.AppHelper.EnableTls12();
-                FacturaColombiaSyncroResult result = FenviNia.AppHelper.ahc<FacturaColombiaSyncroResult>(
+                FacturaColombiaSyncroResult result = FenviNia.AppHelper.SendRequest<FacturaColombiaSyncroResult>(
             (useOwnServer ? "https://api.dian-gateway.example" : "http://test-gateway.example:81")
             + "/api/ubl2.1/"
             + (invoice.credit_note_lines != null ? "sd-credit-note" : "support-document"),
-            invoice, ConfigForm.adw("elecColToken"), false, out response);
+            invoice, ConfigForm.GetSetting("elecColToken"), false, out response);
 
                 if (result == null)
                 {
@@ -594,7 +594,7 @@ namespace Cynero
             return true;
         }
 
-        internal override string __n25e182dadb86dd653c142795(int value)
+        internal override string GetRateLabel(int value)
         {
             return value.ToString();
         }
@@ -604,7 +604,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool __n06dd73e87fdfe30f5b70ccd2(PrinterOption option, string text)
+        internal override bool PrintCopy(PrinterOption option, string text)
         {
             try
             {
@@ -633,7 +633,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool __nebe81b14aaa0813c949ce7a7()
+        internal override bool PrintZReport()
         {
             return true;
         }

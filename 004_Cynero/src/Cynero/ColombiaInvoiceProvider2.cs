@@ -33,7 +33,7 @@ namespace Cynero
             invoice.USEJSON_date = IssueDate.ToString("yyyy-MM-dd");
             invoice.USEJSON_time = IssueDate.ToString("HH:mm:ss");
             invoice.USEJSON_number = Int64.Parse(FenviNia.AppHelper.KeepDigits(number));
-            invoice.resolution_number = Int64.Parse(Norletia.ConfigForm.acz("elecColAuth", "0"));
+            invoice.resolution_number = Int64.Parse(Norletia.ConfigForm.GetSettingOrDefault("elecColAuth", "0"));
             invoice.currency_type_code = "COP";
             invoice.operation_type_code = 
             Customer == PrinterOption.Invoice ? "10" : Customer == PrinterOption.CreditNote ? (reference != "" ? "20" : "22"): (reference != "" ? "30" : "32");
@@ -114,17 +114,17 @@ namespace Cynero
             if (Customer == PrinterOption.Invoice)
             {
                 invoice.invoice_lines = InvoiceLines;
-                invoice.USEJSON_prefix = Norletia.ConfigForm.adw("elecColFix");
+                invoice.USEJSON_prefix = Norletia.ConfigForm.GetSetting("elecColFix");
             }
             else if (Customer == PrinterOption.DebitNote)
             {
                 invoice.debit_note_lines = InvoiceLines;
-                invoice.USEJSON_prefix = Norletia.ConfigForm.adw("elecColFixDol");
+                invoice.USEJSON_prefix = Norletia.ConfigForm.GetSetting("elecColFixDol");
             }
             else
             {
                 invoice.credit_note_lines = InvoiceLines;
-                invoice.USEJSON_prefix = Norletia.ConfigForm.adw("elecColFixCol");
+                invoice.USEJSON_prefix = Norletia.ConfigForm.GetSetting("elecColFixCol");
             }
             return true;
         }
@@ -421,7 +421,7 @@ namespace Cynero
                     (Norletia.ConfigForm.IsDemoConfig() ? "test." : "") + "endpoint.emision.co/api/v1/service/" +
                     (invoice.debit_note_lines != null ? "debit-note" : invoice.credit_note_lines != null ? "credit-note" : "invoice"),
 					invoice,
-					Norletia.ConfigForm.adw("elecColToken"), false, out response);
+					Norletia.ConfigForm.GetSetting("elecColToken"), false, out response);
                 FenviNia.AppHelper.WriteLog("Selecta4434535");
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 if (result == null)
@@ -444,7 +444,7 @@ namespace Cynero
 
                     FenviNia.AppHelper.WriteLog("Selecta44455");
 
-                    if (Norletia.ConfigForm.adw("elecColEMail") != "")
+                    if (Norletia.ConfigForm.GetSetting("elecColEMail") != "")
                     {
                         bool validEmail = FenviNia.AppHelper.IsValidEmail(Terminal);
                         if (validEmail)
@@ -511,7 +511,7 @@ namespace Cynero
             return true;
         }
 
-        internal override string __n25e182dadb86dd653c142795(int value)
+        internal override string GetRateLabel(int value)
         {
             return value + "";
         }
@@ -521,7 +521,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool __n06dd73e87fdfe30f5b70ccd2(PrinterOption option, string text)
+        internal override bool PrintCopy(PrinterOption option, string text)
         {
 		   try
 		   {
@@ -550,7 +550,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool __nebe81b14aaa0813c949ce7a7()
+        internal override bool PrintZReport()
         {
              return true;
         }

@@ -80,7 +80,7 @@ namespace Cynero
             this.invoice.discrepancyresponsedescription = ((this.Customer == PrinterOption.DebitNote) ? "CREACIÓN DE NOTA DE DÉBITO" : ((this.Customer == PrinterOption.Invoice) ? null : "ANULACIÓN DE LA FACTURA"));
             this.invoice.USEJSON_number = int.Parse(AppHelper.KeepDigits(documentNumber)).ToString();
             this.invoice.type_document_id = ((this.Customer == PrinterOption.DebitNote) ? "5" : ((this.Customer == PrinterOption.Invoice) ? "1" : "4"));
-            this.invoice.resolution_number = ConfigForm.acz("elecColAuth", "0");
+            this.invoice.resolution_number = ConfigForm.GetSettingOrDefault("elecColAuth", "0");
             this.invoice.USEJSON_date = this.IssueDate.ToString("yyyy-MM-dd");
             this.invoice.USEJSON_time = this.IssueDate.ToString("HH:mm:ss");
             this.invoice.sendmail = true;
@@ -181,12 +181,12 @@ namespace Cynero
                 if (this.Customer == PrinterOption.Invoice)
                 {
                     this.invoice.invoice_lines = this.invoiceLines;
-                    this.invoice.USEJSON_prefix = ConfigForm.adw("elecColFix");
+                    this.invoice.USEJSON_prefix = ConfigForm.GetSetting("elecColFix");
                 }
                 else
                 {
                     this.invoice.credit_note_lines = this.invoiceLines;
-                    this.invoice.USEJSON_prefix = ConfigForm.adw("elecColFixCol");
+                    this.invoice.USEJSON_prefix = ConfigForm.GetSetting("elecColFixCol");
                 }
             }
             return true;
@@ -472,7 +472,7 @@ namespace Cynero
                     this.invoice.USEJSON_notes = this.Memo;
                 }
                 AppHelper.EnableTls12();
-                FacturaColombiaSyncroResult facturaColombiaSyncroResult = AppHelper.ahc<FacturaColombiaSyncroResult>(((this.useNewEndpoint ? "https://api.einvoice-primary.example" : "http://einvoice-legacy.example:81") + "/api/ubl2.1/") + ((this.invoice.debit_note_lines != null) ? "debit-note" : ((this.invoice.credit_note_lines != null) ? "credit-note" : "invoice")) + (ConfigForm.IsDemoConfig() ? "/no_test_set_id" : ""), this.invoice, ConfigForm.adw("elecColToken"), false, out notice);
+                FacturaColombiaSyncroResult facturaColombiaSyncroResult = AppHelper.SendRequest<FacturaColombiaSyncroResult>(((this.useNewEndpoint ? "https://api.einvoice-primary.example" : "http://einvoice-legacy.example:81") + "/api/ubl2.1/") + ((this.invoice.debit_note_lines != null) ? "debit-note" : ((this.invoice.credit_note_lines != null) ? "credit-note" : "invoice")) + (ConfigForm.IsDemoConfig() ? "/no_test_set_id" : ""), this.invoice, ConfigForm.GetSetting("elecColToken"), false, out notice);
                 if (facturaColombiaSyncroResult == null)
                 {
                     string text;
@@ -549,7 +549,7 @@ namespace Cynero
             return true;
         }
 
-        internal override string __n25e182dadb86dd653c142795(int value)
+        internal override string GetRateLabel(int value)
         {
             return value.ToString();
         }
@@ -559,7 +559,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool __n06dd73e87fdfe30f5b70ccd2(PrinterOption option, string text)
+        internal override bool PrintCopy(PrinterOption option, string text)
         {
             bool result;
             try
@@ -590,7 +590,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool __nebe81b14aaa0813c949ce7a7()
+        internal override bool PrintZReport()
         {
             return true;
         }

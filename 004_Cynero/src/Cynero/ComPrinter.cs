@@ -48,7 +48,7 @@ namespace Cynero
             return num == 0U || num == 8U;
         }
 
-        internal override void PrintNonFiscalLine(string line)
+        internal override void PrintRawLine(string line)
         {
             this.printer.LineaCNF(line, 0, 0, 39, 1);
         }
@@ -112,7 +112,7 @@ namespace Cynero
             this.printer.ComentarioCF(text, 0, 0, 0, 0);
         }
 
-        internal override string GetTaxLetter(int rateIndex)
+        internal override string GetRateLabel(int rateIndex)
         {
             return "";
         }
@@ -243,7 +243,7 @@ namespace Cynero
             return num == 0U;
         }
 
-        internal override bool ReprintDocument(PrinterOption documentKind, string documentNumber)
+        internal override bool PrintCopy(PrinterOption documentKind, string documentNumber)
         {
             // Kinds other than the three below are sent as type 0, the same as an invoice.
             byte b = 0;

@@ -59,7 +59,7 @@ namespace Cynero
             return _fb.AbrirCNF() == 0;
         }
 
-        internal override void PrintNonFiscalLine(string f)
+        internal override void PrintRawLine(string f)
         {
             _fb.LineaCNF(f, 0, 0, 0, 0, false);
         }
@@ -114,7 +114,7 @@ namespace Cynero
             return 0;
         }
 
-        internal override string GetTaxCode(int f)
+        internal override string GetRateLabel(int f)
         {
             return f.ToString();
         }
@@ -199,7 +199,7 @@ namespace Cynero
             return _fb.ExpulsarPapel() == 0;
         }
 
-        internal override bool ReprintDocument(PrinterOption f, string q)
+        internal override bool PrintCopy(PrinterOption f, string q)
         {
             byte z = 0;
             if(f == PrinterOption.TCF)

@@ -399,7 +399,7 @@ namespace Cynero
         {
             return true;
         }
-        internal override string FormatCount(int value)
+        internal override string GetRateLabel(int value)
         {
             return value.ToString();
         }
@@ -873,7 +873,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool IsFeatureEnabled()
+        internal override bool PrintZReport()
         {
             return true;
         }

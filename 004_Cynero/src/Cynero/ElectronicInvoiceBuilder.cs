@@ -45,7 +45,7 @@ namespace Cynero
             return true;
         }
 
-        internal override string FormatNumber(int value)
+        internal override string GetRateLabel(int value)
         {
             return value.ToString();
         }
@@ -70,7 +70,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool IsEnabled()
+        internal override bool PrintZReport()
         {
             return true;
         }

@@ -1407,7 +1407,7 @@ namespace Cynero
             return true;
         }
 
-        internal override string FormatAmount(int v)
+        internal override string GetRateLabel(int v)
         {
             return v.ToString();
         }
@@ -1429,7 +1429,7 @@ namespace Cynero
         {
             return true;
         }
-        internal override bool CleanPrintBuffer()
+        internal override bool PrintZReport()
         {
             return true;
         }

@@ -557,7 +557,7 @@ namespace Cynero
             return true;
         }
 
-        override internal string FormatNumber(int number)
+        override internal string GetRateLabel(int number)
         {
             return number.ToString();
         }
@@ -582,7 +582,7 @@ namespace Cynero
             return true;
         }
 
-        override internal bool IsEnabled()
+        override internal bool PrintZReport()
         {
             return true;
         }

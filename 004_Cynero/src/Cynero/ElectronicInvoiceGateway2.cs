@@ -460,7 +460,7 @@ namespace Cynero
         override internal bool CanPrintTip()
         { return true; }
 
-        override internal string __n25e182dadb86dd653c142795(Int32 f)
+        override internal string GetRateLabel(Int32 f)
         { return f.ToString(); }
 
         override internal bool IsPrinterReady()
@@ -477,7 +477,7 @@ namespace Cynero
         override internal bool IsOnline()
         { return true; }
 
-        override internal bool __nebe81b14aaa0813c949ce7a7()
+        override internal bool PrintZReport()
         { return true; }
 
         private static ConsultarRucDVResponse QueryTaxId(string rucType, string ruc)
@@ -590,8 +590,8 @@ namespace Cynero
                     // property access throws.
                     if (doc.datosTransaccion.cliente.codigoUbicacion == null)
                     {
-                        var location = Norletia.LocationCode.Find(Norletia.ConfigForm.adw("elecDigiFacCodUbi"));
-                        doc.datosTransaccion.cliente.codigoUbicacion = Norletia.ConfigForm.adw("elecDigiFacCodUbi");
+                        var location = Norletia.LocationCode.Find(Norletia.ConfigForm.GetSetting("elecDigiFacCodUbi"));
+                        doc.datosTransaccion.cliente.codigoUbicacion = Norletia.ConfigForm.GetSetting("elecDigiFacCodUbi");
                         doc.datosTransaccion.cliente.provincia = location.Province;
                         doc.datosTransaccion.cliente.distrito = location.District;
                         doc.datosTransaccion.cliente.corregimiento = location.Township;

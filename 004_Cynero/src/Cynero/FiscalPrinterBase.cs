@@ -71,7 +71,7 @@ namespace Cynero {
         /// Maps an offset to a character from space upward. For example, 0 gives ' ', 1 gives '!'
         /// and 33 gives 'A'.
         /// </summary>
-        internal override string ToCodeChar(int offset) {
+        internal override string GetRateLabel(int offset) {
             return ((char)(32 + offset)).ToString();
         }
         internal override bool CanPrintTip() {
@@ -83,7 +83,7 @@ namespace Cynero {
             bool sent = SendLine(BuildStartCommand(""));
             return sent;
         }
-        internal override void SendStarCommand(string text) {
+        internal override void PrintRawLine(string text) {
             SendLine(BuildStartCommandStar(text));
             return;
         }
@@ -688,7 +688,7 @@ namespace Cynero {
         /// Sends the command for one document by number, with the number given as both ends of the
         /// range and each end fitted to 7 characters. Kind 0 uses "RZ". Other kinds get no prefix.
         /// </summary>
-        internal override bool ReprintDocuments(PrinterOption kind, string number) {
+        internal override bool PrintCopy(PrinterOption kind, string number) {
             System.Threading.Thread.Sleep(1000);
             string command = "";
             if ((kind == PrinterOption.cp_Fac)) {

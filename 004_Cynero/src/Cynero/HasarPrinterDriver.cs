@@ -35,7 +35,7 @@ namespace Cynero
             HasarPrinter.AbrirGavetaDeDinero();
         }
 
-        internal override string FormatNumber(int number)
+        internal override string GetRateLabel(int number)
         {
             return "";
         }
@@ -75,7 +75,7 @@ namespace Cynero
             return true;
         }
 
-        internal override void PrintNonFiscalText(string text)
+        internal override void PrintRawLine(string text)
         {
             HasarPrinter.ImprimirTextoNoFiscal(text);
         }
@@ -252,7 +252,7 @@ namespace Cynero
             return (HasarPrinter.HuboErrorFiscal == false) && (HasarPrinter.HuboErrorMecanico == false) && (HasarPrinter.HuboFaltaPapel == false) && (statusOk == true);
         }
 
-        internal override bool FinishDocument(PrinterOption option, string text)
+        internal override bool PrintCopy(PrinterOption option, string text)
         {
             AppHelper.ReportMessage("", true);
             return HasPrinterError2();

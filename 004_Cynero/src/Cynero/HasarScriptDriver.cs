@@ -32,7 +32,7 @@ namespace Cynero
         {
         }
 
-        internal override string FormatNumber(int number)
+        internal override string GetRateLabel(int number)
         {
             return "";
         }
@@ -54,7 +54,7 @@ namespace Cynero
         {
             return SendScriptCommand("OpenNonFiscalReceipt", "D");
         }
-        internal override void PrintNonFiscalText(string text)
+        internal override void PrintRawLine(string text)
         {
             SendScriptCommand("PrintNonFiscalText", text);
         }
@@ -128,7 +128,7 @@ namespace Cynero
             return base.IsValidRate(amount);
         }
 
-        internal override bool FinishDocument(PrinterOption option, string text)
+        internal override bool PrintCopy(PrinterOption option, string text)
         {
             AppHelper.ReportMessage("", true);
             return true;

@@ -55,7 +55,7 @@ namespace Cynero
             return num == 0U || num == 8U;
         }
 
-        internal override void PrintNonFiscalLine(string line)
+        internal override void PrintRawLine(string line)
         {
             // Removes | ( ) [ ] before sending, so "Tuerca (M8)" becomes "Tuerca M8".
             line = line.Replace("|", "").Replace("(", "").Replace(")", "").Replace("[", "").Replace("]", "");
@@ -112,11 +112,11 @@ namespace Cynero
             // A fiscal number that starts with the configured prefix (IndexOf == 0) sets the flag.
             // The non-empty check matters: IndexOf("") returns 0 for every string, so an empty
             // setting would otherwise match every number.
-            if (Norletia.ConfigForm.GetConfigValue("ASK_CORRSTYLE_SECTOR_GOBIERNO_DOM") != "" && fiscalNumber.IndexOf(Norletia.ConfigForm.GetConfigValue("ASK_CORRSTYLE_SECTOR_GOBIERNO_DOM")) == 0)
+            if (Norletia.ConfigForm.GetSetting("ASK_CORRSTYLE_SECTOR_GOBIERNO_DOM") != "" && fiscalNumber.IndexOf(Norletia.ConfigForm.GetSetting("ASK_CORRSTYLE_SECTOR_GOBIERNO_DOM")) == 0)
             {
                 flag = true;
             }
-            if (Norletia.ConfigForm.GetConfigValue("ASK_CORRSTYLE_REGIME_ESPECIAL_DOM") != "" && fiscalNumber.IndexOf(Norletia.ConfigForm.GetConfigValue("ASK_CORRSTYLE_REGIME_ESPECIAL_DOM")) == 0)
+            if (Norletia.ConfigForm.GetSetting("ASK_CORRSTYLE_REGIME_ESPECIAL_DOM") != "" && fiscalNumber.IndexOf(Norletia.ConfigForm.GetSetting("ASK_CORRSTYLE_REGIME_ESPECIAL_DOM")) == 0)
             {
                 flag2 = true;
             }
@@ -212,7 +212,7 @@ namespace Cynero
             this.pendingComments.Add(text);
         }
 
-        internal override string GetTaxLetter(int rateIndex)
+        internal override string GetRateLabel(int rateIndex)
         {
             return "";
         }
@@ -362,7 +362,7 @@ namespace Cynero
             return num == 0U;
         }
 
-        internal override bool ReprintDocument(PrinterOption documentKind, string documentNumber)
+        internal override bool PrintCopy(PrinterOption documentKind, string documentNumber)
         {
             // Always reprints through UltimoCF; documentKind and documentNumber are not used.
             uint num = this.printer.UltimoCF();
@@ -469,7 +469,7 @@ namespace Cynero
             return this.printer.AbrirDNF();
         }
 
-        internal override void PrintNonFiscalLine(string line)
+        internal override void PrintRawLine(string line)
         {
             this.printer.TextoDNF(ref line);
         }
@@ -563,7 +563,7 @@ namespace Cynero
             this.printer.TextoDNF(ref text);
         }
 
-        internal override string GetTaxLetter(int rateIndex)
+        internal override string GetRateLabel(int rateIndex)
         {
             // Rate index 1 maps to G, 2 and 3 to R, and anything else, including 0, to E.
             if (rateIndex == 1)
@@ -729,7 +729,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool ReprintDocument(PrinterOption documentKind, string documentNumber)
+        internal override bool PrintCopy(PrinterOption documentKind, string documentNumber)
         {
             // Kinds map to 0, 1 and 2, and others send 0. The number is fitted to 8 characters.
             short num = 0;

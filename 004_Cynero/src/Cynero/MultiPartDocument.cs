@@ -36,7 +36,7 @@ namespace Cynero
 
 		}
 
-		internal override void	PrintFooter()
+		internal override void	OpenCashDrawer()
 		{
 
 		}
@@ -48,7 +48,7 @@ namespace Cynero
 
 		}
 
-		internal override string	FormatNumber(int number)
+		internal override string	GetRateLabel(int number)
 		{
 
 			return number.ToString();
@@ -72,7 +72,7 @@ namespace Cynero
 			return true;
 		}
 
-		internal override void	PrintComment(string text)
+		internal override void	PrintRawLine(string text)
 		{
 
 		}
@@ -255,7 +255,7 @@ namespace Cynero
 
 		}
 
-		internal override bool	ApplyOption(PrinterOption option, string value)
+		internal override bool	PrintCopy(PrinterOption option, string value)
 		{
 			return true;
 		}
@@ -277,7 +277,7 @@ namespace Cynero
 
 		}
 
-		internal override bool IsAvailable()
+		internal override bool PrintZReport()
 		{
 
 			return true;

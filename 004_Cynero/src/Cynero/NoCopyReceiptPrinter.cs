@@ -1,6 +1,5 @@
 using System.Drawing.Printing;
 using FenviNia;
-using Obrivel;
 using Iris;
 namespace Cynero
 {
@@ -9,7 +8,7 @@ namespace Cynero
     /// </summary>
     class NoCopyReceiptPrinter : ReceiptPrinter
     {
-        internal override bool ValidatePaymentProfile(PrinterOption option, string paypalProfile) {
+        internal override bool PrintCopy(PrinterOption option, string paypalProfile) {
             return false;
         }
 

@@ -30,12 +30,12 @@ namespace Cynero
         {
         }
 
-        internal override bool PrepareDocument(PrinterOption tipoDoc, string razSoc)
+        internal override bool PrintCopy(PrinterOption tipoDoc, string razSoc)
         {
             return true;
         }
 
-        internal override void ClearBuffer()
+        internal override void OpenCashDrawer()
         {
 
         }
@@ -326,7 +326,7 @@ namespace Cynero
             return true;
         }
 
-        internal override string FormatNumber(int numero)
+        internal override string GetRateLabel(int numero)
         {
             return numero.ToString();
         }
@@ -351,7 +351,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool IsConnected()
+        internal override bool PrintZReport()
         {
             return true;
         }
@@ -440,13 +440,13 @@ namespace Cynero
 
         internal override bool HasPaper()
         {
-            // Starts a new print payload. AddPrintLine needs it, and IsValidRate sends it instead
+            // Starts a new print payload. PrintRawLine needs it, and IsValidRate sends it instead
             // of the invoice from then on.
             printerAnsw = new TFHKARoot { USEJSON_type = "print", linesPrint = new List<string>() };
             return true;
         }
 
-        internal override void AddPrintLine(string linea)
+        internal override void PrintRawLine(string linea)
         {
             AppHelper.WriteLog("Linea: " + linea);
             printerAnsw.linesPrint.Add(linea);

@@ -16,7 +16,7 @@ namespace Cynero
 		internal override bool	InitializePrinter()
 		{
 
-			// File.CreateText replaces any earlier log. This must run before PrintLine or Close,
+			// File.CreateText replaces any earlier log. This must run before PrintLine or HasTaxId,
 			// which use writer.
 			writer	= File.CreateText(AppDomain.CurrentDomain.BaseDirectory + "Cynero.Print.txt");
 
@@ -24,7 +24,7 @@ namespace Cynero
 
 		}
 
-		internal override bool Close()
+		internal override bool HasTaxId()
 		{
 
 			writer.Close();

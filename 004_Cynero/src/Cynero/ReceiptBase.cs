@@ -33,7 +33,7 @@ namespace Cynero
         internal bool IsVoid = false;
         internal static Dictionary<string, FenviNia.PriceItem> TaxCache = null;
         internal DateTime IssueDate;
-        internal PrinterOption Customer = null;
+        internal PrinterOption Customer;
         internal bool IsSimplified = false;
         internal bool IsTipIncluded = false;
         internal decimal Subtotal = 0;
@@ -94,7 +94,18 @@ namespace Cynero
             Discount,
             Tip,
             Change,
-            Payment
+            Payment,
+            // Payment kinds; drivers name the same kind differently.
+            Cash, Efectivo = Cash, i_Cash = Cash, cash = Cash, Efe = Cash, EF = Cash, Din = Cash,
+            Check, Cheques = Check, Cheque = Check, cheque = Check, i_Check = Check, cp_Cheque = Check, Che = Check, CH = Check,
+            Card, CreditCard = Card, TarjetaCredito = Card, cp_TarCre = Card, i_Card = Card, card = Card, TC = Card, CR = Card, cp_PosCredito = Card, i_FirstMP = Card,
+            Debit, DebitCard = Debit, TarjetaDebito = Debit, cp_TarDeb = Debit, TD = Debit, Debito = Debit, debit = Debit, cp_PosDebito = Debit, CD = Debit,
+            Transfer, Transferencia = Transfer, i_Transfer = Transfer, cp_Transf = Transfer, PagosElectronicos = Transfer, PagoMovil = Transfer, P2P = Transfer, ED = Transfer,
+            Deposit, Abonos = Deposit, cp_Abono = Deposit, Account_deposit = Deposit, AP = Deposit,
+            Foreign, Divisas = Foreign, ForeignCurrency = Foreign,
+            Credit, OnAccount = Credit, Credito = Credit, cp_Credito = Credit, CxC = Credit, credit = Credit, Cue = Credit, Cre = Credit, CA = Credit,
+            Other, Oth = Other, OT = Other, i_Ticket = Other, Voucher = Other, ValesDigitales = Other, GiftCard = Other, Puntos = Other, Food_bonus = Other, WeChat = Other, AlipayI = Other, Rap = Other, lease = Other, NoPayment = Other, AddPago = Other, Documento_de_Donacion = Other,
+            Credit_note, Nota_de_Credito = Credit_note, NCr = Credit_note
         }
         internal string FormatRate(decimal rate)
         {
@@ -303,7 +314,7 @@ namespace Cynero
         internal abstract string ReadInput();
         internal abstract void PrintHeader();
         internal abstract string GetRateLabel(int index);
-        internal abstract void BeginDocument();
+        internal abstract void OpenCashDrawer();
         internal abstract bool SaveReceipt(string p0, string p1, string p2, string p3, DateTime p4, string p5, string p6, string p7, bool p8, bool p9, PrinterStatus p10, decimal p11);
         internal abstract void PrintLine(string text);
         internal abstract bool PrintTicket(string p0, string[] p1, List<string> p2, decimal p3, decimal p4, decimal p5, string p6, decimal p7, decimal p8, decimal p9, bool p10, bool p11, decimal p12, decimal p13, string p14);
@@ -316,10 +327,10 @@ namespace Cynero
         internal abstract void OpenDrawer();
         internal abstract bool IsPrinterReady();
         internal abstract bool IsOnline();
-        internal abstract bool CheckPrinter();
+        internal abstract bool PrintZReport();
         internal abstract bool CanPrintTip();
         internal abstract decimal ComputeTotal(decimal p0, decimal p1, decimal p2, decimal p3, decimal p4, decimal p5, decimal p6, bool p7, decimal p8, bool p9, bool p10, decimal p11, decimal p12, decimal p13, decimal p14);
-        internal abstract bool ApplyOption(PrinterOption option, string value);
+        internal abstract bool PrintCopy(PrinterOption option, string value);
         internal abstract bool HasTaxId();
         internal abstract string GetReceiptNumber();
         internal abstract string GetCashierName();

@@ -6,11 +6,8 @@ using System.Globalization;
 using System.Linq;
 using DorriNix;
 using FenviNia;
-using Obrivel;
 using Iris;
 
-using Ksql;
-using Outsourcing;
 namespace Cynero
 {
     class ReceiptPrinter : ReceiptBase {
@@ -52,7 +49,7 @@ namespace Cynero
         /// </summary>
         internal override void OpenCashDrawer() {
             HasPaper();
-            AddLine("[APERTURA DE GAVETA]");
+            PrintRawLine("[APERTURA DE GAVETA]");
             OpenDrawer();
         }
 
@@ -60,7 +57,7 @@ namespace Cynero
             return "";
         }
 
-        internal override string FormatNumber(int value) {
+        internal override string GetRateLabel(int value) {
             return value.ToString();
         }
 
@@ -111,7 +108,7 @@ namespace Cynero
 
         internal override bool HasPaper() { return InitializePrinter(); }
 
-        internal override void AddLine(string text) {
+        internal override void PrintRawLine(string text) {
             PrintLine(text);
         }        
 
@@ -127,7 +124,7 @@ namespace Cynero
             UseLocalPrinter = ShouldShowValues();
             // Header text is stored as one value with "**ENTER**" separators, and empty pieces are
             // dropped. The blank spacer prints only when at least one header line exists.
-            string[] headerLines = AppHelper.SplitNonEmpty(Norletia.ConfigForm.GetPrinterValue(Norletia.ConfigForm.ReceiptHeaderKey), "**ENTER**");
+            string[] headerLines = AppHelper.SplitNonEmpty(Norletia.ConfigForm.GetSetting(Norletia.ConfigForm.ReceiptHeaderKey), "**ENTER**");
             foreach (string headerLine in headerLines) {
                 PrintLine(headerLine);
             }
@@ -158,7 +155,7 @@ namespace Cynero
             // title with no number.
             if (!isOrder) {
                 if (Norletia.Country.GetCurrentCountry() != Norletia.Country.Ecuador) {
-                    PrintLine(title + " #" + (Iris.InvoicePrintService.IsLegacyMode ? "" : Norletia.ConfigForm.GetPrinterValue(Norletia.ConfigForm.InvoicePrefixKey)) + receiptNumber);
+                    PrintLine(title + " #" + (Iris.InvoicePrintService.IsLegacyMode ? "" : Norletia.ConfigForm.GetSetting(Norletia.ConfigForm.InvoicePrefixKey)) + receiptNumber);
                 }
             }
             else {
@@ -178,7 +175,7 @@ namespace Cynero
                 PrintLine("FACTURA DE REFERENCIA: #" + referenceInvoice);
             }
             if (Norletia.Country.GetCurrentCountry() == Norletia.Country.DominicanRepublic) {
-                PrintLine("VENCIMIENTO SEQUENCIA: " + Norletia.ConfigForm.GetPrinterValue(Norletia.ConfigForm.SequenceExpiryKey));
+                PrintLine("VENCIMIENTO SEQUENCIA: " + Norletia.ConfigForm.GetSetting(Norletia.ConfigForm.SequenceExpiryKey));
             }
             // Customer text is cut into 40-character chunks whatever the configured line width.
             List<string> customerLines = AppHelper.ChunkString("CLIENTE: " + customerName, 40);
@@ -209,7 +206,7 @@ namespace Cynero
                     lines.Add(chunk);
                 }
             } else {
-                proxyPrinter.AddLine(text);
+                proxyPrinter.PrintRawLine(text);
             }
         }
 
@@ -411,7 +408,7 @@ namespace Cynero
         /// </summary>
         internal void WriteAmountLine(string label, decimal amount, bool alwaysConvert) {
             PrintAmountLine(label, currencySymbol, amount);
-            bool showConverted = alwaysConvert || Norletia.ConfigForm.IsFlagSetCln(Norletia.ConfigForm.ShowConvertedAmountsKey);
+            bool showConverted = alwaysConvert || Norletia.ConfigForm.IsFlagSet(Norletia.ConfigForm.ShowConvertedAmountsKey);
             if (showConverted && amount != 0 && !Iris.InvoicePrintService.IsVoidInvoice) {
                 if (Iris.InvoicePrintService.IsLegacyMode) {
                     foreach (var rate in Iris.CurrencyRates.Rates) {
@@ -597,7 +594,7 @@ namespace Cynero
         }
 
         internal void WriteTextBlock() {
-            string[] footerLines = AppHelper.SplitNonEmpty(Norletia.ConfigForm.GetPrinterValue(Norletia.ConfigForm.ReceiptFooterKey), "**ENTER**");
+            string[] footerLines = AppHelper.SplitNonEmpty(Norletia.ConfigForm.GetSetting(Norletia.ConfigForm.ReceiptFooterKey), "**ENTER**");
             PrintLine(" ");
             foreach (string footerLine in footerLines) {
                 PrintLine(footerLine);
@@ -706,14 +703,14 @@ namespace Cynero
         }
 
         internal override bool IsPrinterReady() { return true; }
-        internal override bool ValidatePaymentProfile(PrinterOption option, string profile) { return true; }
+        internal override bool PrintCopy(PrinterOption option, string profile) { return true; }
         internal override int CountItems(PrinterOption option) { return 0; }
         internal override bool HasTaxId() {
             // Without a proxy a tax id is always reported as present.
             return proxyPrinter == null || proxyPrinter.HasTaxId();
         }
         internal override bool IsOnline() { return true; }
-        internal override bool IsConnected() { return true; }
+        internal override bool PrintZReport() { return true; }
         internal override string GetReceiptNumber() {
             return "";
         }

@@ -58,7 +58,7 @@ namespace Cynero
         {
             return true;
         }
-        internal override string __n25e182dadb86dd653c142795(int year)
+        internal override string GetRateLabel(int year)
         {
             return year.ToString();
 
@@ -101,7 +101,7 @@ namespace Cynero
             ReqModel.DestinoOperacion = 1;
             ReqModel.TipoEmision = "01";
             ReqModel.FechaEmision = IssueDate;
-            ReqModel.RucEmisor = Norletia.ConfigForm.adw("elecDigiFacTaxID");
+            ReqModel.RucEmisor = Norletia.ConfigForm.GetSetting("elecDigiFacTaxID");
             ReqModel.Establecimiento = Norletia.ConfigForm.GetElecSucursal();
             ReqModel.Punto = Norletia.ConfigForm.GetElecSucursalPunto();
             // long.Parse throws on an empty or non-numeric number, and nothing in this method
@@ -786,7 +786,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool __nebe81b14aaa0813c949ce7a7()
+        internal override bool PrintZReport()
         {
             return true;
         }

@@ -59,7 +59,7 @@ namespace Cynero {
             if ((PrinterUnregistered)) { return "Impresora no registrada"; }
             return Printer.GetPrinterStatus().PrinterErrorDescription;
         }
-        internal override void KickDrawer() {
+        internal override void OpenCashDrawer() {
             SendLine("0");
             Printer.CheckDrawer();
         }

@@ -29,10 +29,10 @@ namespace Cynero
 				this.document.encabezado.identificacionDocumento.tipoDocumento = ((this.Customer == PrinterOption.CreditNote) ? "NC" : "FAC");
 				this.document.encabezado.identificacionDocumento.ncf = documentNumber;
 				this.document.encabezado.emisor = new Emisor();
-				this.document.encabezado.emisor.rnc = ConfigForm.adw("elecDigiFacTaxID");
-				this.document.encabezado.emisor.razonSocial = ConfigForm.adw("elecDigiFacName");
+				this.document.encabezado.emisor.rnc = ConfigForm.GetSetting("elecDigiFacTaxID");
+				this.document.encabezado.emisor.razonSocial = ConfigForm.GetSetting("elecDigiFacName");
 				this.document.encabezado.emisor.nombreComercial = ConfigForm.GetElecSucursal();
-				this.document.encabezado.emisor.direccion = ConfigForm.adw("elecDigiFacAddress");
+				this.document.encabezado.emisor.direccion = ConfigForm.GetSetting("elecDigiFacAddress");
 				this.document.encabezado.emisor.fechaEmision = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
 				this.document.encabezado.comprador = new Comprador();
 				this.document.encabezado.comprador.razonSocial = clientName.Replace(",", "").Replace("  ", " ").Trim();
@@ -234,7 +234,7 @@ namespace Cynero
 			return true;
 		}
 
-		internal override bool __nebe81b14aaa0813c949ce7a7()
+		internal override bool PrintZReport()
 		{
 			return true;
 		}

@@ -581,7 +581,7 @@ namespace Cynero
 			return true;
 		}
 
-		internal override bool __nebe81b14aaa0813c949ce7a7()
+		internal override bool PrintZReport()
 		{
 			return true;
 		}

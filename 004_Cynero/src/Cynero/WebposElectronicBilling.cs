@@ -332,7 +332,7 @@ namespace Cynero
             return true;
         }
 
-        internal override string FormatNumber(int number)
+        internal override string GetRateLabel(int number)
         {
             return number.ToString();
         }
@@ -342,7 +342,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool FinishDocument(PrinterOption option, string text)
+        internal override bool PrintCopy(PrinterOption option, string text)
         {
             try
             {
@@ -371,7 +371,7 @@ namespace Cynero
             return true;
         }
 
-        internal override bool IsElectronic()
+        internal override bool PrintZReport()
         {
             return true;
         }

@@ -52,7 +52,7 @@ namespace Cynero
             return _fp.errorCode == 0;
         }
 
-        internal override void PrintNonFiscalLine(string f)
+        internal override void PrintRawLine(string f)
         {
             _fp.PrintText(f, 0);
         }
@@ -119,7 +119,7 @@ namespace Cynero
             _fp.PrintText(f, 0);
         }
 
-        internal override string GetTaxCode(int f)
+        internal override string GetRateLabel(int f)
         {
             return (64 + f).ToString();
         }
@@ -215,7 +215,7 @@ namespace Cynero
             return _fp.errorCode == 0;
         }
 
-        internal override bool ReprintDocument(PrinterOption f, string q)
+        internal override bool PrintCopy(PrinterOption f, string q)
         {
             string r = "";
             if(f == PrinterOption.TCF)

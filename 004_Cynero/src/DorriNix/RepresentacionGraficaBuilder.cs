@@ -166,7 +166,7 @@ namespace DorriNix
             File.WriteAllText(Path.Combine(AppHelper.AppDirectory, name + ".html"), html);           
             AppHelper.HideConsoleWindow = true;
             int retorno;
-            bool bMicrosoftVPr = ConfigForm.adw("usePrinters") == "Microsoft Print to PDF" || ConfigForm.adw("usePrinters") == "Virtual Printer";
+            bool bMicrosoftVPr = ConfigForm.GetSetting("usePrinters") == "Microsoft Print to PDF" || ConfigForm.GetSetting("usePrinters") == "Virtual Printer";
             retorno = AppHelper.RunAndCapture(AppHelper.AppDirectory, "wkhtmltopdf.exe", "--disable-smart-shrinking --enable-local-file-access -T 0 -B 0 -L 0 -R 0 --print-media-type " + (bMicrosoftVPr ? "" : " --page-width 210mm --page-height 2000mm ") + name + ".html " + (name + ".html").Replace(".html", ".pdf"));
             // A failed conversion is only logged. The PDF name is returned either way, relative to
             // AppDirectory.

@@ -511,7 +511,7 @@ namespace DorriNix
             return true;
         }
 
-        internal override String FormatCode(int value)
+        internal override String GetRateLabel(int value)
         {
             return "" + value;
         }
@@ -521,7 +521,7 @@ namespace DorriNix
             return true;
         }
 
-        internal override Boolean PrintReport(Cynero.PrinterOption option, string text)
+        internal override Boolean PrintCopy(Cynero.PrinterOption option, string text)
         {
             try
             {
@@ -551,7 +551,7 @@ namespace DorriNix
             return true;
         }
 
-        internal override Boolean IsElectronic()
+        internal override Boolean PrintZReport()
         {
             return true;
         }

@@ -5,10 +5,10 @@ namespace FenviNia
     /// </summary>
     enum ServiceMode
     {
-        First = 0,
-        Second = 1,
-        Third = 2,
-        Fourth = 3
+        Text = 0,
+        Integer = 1,
+        Decimal = 2,
+        Date = 3
     }
 
     enum ResponseKind
@@ -18,8 +18,8 @@ namespace FenviNia
 
     enum DocumentKind
     {
-        Primary = 0,
-        Secondary = 1,
-        Tertiary = 2
+        Insert = 0,
+        Update = 1,
+        InsertOrUpdate = 2
     }
 }

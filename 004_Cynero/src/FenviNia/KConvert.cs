@@ -31,10 +31,10 @@ namespace FenviNia
 
 	}
 
-	internal static class SqlHelper
+	internal static class DbCommands
 	{
 
-		internal static void LogException(Exception exception)
+		internal static void HandleException(Exception exception)
 		{
 		}
 
@@ -89,6 +89,11 @@ namespace FenviNia
 
 			((SqlCommand)command).Parameters.Add("@" + name, (SqlDbType)type, size).Value = value;
 
+		}
+
+		internal static int GetStringDbType(DbConnection connection)
+		{
+			return (int)SqlDbType.NVarChar;
 		}
 
 		/// <summary>

@@ -169,7 +169,7 @@ namespace FiscalInvoices
                 bool bifFPru = bifMuni;
                 ConfigForm.IsPrinterModel();
                 // Colombia mode forces both payment flags on, whatever the caller passed.
-                if (ConfigForm.IsColombiaMode())
+                if (Iris.InvoicePrintService.IsColombiaMode)
                 {
                     bifForceMuniMasCalled = true;
                     bifFPru = true;
@@ -192,7 +192,7 @@ namespace FiscalInvoices
                 aotFields.FeeTotal = decY(listSplit_NET[iHasMuni - 4]);
                 aotFields.id = listSplit_NET[iHasMuni - 2];
                 bool bifExtraMaskMode = false;
-                if (ConfigForm.GetConfigValue(ConfigForm.configPrinterKey) == "TFHKA Digital (VE)")
+                if (ConfigForm.GetSetting(ConfigForm.configPrinterKey) == "TFHKA Digital (VE)")
                 {
                     // For this printer, support documents get the id between :SOPORTE: markers in
                     // place of the notes. Support credit notes start their items 3 lines earlier.
@@ -404,9 +404,9 @@ namespace FiscalInvoices
             if (bifNote)
             {
                 if (arrParts[1] == "1")
-                    aot.TaxRateKind = PrinterStatus.Ready;
+                    aot.TaxRateKind = Cynero.PrinterStatus.Ready;
                 if (arrParts[1] == "2")
-                    aot.TaxRateKind = PrinterStatus.Busy;
+                    aot.TaxRateKind = Cynero.PrinterStatus.Busy;
 
 
                 aot.TaxCode = arrParts[0];
@@ -421,18 +421,18 @@ namespace FiscalInvoices
                 if (arrParts[0] == "01")
                 {
                     if (arrParts[1] == "1")
-                        aot.TaxRateKind = PrinterStatus.Ready;
+                        aot.TaxRateKind = Cynero.PrinterStatus.Ready;
                     if (arrParts[1] == "2")
-                        aot.TaxRateKind = PrinterStatus.Busy;
+                        aot.TaxRateKind = Cynero.PrinterStatus.Busy;
                 }
                 if (arrParts[0] == "02")
-                    aot.TaxRateKind = PrinterStatus.Error;
+                    aot.TaxRateKind = Cynero.PrinterStatus.Error;
                 if (arrParts[0] == "03")
-                    aot.TaxRateKind = PrinterStatus.Offline;
+                    aot.TaxRateKind = Cynero.PrinterStatus.Offline;
                 if (arrParts[0] == "04")
-                    aot.TaxRateKind = PrinterStatus.CoverOpen;
+                    aot.TaxRateKind = Cynero.PrinterStatus.CoverOpen;
                 if (arrParts[0] == "05")
-                    aot.TaxRateKind = PrinterStatus.PaperOut;
+                    aot.TaxRateKind = Cynero.PrinterStatus.PaperOut;
             }
             aot.TaxpayerId = arrNumbers[7];
             aot.ContactEmail = arrNumbers[14];
@@ -504,7 +504,7 @@ namespace FiscalInvoices
                     arsError != "" ? "ERROR" : sarErrorPlace,
                     arsError != "" ? AppHelper.NormalizeAccents(arsError).Replace("|","") : sarWrittenTotal};
 
-            if (ConfigForm.IsColombiaMode())
+            if (Iris.InvoicePrintService.IsColombiaMode)
             {
                 arrOut.Add(ssn_centerDevice);
                 arrOut.Add(ssn_fiscalAccount);
@@ -544,7 +544,7 @@ namespace FiscalInvoices
         // colombia
         public string Comment;
         
-        internal PrinterStatus TaxRateKind;
+        internal Cynero.PrinterStatus TaxRateKind;
         internal string TaxCode;
         internal string TaxFlags;
 
@@ -628,7 +628,7 @@ namespace FiscalInvoices
                     {
                         // With q, the code moves into the name after COL_FORCER:: and the code
                         // becomes 4, OtherPayment.
-                        PaymentName = "COL_FORCER::" + PaymentCode + (ConfigForm.IsColombiaMode()? " " + PaymentName:"");
+                        PaymentName = "COL_FORCER::" + PaymentCode + (Iris.InvoicePrintService.IsColombiaMode? " " + PaymentName:"");
                         PaymentCode = 4;
                     }
                 }

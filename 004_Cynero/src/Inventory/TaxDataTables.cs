@@ -98,7 +98,7 @@ namespace Inventory
                 return 4;
             if (TaxAccumulator.UseFixedRounding)
                 return 6;
-            if (!ConfigForm.IsFlagSetCln("getPriceRounding"))
+            if (!ConfigForm.IsFlagSet("getPriceRounding"))
                 return 2;
             return 4;
         }

@@ -298,7 +298,7 @@ namespace Iris
         comSour = File.ReadAllText(AppHelper.AppDirectory + "COM");
       }
       printerTypeOverride = "";
-      if (comSour == "" && ConfigForm.IsNoFiscalModel(sour))
+      if (comSour == "" && InstallerForm.IsSerialFiscalModel(sour))
       {
         AppHelper.ShowNotification("", true);
         return null;
@@ -451,7 +451,7 @@ namespace Iris
       else
       {
         string defList = "";
-        if (!ConfigForm.IsNoFiscalModel(sour))
+        if (!InstallerForm.IsSerialFiscalModel(sour))
           defList = "";
         else
           defList = ": " + comSour;
@@ -1105,7 +1105,7 @@ namespace Iris
 
     private void SetServiceName()
     {
-      this.ServiceName = ServiceInternalName + ConfigForm.machineIdSuffix;
+      this.ServiceName = ServiceInternalName + ConfigForm.nameSubService;
     }
 
     internal static bool PrintInvoiceBody(ReceiptBase printer, PrinterOption type, String sliceLine, string extraRef, DataRow dr, DataRow dr2, DataTable data2, List<AssetRecord> list, bool allExempt, string reference, string sellerSuffix, bool useAlternateSlip,
@@ -1374,7 +1374,7 @@ namespace Iris
                     else
                     {
                       PrintAmountLine(printer, ConfigForm.GetPropinaLabel().ToUpper() +
-                        (ConfigForm.IsFlagSet("configPropinaFactura") ? " VOLUNTARIA:" : " " + ConfigForm.GetSettingOrDefault(ConfigForm.propinaDefaultKey, "10") + "%:"), tip, false);
+                        (ConfigForm.IsFlagSet("configPropinaFactura") ? " VOLUNTARIA:" : " " + ConfigForm.GetSettingOrDefault(ConfigForm.PROPINA_DEFAULT, "10") + "%:"), tip, false);
                     }
 
                     if (!ConfigForm.IsFlagSet("configPropinaFactura"))
@@ -1414,7 +1414,7 @@ namespace Iris
             printer.PrintLine("PERSONALIZACION DE FACTURA");
             printer.PrintLine("Nombre / Razon Social:");
             printer.PrintLine("_____________________________");
-            printer.PrintLine(CountryTaxLabels.TaxIdNames.GetLabel() + ": ");
+            printer.PrintLine(CountryTaxLabels.TaxIdNames.GetForCurrentCountry() + ": ");
             printer.PrintLine("_____________________________");
           }
         }

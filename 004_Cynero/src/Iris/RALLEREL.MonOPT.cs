@@ -42,17 +42,17 @@ namespace Iris
             ConfigForm.ApplyConversionFactor(db, ConfigForm.IsFlagSet("ignoreFactorConv"));
 
             QuoteCurrency = "";
-            MainCurrencySymbol = ConfigForm.GetPrinterValue("currencyMainSymbol");
+            MainCurrencySymbol = ConfigForm.GetSetting("currencyMainSymbol");
             if (MainCurrencySymbol == "") return;
-            string currencyFromSymbol = ConfigForm.GetPrinterValue(ConfigForm.PaymentCurrencyKey);
+            string currencyFromSymbol = ConfigForm.GetSetting(ConfigForm.PaymentCurrencyKey);
             // PAB is quoted and described as USD.
             if (currencyFromSymbol == "PAB") currencyFromSymbol = "USD";
             QuoteCurrency = currencyFromSymbol;
             WebClient wc = new WebClient();
             // ss and tt are read in pairs by position. If tt is shorter, the missing position
             // throws inside the try and shows the notification instead of adding an entry.
-            string[] ss = AppHelper.SplitNonEmpty(ConfigForm.GetPrinterValue(ConfigForm.CurrencySymbolsKey), "[,]");
-            string[] tt = AppHelper.SplitNonEmpty(ConfigForm.GetPrinterValue(ConfigForm.BaseSymbolsKey), "[,]");
+            string[] ss = AppHelper.SplitNonEmpty(ConfigForm.GetSetting(ConfigForm.CurrencySymbolsKey), "[,]");
+            string[] tt = AppHelper.SplitNonEmpty(ConfigForm.GetSetting(ConfigForm.BaseSymbolsKey), "[,]");
             Rates.Clear();
 
             for (int i = 0; i < ss.Length; i++)
@@ -62,7 +62,7 @@ namespace Iris
                     if (tt[i] == "PAB") tt[i] = "USD";
                     decimal exchangeRate = 0, defaultRate = 0;
 
-                    String rawData = ConfigForm.GetPrinterValue(ConfigForm.RawRateKey + i).Replace(",", ".");
+                    String rawData = ConfigForm.GetSetting(ConfigForm.RawRateKey + i).Replace(",", ".");
 
                     // An empty value means the rate is fetched online, and the second
                     // comma-separated field of the reply is parsed.
@@ -75,15 +75,15 @@ namespace Iris
                     else
                     {
                         // monAlwaysDB only applies when a value is configured, and then replaces
-                        // that value with tasaCambioCurrent.
-                        if (ConfigForm.IsFlagSetCln("monAlwaysDB"))
+                        // that value with tasaChange_Backup.
+                        if (ConfigForm.IsFlagSet("monAlwaysDB"))
                         {
-                            rawData = "" + ConfigForm.tasaCambioCurrent;
+                            rawData = "" + ConfigForm.tasaChange_Backup;
                         }
                         defaultRate = exchangeRate = decimal.Parse(rawData);
 
                         // A zero rate is left uninverted to avoid a division by zero.
-                        if (ConfigForm.IsFlagSetCln(ConfigForm.InvertRateKey) && exchangeRate != 0) exchangeRate = 1 / exchangeRate;
+                        if (ConfigForm.IsFlagSet(ConfigForm.InvertRateKey) && exchangeRate != 0) exchangeRate = 1 / exchangeRate;
                     }
                     RateValues.Add(exchangeRate);
 

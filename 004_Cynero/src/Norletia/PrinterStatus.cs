@@ -3,13 +3,13 @@ using System.Windows.Forms;
 namespace Norletia
 {
     /// <summary>
-    /// Steps numbered zero to four; SaveReceipt takes one as status.
+    /// Tip mode of a receipt: disabled, suggested or required.
     /// </summary>
     enum PrinterStatus
     {
-        Step0 = 0,
-        Step1 = 1,
-        Step2 = 2,
+        Disabled = 0,
+        Suggested = 1,
+        Required = 2,
         Step3 = 3,
         Step4 = 4
     }

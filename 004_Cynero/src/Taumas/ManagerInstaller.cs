@@ -45,8 +45,8 @@ namespace Taumas
 
             serviceInstaller.StartType = ServiceStartMode.Automatic;
             serviceInstaller.Description = "Manager de Facturas Evbevio";
-            serviceInstaller.DisplayName = "Soluciones Ejemplo: InnovaADM Manager" + Norletia.ConfigForm.machineIdSuffix;
-            serviceInstaller.ServiceName = "Manager-Evbevio" + Norletia.ConfigForm.machineIdSuffix;
+            serviceInstaller.DisplayName = "Soluciones Ejemplo: InnovaADM Manager" + Norletia.ConfigForm.nameSubService;
+            serviceInstaller.ServiceName = "Manager-Evbevio" + Norletia.ConfigForm.nameSubService;
 
             Installers.AddRange(new Installer[] { serviceProcessInstaller, serviceInstaller });
         }

@@ -69,7 +69,7 @@ namespace Cynero
         /// static initializers run in textual order; moved below, both arrays would hold null in
         /// its place.
         /// </summary>
-        public static string FormatMode = AppUtils.ReadAppFile("compiler.venz") != "" ? "FORMA LIBRE" : "STANDARD";
+        public static string FormatMode = AppHelper.ReadAppFile("compiler.venz") != "" ? "FORMA LIBRE" : "STANDARD";
 
         /// <summary>
         /// Each list ends with the FormatMode label, which OpenDevice maps to StandardDriver.

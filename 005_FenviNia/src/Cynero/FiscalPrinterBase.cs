@@ -6,7 +6,7 @@ namespace Cynero
     /// <summary>
     /// OpenDevice creates one driver per model name and hands it back only when Open returns true.
     /// </summary>
-    abstract class FiscalPrinterBase : Iris.DeviceConnector
+    abstract class DeviceDriverBase : Iris.DeviceConnector
     {
 
         /// <summary>

@@ -3,12 +3,12 @@ using Cynero;
 namespace Cynero
 {
     /// <summary>
-    /// Phase places the line at one step of FiscalPrinterBase.ReceiptPhase.
+    /// Phase places the line at one step of DeviceDriverBase.ReceiptPhase.
     /// </summary>
     class ReceiptLine
     {
         internal string Description;
         internal decimal Amount;
-        internal FiscalPrinterBase.ReceiptPhase Phase;
+        internal DeviceDriverBase.ReceiptPhase Phase;
     }
 }

@@ -13,7 +13,7 @@ using System.Text;
 using System.Windows.Forms;
 
 namespace FenviNia {
-	internal static class AppUtils {
+	internal static class AppHelper {
 		internal const bool Enabled = true;
 		internal const string NullMarker = "**NULL**";
 		internal const string DontGenerateMarker = "DONTGENERATE";
@@ -23,12 +23,12 @@ namespace FenviNia {
 		internal const string ParamMarker = "**PARAM**";
 		internal const string TimestampFormat = "yyyy-MM-ddTHH:mm:ss";
 		internal static bool MaximizeWindow = false;
-		internal static bool NoWindow = false;
+		internal static bool HideConsoleWindow = false;
 
 		internal static string ExecutablePath = System.Reflection.Assembly.GetExecutingAssembly().Location;
 		internal static string AppDirectory = Path.GetDirectoryName(ExecutablePath);
 		internal static string ExecutableName = Path.GetFileName(ExecutablePath);
-		internal static string LastOutput = "";
+		internal static string LastCommandOutput = "";
 
 		internal static bool HasPendingMessage = false;
 
@@ -109,7 +109,7 @@ namespace FenviNia {
 			return System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\";
 		}
 
-		internal static string ReadTextFile(string path) {
+		internal static string ReadTextOrEmpty(string path) {
 			if (System.IO.File.Exists(path)) {
 				return System.IO.File.ReadAllText(path);
 			}
@@ -117,10 +117,10 @@ namespace FenviNia {
 		}
 
 		internal static int RunFile(string path, bool elevated) {
-			return StartProcess(System.IO.Path.GetDirectoryName(path), System.IO.Path.GetFileName(path), "", elevated, false);
+			return RunProcess(System.IO.Path.GetDirectoryName(path), System.IO.Path.GetFileName(path), "", elevated, false);
 		}
 
-		internal static int StartProcess(string directory, string fileName, string arguments, bool elevated, bool wait) {
+		internal static int RunProcess(string directory, string fileName, string arguments, bool elevated, bool wait) {
 			Process process = new Process();
 			if (directory == "") {
 				directory = AppDomain.CurrentDomain.BaseDirectory;
@@ -151,7 +151,7 @@ namespace FenviNia {
 			return 0;
 		}
 
-		internal static int RunCommandCapture(string directory, string fileName, string arguments) {
+		internal static int RunAndCapture(string directory, string fileName, string arguments) {
 			Process process = new Process();
 			process.StartInfo.Arguments = arguments;
 			process.StartInfo.FileName = fileName == "java" ? fileName : System.IO.Path.Combine(directory, fileName);
@@ -160,15 +160,15 @@ namespace FenviNia {
 			process.StartInfo.UseShellExecute = false;
 			process.StartInfo.WindowStyle = ProcessWindowStyle.Minimized;
 			process.StartInfo.WorkingDirectory = directory;
-			if (NoWindow) {
+			if (HideConsoleWindow) {
 				process.StartInfo.CreateNoWindow = true;
 			}
 			process.Start();
 			System.IO.StreamReader output = process.StandardOutput;
 			System.IO.StreamReader error = process.StandardError;
-			LastOutput = output.ReadToEnd();
-			if (LastOutput == "") {
-				LastOutput = error.ReadToEnd();
+			LastCommandOutput = output.ReadToEnd();
+			if (LastCommandOutput == "") {
+				LastCommandOutput = error.ReadToEnd();
 			}
 			process.WaitForExit();
 			return process.ExitCode;
@@ -270,7 +270,7 @@ namespace FenviNia {
 			} else {
 				if (!SuppressUi) {
 					LogMessage(message);
-					QueueMessage(message, isError);
+					ReportMessage(message, isError);
 				} else {
 					LogMessage(message);
 				}
@@ -316,7 +316,7 @@ namespace FenviNia {
 			return ConfirmAction(question, false);
 		}
 
-		internal static void QueueMessage(string message, bool isError) {
+		internal static void ReportMessage(string message, bool isError) {
 			if (!MessagesReady) {
 				ShowMessage(MainForm, message, isError);
 			} else {
@@ -329,7 +329,7 @@ namespace FenviNia {
 		internal static void CopyToClipboard(string text) {
 			Clipboard.Clear();
 			Clipboard.SetText(text);
-			QueueMessage(text, true);
+			ReportMessage(text, true);
 		}
 
 		internal static void RestrictToDigits(KeyPressEventArgs e) {
@@ -358,7 +358,7 @@ namespace FenviNia {
 		}
 
 		internal static void ReportConnectionError(DbConnection connection, string action) {
-			QueueMessage("Error de conexión al tratar de " + action + ". Operación cancelada", true);
+			ReportMessage("Error de conexión al tratar de " + action + ". Operación cancelada", true);
 			if (connection != null) {
 				connection.Close();
 			}
@@ -366,7 +366,7 @@ namespace FenviNia {
 
 		public static bool LaunchSelf(string arguments) {
 			try {
-				if (StartProcess(AppDirectory, ExecutableName, arguments, true, false) == -999) {
+				if (RunProcess(AppDirectory, ExecutableName, arguments, true, false) == -999) {
 					return false;
 				}
 				return true;
@@ -418,7 +418,7 @@ namespace FenviNia {
 		}
 
 		internal static bool RegisterOcx(string path) {
-			return RunCommandCapture("", "regsvr32.exe", "/s \"" + path + "\"") == 0;
+			return RunAndCapture("", "regsvr32.exe", "/s \"" + path + "\"") == 0;
 		}
 
 		internal static void RegisterOcxControls(string directory) {
@@ -747,7 +747,7 @@ namespace FenviNia {
 			return (System.DateTime.Now.Subtract(new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds).ToString() + "";
 		}
 
-		internal static string GenerateUniqueId() {
+		internal static string GenerateUniqueKey() {
 			return RandomChars(9, 'A', 'Z') + (System.DateTime.Now.Subtract(new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds) + "";
 		}
 
@@ -776,7 +776,7 @@ namespace FenviNia {
 			return result;
 		}
 
-		internal static void DeleteFileSafe(string path) {
+		internal static void TryDeleteFile(string path) {
 			try {
 				System.IO.File.Delete(path);
 			} catch (Exception ex) {
@@ -825,7 +825,7 @@ namespace FenviNia {
 			return max;
 		}
 
-		internal static void UseDotDecimal() {
+		internal static void SetInvariantCulture() {
 			CultureInfo culture = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
 			culture.NumberFormat.NumberDecimalSeparator = ".";
 			culture.NumberFormat.NumberGroupSeparator = "";
@@ -904,7 +904,7 @@ namespace FenviNia {
 			return null;
 		}
 
-		internal static string ReplaceAll(string text, string oldValue, string newValue) {
+		internal static string ReplaceAllOccurrences(string text, string oldValue, string newValue) {
 			while (text.IndexOf(oldValue) > -1) {
 				text = text.Replace(oldValue, newValue);
 			}
@@ -912,14 +912,14 @@ namespace FenviNia {
 		}
 
 		internal static string ToSqlInList(System.Collections.Generic.IEnumerable<string> values) {
-			string joined = JoinValues(values, "', '");
+			string joined = JoinStrings(values, "', '");
 			if (joined == "") {
 				return joined;
 			}
 			return "('" + joined + "')";
 		}
 
-		internal static string JoinValues(System.Collections.Generic.IEnumerable<string> values, string separator) {
+		internal static string JoinStrings(System.Collections.Generic.IEnumerable<string> values, string separator) {
 			return JoinNonEmpty(values, separator, false);
 		}
 
@@ -939,10 +939,10 @@ namespace FenviNia {
 		}
 
 		internal static bool IsNullOrEmpty(object value) {
-			return ToSafeString(value) == "";
+			return ToStringSafe(value) == "";
 		}
 
-		internal static string ToSafeString(object value) {
+		internal static string ToStringSafe(object value) {
 			if (value == System.DBNull.Value) {
 				return "";
 			}
@@ -952,7 +952,7 @@ namespace FenviNia {
 			return value.ToString();
 		}
 
-		internal static string RemoveAccents(string text) {
+		internal static string NormalizeAccents(string text) {
 			return text.ToUpper().Replace("Ñ", "N").Replace("Á", "A").Replace("É", "E").Replace("Í", "I").Replace("Ó", "O").Replace("Ú", "U").Replace("Ü", "U");
 		}
 
@@ -1117,7 +1117,7 @@ namespace FenviNia {
 			return result;
 		}
 
-		internal static string ExtractNumber(string text) {
+		internal static string KeepNumeric(string text) {
 			string result = "";
 			char[] chars = text.ToCharArray();
 			foreach (char c in chars) {
@@ -1128,7 +1128,7 @@ namespace FenviNia {
 			return result;
 		}
 
-		internal static string MakeSlug(string text) {
+		internal static string ReplaceNonAlnum(string text) {
 			string result = "";
 			char[] chars = text.ToCharArray();
 			foreach (char c in chars) {
@@ -1183,7 +1183,7 @@ namespace FenviNia {
 			return result;
 		}
 
-		internal static string ExtractDigits(string text) {
+		internal static string KeepDigits(string text) {
 			string result = "";
 			char[] chars = text.ToCharArray();
 			foreach (char c in chars) {
@@ -1194,7 +1194,7 @@ namespace FenviNia {
 			return result;
 		}
 
-		internal static System.Collections.Generic.List<string> SplitFixedLength(string text, int length) {
+		internal static System.Collections.Generic.List<string> ChunkString(string text, int length) {
 			System.Collections.Generic.List<string> parts = new System.Collections.Generic.List<string>();
 			char[] chars = text.ToCharArray();
 			String part = "";
@@ -1312,7 +1312,7 @@ namespace FenviNia {
 
 		internal static bool ExecuteQueryWithParams(DbConnection connection, string sql, System.Collections.Generic.Dictionary<string, string> parameters) {
 			try {
-				ExecuteCommand(connection, sql, parameters);
+				ExecuteQueryRaw(connection, sql, parameters);
 				SuppressQueryErrors = false;
 				return true;
 			} catch (Exception ex) {
@@ -1325,7 +1325,7 @@ namespace FenviNia {
 			}
 		}
 
-		internal static bool ExecuteNonQueryLogged(DbConnection connection, DbTransaction transaction, string sql, bool reportErrors) {
+		internal static bool ExecuteCommand(DbConnection connection, DbTransaction transaction, string sql, bool reportErrors) {
 			LastError = "";
 			sql = sql.Replace("-SLASHPROCESS-", UseDoubleBackslash ? "\\\\" : "\\");
 			DbCommand command = DbCommands.CreateCommand(sql, connection, transaction);
@@ -1354,7 +1354,7 @@ namespace FenviNia {
 			if (error != "") {
 				if (connection.State == System.Data.ConnectionState.Open) {
 					if (reportErrors) {
-						QueueMessage("", true);
+						ReportMessage("", true);
 						LogMessage("ERROR NO FATAL EN : " + sql + "; " + error);
 					}
 				} else {
@@ -1383,7 +1383,7 @@ namespace FenviNia {
 			return success;
 		}
 
-		internal static void ExecuteCommand(DbConnection connection, string sql, System.Collections.Generic.Dictionary<string, string> parameters) {
+		internal static void ExecuteQueryRaw(DbConnection connection, string sql, System.Collections.Generic.Dictionary<string, string> parameters) {
 			sql = sql.Replace("-SLASHPROCESS-", UseDoubleBackslash ? "\\\\" : "\\");
 			DbCommand command = DbCommands.CreateCommand(sql, connection);
 			command.CommandType = System.Data.CommandType.Text;
@@ -1399,7 +1399,7 @@ namespace FenviNia {
 		}
 
 		internal static void ExecuteSimple(DbConnection connection, string sql) {
-			ExecuteCommand(connection, sql, null);
+			ExecuteQueryRaw(connection, sql, null);
 		}
 
 		internal static System.Data.DataRow GetFirstRow(DbConnection connection, string sql) {
@@ -1407,7 +1407,7 @@ namespace FenviNia {
 		}
 
 		internal static System.Data.DataRow GetFirstRowInTransaction(DbConnection connection, DbTransaction transaction, string sql) {
-			System.Data.DataTable table = GetDataTableInTransaction(connection, transaction, sql);
+			System.Data.DataTable table = GetTableInTransaction(connection, transaction, sql);
 			if (table == null) {
 				return null;
 			}
@@ -1417,11 +1417,11 @@ namespace FenviNia {
 			return table.Rows[0];
 		}
 
-		internal static System.Data.DataTable GetDataTable(DbConnection connection, string sql) {
-			return GetDataTableInTransaction(connection, null, sql);
+		internal static System.Data.DataTable GetTable(DbConnection connection, string sql) {
+			return GetTableInTransaction(connection, null, sql);
 		}
 
-		internal static System.Data.DataTable GetDataTableInTransaction(DbConnection connection, DbTransaction transaction, string sql) {
+		internal static System.Data.DataTable GetTableInTransaction(DbConnection connection, DbTransaction transaction, string sql) {
 			try {
 				if (sql == "SELECT TOP 0 NULL") {
 					return new System.Data.DataTable();
@@ -1506,7 +1506,7 @@ namespace FenviNia {
 			if (text == null) {
 				text = "";
 			}
-			text = text.Replace("'", "''").Replace(AppUtils.ParamMarker, "");
+			text = text.Replace("'", "''").Replace(AppHelper.ParamMarker, "");
 			text = text.Replace("\\", "-SLASHPROCESS-");
 			text = text.Replace("\r", "' + char(13) + '");
 			text = text.Replace("\n", "' + char(10) + '");
@@ -1531,7 +1531,7 @@ namespace FenviNia {
 			return (decimal)value;
 		}
 
-		public static bool IsNullOrBlank(string text) {
+		public static bool IsBlank(string text) {
 			if (text == null) {
 				return true;
 			} else {
@@ -1604,7 +1604,7 @@ namespace FenviNia {
 			return text.Split(separators, System.StringSplitOptions.RemoveEmptyEntries);
 		}
 
-		public static string[] SplitAtIndex(string text, int index) {
+		public static string[] SplitAt(string text, int index) {
 			string first = text.Substring(0, index).Trim();
 			string second = text.Substring(index).Trim();
 			return new string[] { first, second };
@@ -1628,6 +1628,136 @@ namespace FenviNia {
 		internal static void DeleteFileIfExists(string path) {
 			if (System.IO.File.Exists(path)) {
 				System.IO.File.Delete(path);
+			}
+		}
+
+		/// <summary>
+		/// Set by the service's entry point; messages are then logged and queued, not shown.
+		/// </summary>
+		internal static bool IsServiceMode = false;
+
+		internal static string LastResponse = "";
+
+		internal static void InitializeSession() {
+			SetInvariantCulture();
+		}
+
+		/// <summary>
+		/// Runs a statement that may fail (an ALTER TABLE already applied); the error is only logged.
+		/// </summary>
+		internal static bool ExecuteQuerySafe(DbConnection connection, string sql) {
+			SuppressQueryErrors = true;
+			return ExecuteQuery(connection, sql);
+		}
+
+		internal static string ToTitleCase(string text) {
+			return CultureInfo.InvariantCulture.TextInfo.ToTitleCase((text ?? "").ToLower());
+		}
+
+		internal static void EnableTls12() {
+			ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
+		}
+
+		/// <summary>
+		/// Member names that JavaScriptSerializer could not use as they are carry the USEJSON_
+		/// prefix; the JSON sent goes without it.
+		/// </summary>
+		internal static string CleanJson(string json) {
+			return json.Replace("\"USEJSON_", "\"");
+		}
+
+		/// <summary>
+		/// GZIP of the UTF-8 text, in Base64.
+		/// </summary>
+		internal static string CompressXml(string xml) {
+			using (MemoryStream output = new MemoryStream()) {
+				using (System.IO.Compression.GZipStream gzip = new System.IO.Compression.GZipStream(output, System.IO.Compression.CompressionMode.Compress)) {
+					byte[] data = Encoding.UTF8.GetBytes(xml);
+					gzip.Write(data, 0, data.Length);
+				}
+				return Convert.ToBase64String(output.ToArray());
+			}
+		}
+
+		private static HashSet<string> prefixedNames = null;
+
+		/// <summary>
+		/// Gives back the USEJSON_ prefix to each key that some model declares with it.
+		/// </summary>
+		private static string RestorePrefixes(string json) {
+			if (prefixedNames == null) {
+				prefixedNames = new HashSet<string>();
+				foreach (Type type in typeof(AppHelper).Assembly.GetTypes()) {
+					foreach (System.Reflection.MemberInfo member in type.GetMembers(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)) {
+						if (member.Name.StartsWith("USEJSON_")) {
+							prefixedNames.Add(member.Name.Substring(8));
+						}
+					}
+				}
+			}
+			return System.Text.RegularExpressions.Regex.Replace(json, "\"([A-Za-z0-9_]+)\"(\\s*):", m => prefixedNames.Contains(m.Groups[1].Value) ? "\"USEJSON_" + m.Groups[1].Value + "\"" + m.Groups[2].Value + ":" : m.Value);
+		}
+
+		/// <summary>
+		/// Calls a REST service and reads its JSON answer into T (null on failure, with the answer
+		/// or the exception text in error). A url that starts with get:// is read with GET over
+		/// https; otherwise the body is POSTed (also with no body when isPost is set): a string as it
+		/// is, any other object as JSON. auth goes into the Authorization header. The setting
+		/// serviceBaseUrl, when set, takes the place of scheme and host, which become the first
+		/// segment of the path: https://host/api/x goes to {serviceBaseUrl}/host/api/x.
+		/// </summary>
+		internal static T SendRequest<T>(string url, object body, string auth, bool IsPost, out string error) where T : class {
+			error = "";
+			LastResponse = "";
+			bool isGet = url.StartsWith("get://");
+			if (isGet) {
+				url = "https://" + url.Substring(6);
+			}
+			string baseUrl = Norletia.ConfigForm.GetSetting("serviceBaseUrl");
+			if (baseUrl != "") {
+				url = baseUrl.TrimEnd('/') + "/" + url.Substring(url.IndexOf("://") + 3);
+			}
+			try {
+				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+				if (auth != null && auth != "") {
+					request.Headers[HttpRequestHeader.Authorization] = auth;
+				}
+				if (!isGet && (body != null || IsPost)) {
+					request.Method = "POST";
+					string text = body == null ? "" : body is string ? (string)body : CleanJson(new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(body));
+					request.ContentType = body is string ? "application/xml; charset=utf-8" : "application/json; charset=utf-8";
+					byte[] data = Encoding.UTF8.GetBytes(text);
+					request.ContentLength = data.Length;
+					using (Stream stream = request.GetRequestStream()) {
+						stream.Write(data, 0, data.Length);
+					}
+				} else {
+					request.Method = "GET";
+				}
+				HttpWebResponse response;
+				try {
+					response = (HttpWebResponse)request.GetResponse();
+				} catch (WebException ex) {
+					if (ex.Response == null) {
+						throw;
+					}
+					response = (HttpWebResponse)ex.Response;
+				}
+				using (response) {
+					LastResponse = ReadStreamText(response.GetResponseStream());
+					if ((int)response.StatusCode >= 300) {
+						error = LastResponse;
+						return null;
+					}
+				}
+				if (typeof(T) == typeof(string)) {
+					return (T)(object)LastResponse;
+				}
+				return new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<T>(RestorePrefixes(LastResponse));
+			} catch (Exception ex) {
+				error = ex.Message;
+				WriteLog("SendRequest " + url + ": " + ex.Message);
+				return null;
 			}
 		}
 	}

@@ -26,40 +26,40 @@ namespace Iris
 
         internal static string BuildConnectionString()
         {
-            return BuildConnectionString(AppUtils.AppDirectory);
+            return BuildConnectionString(AppHelper.AppDirectory);
         }
 
         internal static string[] ReadConnectionParts()
         {
-            return ReadConnectionParts(AppUtils.AppDirectory);
+            return ReadConnectionParts(AppHelper.AppDirectory);
         }
 
         internal static string[] ReadConnectionParts(string strSrv)
         {
             // strSrv is a directory, so the file name is appended with a backslash.
-            string filePath = strSrv + "\\InnovaADM.ini";
-            string fileText = AppUtils.ReadFileText(filePath);
+            string filePath = strSrv + "\\LansatoADM.ini";
+            string fileText = AppHelper.ReadFileText(filePath);
             if (fileText == "")
                 return null;
             // The value runs up to the next CRLF and is split on commas into server, catalog, user
             // and password, in the order BuildConnectionString indexes them.
-            string parameter = AppUtils.ExtractBetween(fileText, "MSSQL=", "\r\n");
-            string[] strResult = AppUtils.SplitNonEmpty(parameter, ",");
+            string parameter = AppHelper.ExtractBetween(fileText, "MSSQL=", "\r\n");
+            string[] strResult = AppHelper.SplitNonEmpty(parameter, ",");
             return strResult;
         }
 
-        internal static FiscalPrinterBase OpenDevice(string _compilerName, string _puertoFiscal)
+        internal static DeviceDriverBase OpenDevice(string _compilerName, string _puertoFiscal)
         {
             // Only serial models need a port. Other models continue with an empty one.
             if (_puertoFiscal == "" && InstallerForm.IsSerialFiscalModel(_compilerName))
             {
-                AppUtils.ShowNotification("No hay puerto seleccionado", true);
+                AppHelper.ShowNotification("No hay puerto seleccionado", true);
                 return null;
             }
 
             string puerto = _puertoFiscal;
             string compilador = _compilerName;
-            FiscalPrinterBase fp = null;
+            DeviceDriverBase fp = null;
             // These checks are not chained with else, so the last match would win. The labels are
             // all distinct, so at most one applies.
             if (compilador == PrinterModels.FormatMode)
@@ -142,7 +142,7 @@ namespace Iris
                     _value = "";
                 else
                     _value = ": " + puerto;
-                AppUtils.ShowNotification("No se puede abrir puerto" + _value, true);
+                AppHelper.ShowNotification("No se puede abrir puerto" + _value, true);
                 }
             return null;
         }

@@ -100,13 +100,13 @@ namespace Norletia
     }
     bool CheckConnection(bool useInstalled, string connectionString) {
         bool result = true;
-        IDbConnection connection = FenviNia.AppUtils.OpenDatabaseConnection(useInstalled ? Iris.DeviceConnector.BuildConnectionString(txtFolder.Text) : connectionString);
+        IDbConnection connection = FenviNia.AppHelper.OpenDatabaseConnection(useInstalled ? Iris.DeviceConnector.BuildConnectionString(txtFolder.Text) : connectionString);
         if (connection == null) {
             if (useInstalled) {
-                FenviNia.AppUtils.QueueMessage("", true);
+                FenviNia.AppHelper.ReportMessage("", true);
                 result = false;
             }
-            FenviNia.AppUtils.CompanyCode = "";
+            FenviNia.AppHelper.CompanyCode = "";
         } else {
             connection.Close();
         }
@@ -739,13 +739,13 @@ namespace Norletia
             RefreshPorts();
             return;
         }
-        Cynero.FiscalPrinterBase printer = Iris.DeviceConnector.OpenDevice((string)boxClass.SelectedItem, (string)boxPort.SelectedItem);
+        Cynero.DeviceDriverBase printer = Iris.DeviceConnector.OpenDevice((string)boxClass.SelectedItem, (string)boxPort.SelectedItem);
         if (printer != null) {
             string text = printer.GetVersion();
             if (text != "") {
                 txtPrinter.Text = text;
             };
-            FenviNia.AppUtils.QueueMessage("", false);
+            FenviNia.AppHelper.ReportMessage("", false);
             printer.IsReady();
         } else {
             RefreshPorts();
@@ -781,8 +781,8 @@ namespace Norletia
         txtFinalUser.Enabled = true;
     }
     internal InstallerForm() {
-        FenviNia.AppUtils.RegisterFonts(true);
-        FenviNia.AppUtils.RegisterOcxControls(FenviNia.AppUtils.GetAppDirectory());
+        FenviNia.AppHelper.RegisterFonts(true);
+        FenviNia.AppHelper.RegisterOcxControls(FenviNia.AppHelper.GetAppDirectory());
         this.InitializeComponent();
         
         FillComboBox(Cynero.PrinterModels.StandardModels, boxClass, "");
@@ -798,30 +798,30 @@ namespace Norletia
             OnFolderChanged(null, null);
         }
         catch (Exception ex) {
-            FenviNia.AppUtils.QueueMessage("Este error ha ocurrido: " + ex.Message, true);
+            FenviNia.AppHelper.ReportMessage("Este error ha ocurrido: " + ex.Message, true);
         }
     }
     void InstallCore() {
         this.TrimChannelFields();
-        FenviNia.AppUtils.KillProcessesByName("LansatoReporte");
+        FenviNia.AppHelper.KillProcessesByName("LansatoReporte");
         string connectionString = "";
         string licenseKey = "";
         string userTag = "";
-        FenviNia.AppUtils.CompanyCode = "";
+        FenviNia.AppHelper.CompanyCode = "";
         btnInstall.Enabled = false;
         btnUpdate.Enabled = false;
-        FenviNia.AppUtils.ServiceCode = InstallerForm.LicenseCode.ToString();
+        FenviNia.AppHelper.ServiceCode = InstallerForm.LicenseCode.ToString();
         if (!isUpdateMode) {
             if (txtPrinter.Text == "" || txtLicBuyer.Text == "" || txtLicCompany.Text == "" || txtLicEMail.Text == "" || txtLicEMail2.Text == "" || txtLicPhone.Text == "" || txtLicRUC.Text == "" || (txtFinalUser.Text == "" && !chkIsEstacionCliente.Checked)) {
-                FenviNia.AppUtils.QueueMessage("", true);
+                FenviNia.AppHelper.ReportMessage("", true);
                 return;
             }
             if ((connectionString = ConnectAndCreateSchema(true)) == "") {
-                FenviNia.AppUtils.QueueMessage("", true);
+                FenviNia.AppHelper.ReportMessage("", true);
                 return;
             }
             if (txtLicEMail2.Text.IndexOf('.') < 0) {
-                FenviNia.AppUtils.QueueMessage("", true);
+                FenviNia.AppHelper.ReportMessage("", true);
                 return;
             }
         } else {
@@ -829,45 +829,45 @@ namespace Norletia
                 System.IO.File.Move(System.IO.Path.Combine(txtFolder.Text, "TEXTSpooler-Evbevio.sx"), System.IO.Path.Combine(txtFolder.Text, "Manager-Evbevio.sx"));
             }
             if (!System.IO.File.Exists(System.IO.Path.Combine(txtFolder.Text, "Manager-Evbevio.sx"))) {
-                FenviNia.AppUtils.QueueMessage("", true);
+                FenviNia.AppHelper.ReportMessage("", true);
                 return;
             };
         }
-        System.Data.Common.DbConnection dbConnection = FenviNia.AppUtils.OpenDatabaseConnection(isUpdateMode ? Iris.DeviceConnector.BuildConnectionString(txtFolder.Text) : connectionString);
+        System.Data.Common.DbConnection dbConnection = FenviNia.AppHelper.OpenDatabaseConnection(isUpdateMode ? Iris.DeviceConnector.BuildConnectionString(txtFolder.Text) : connectionString);
         if (dbConnection == null) {
             if (chkIsEstacionCliente.Checked || isUpdateMode) {
-                FenviNia.AppUtils.QueueMessage("", true);
+                FenviNia.AppHelper.ReportMessage("", true);
                 return;
             }
-            FenviNia.AppUtils.CompanyCode = "";
+            FenviNia.AppHelper.CompanyCode = "";
         } else {
             dbConnection.Close();
         }
-        bool isExistingInstall = FenviNia.AppUtils.CompanyCode != "";
-        string previousCode = FenviNia.AppUtils.CompanyCode;
+        bool isExistingInstall = FenviNia.AppHelper.CompanyCode != "";
+        string previousCode = FenviNia.AppHelper.CompanyCode;
         if (!isUpdateMode && (boxClass.SelectedItem.ToString() != Cynero.PrinterModels.FormatMode) && (boxClass.SelectedItem.ToString() != "TFHKA Electrónica") && (boxClass.SelectedItem.ToString() != "Fc. Elec. Colombia") && (boxClass.SelectedItem.ToString() != "FELCOLOMBIA") && (boxClass.SelectedItem.ToString() != "LORRINIX PROPIA") && (boxClass.SelectedItem.ToString() != "EBI Electrónica")) {
-            FenviNia.AppUtils.CompanyCode = "NIX-" + txtPrinter.Text;
+            FenviNia.AppHelper.CompanyCode = "NIX-" + txtPrinter.Text;
         }
-        if (FenviNia.AppUtils.CompanyCode == "") {
-            FenviNia.AppUtils.CompanyCode = (boxClass.SelectedItem.ToString() == Cynero.PrinterModels.FormatMode || boxClass.SelectedItem.ToString() == "Fc. Elec. Colombia" || boxClass.SelectedItem.ToString() == "FELCOLOMBIA" || boxClass.SelectedItem.ToString() == "LORRINIX PROPIA" || boxClass.SelectedItem.ToString() == "TFHKA Electrónica" || boxClass.SelectedItem.ToString() == "TFHKA Digital (VE)" || boxClass.SelectedItem.ToString() == "EBI Electrónica") ? "NIX-" + (boxClass.SelectedItem.ToString() == Cynero.PrinterModels.FormatMode ? "EVBEVIO:" : "") + FenviNia.AppUtils.KeepLettersDigits(txtFinalUser.Text).ToUpper() : "NIX-" + txtPrinter.Text;
+        if (FenviNia.AppHelper.CompanyCode == "") {
+            FenviNia.AppHelper.CompanyCode = (boxClass.SelectedItem.ToString() == Cynero.PrinterModels.FormatMode || boxClass.SelectedItem.ToString() == "Fc. Elec. Colombia" || boxClass.SelectedItem.ToString() == "FELCOLOMBIA" || boxClass.SelectedItem.ToString() == "LORRINIX PROPIA" || boxClass.SelectedItem.ToString() == "TFHKA Electrónica" || boxClass.SelectedItem.ToString() == "TFHKA Digital (VE)" || boxClass.SelectedItem.ToString() == "EBI Electrónica") ? "NIX-" + (boxClass.SelectedItem.ToString() == Cynero.PrinterModels.FormatMode ? "EVBEVIO:" : "") + FenviNia.AppHelper.KeepLettersDigits(txtFinalUser.Text).ToUpper() : "NIX-" + txtPrinter.Text;
         }
-        if (previousCode != "" && previousCode != FenviNia.AppUtils.CompanyCode && !FenviNia.AppUtils.ConfirmAction("", true)) {
+        if (previousCode != "" && previousCode != FenviNia.AppHelper.CompanyCode && !FenviNia.AppHelper.ConfirmAction("", true)) {
             return;
         }
-        string encodedFinalUser = (previousCode == FenviNia.AppUtils.CompanyCode) ? "" : FenviNia.AppUtils.ComplementBytes(FenviNia.AppUtils.RemoveAccents(this.txtFinalUser.Text));
-        if (FenviNia.AppUtils.CompanyCode == "ERROR") {
+        string encodedFinalUser = (previousCode == FenviNia.AppHelper.CompanyCode) ? "" : FenviNia.AppHelper.ComplementBytes(FenviNia.AppHelper.NormalizeAccents(this.txtFinalUser.Text));
+        if (FenviNia.AppHelper.CompanyCode == "ERROR") {
             return;
         }
         if (!this.isUpdateMode) {
-            licenseKey = RequestLicenseKey(txtLicCompany.Text, txtLicBuyer.Text, txtLicRUC.Text, txtLicPhone.Text, txtLicEMail.Text + "@" + txtLicEMail2.Text, encodedFinalUser, FenviNia.AppUtils.CompanyCode, FenviNia.AppUtils.ServiceCode, DateTime.MinValue, DecodeValue(encodedValue), true);
+            licenseKey = RequestLicenseKey(txtLicCompany.Text, txtLicBuyer.Text, txtLicRUC.Text, txtLicPhone.Text, txtLicEMail.Text + "@" + txtLicEMail2.Text, encodedFinalUser, FenviNia.AppHelper.CompanyCode, FenviNia.AppHelper.ServiceCode, DateTime.MinValue, DecodeValue(encodedValue), true);
             if (licenseKey == "") {
                 return;
             }
         }
-        WelmevexLicenseInformation licInfoFull = new DorriNix.Welmevex.Welmevex().GetLicenseInfoFull(FenviNia.AppUtils.CompanyCode, "INOSQL");
+        WelmevexLicenseInformation licInfoFull = new DorriNix.Welmevex.Welmevex().GetLicenseInfoFull(FenviNia.AppHelper.CompanyCode, "INOSQL");
         string finalUser = licInfoFull.finalUser;
         if (licInfoFull.finalUser == "") {
-            FenviNia.AppUtils.QueueMessage("", true);
+            FenviNia.AppHelper.ReportMessage("", true);
             return;
         }
         userTag = string.Concat(new string[]
@@ -889,13 +889,13 @@ namespace Norletia
             System.IO.Directory.CreateDirectory(path);
         }
         string archivePath = System.AppDomain.CurrentDomain.BaseDirectory + InstallerForm.packageName + ".zip";
-        FenviNia.AppUtils.CopyShellFolder(archivePath, path);
+        FenviNia.AppHelper.CopyShellFolder(archivePath, path);
         if (this.isUpdateMode) {
             if (System.IO.File.Exists(System.IO.Path.Combine(this.txtFolder.Text, "TEXTSpooler-Evbevio.exe.config"))) {
-                FenviNia.AppUtils.DeleteFileSafe(System.IO.Path.Combine(this.txtFolder.Text, "Manager-Evbevio.exe.config"));
+                FenviNia.AppHelper.TryDeleteFile(System.IO.Path.Combine(this.txtFolder.Text, "Manager-Evbevio.exe.config"));
                 System.IO.File.Move(System.IO.Path.Combine(this.txtFolder.Text, "TEXTSpooler-Evbevio.exe.config"), System.IO.Path.Combine(this.txtFolder.Text, "Manager-Evbevio.exe.config"));
             }
-            string configText = FenviNia.AppUtils.ReadFileText(this.txtFolder.Text + "\\Manager-Evbevio.exe.config");
+            string configText = FenviNia.AppHelper.ReadFileText(this.txtFolder.Text + "\\Manager-Evbevio.exe.config");
             this.CopyDirectory(this.txtFolder.Text, path, new string[]
 			{
 				".INI}",
@@ -912,13 +912,13 @@ namespace Norletia
             System.IO.File.WriteAllText(iniPath, this.ApplyConnectionSettings(System.IO.File.ReadAllText(iniPath).Replace("C:\\LansatoADM", path)));
             System.IO.File.WriteAllText(path + "\\ID", userTag);
         }
-        FenviNia.AppUtils.AppDirectory = path;
+        FenviNia.AppHelper.AppDirectory = path;
         if (!isExistingInstall) {
             InstallerForm.RunSqlScript(path + "\\Update\\EvbevioInstall.sql", true);
         } else {
             InstallerForm.RunSqlScript(this.txtFolder.Text + "\\Update\\EvbevioUpdate.sql", true);
         }
-        FenviNia.AppUtils.RegisterOcxControls(path + "\\Fiscal");
+        FenviNia.AppHelper.RegisterOcxControls(path + "\\Fiscal");
         if (licenseKey != "") {
             if (licInfoFull != null) {
                 System.IO.File.WriteAllText(path + "\\trCode", licInfoFull.license);
@@ -935,10 +935,10 @@ namespace Norletia
 				" ",
 				finalUser.Replace(" ", "%SPC%")
 			});
-            FenviNia.AppUtils.StartProcess(path, InstallerForm.executableName + ".exe", lpParameters, true, false);
+            FenviNia.AppHelper.RunProcess(path, InstallerForm.executableName + ".exe", lpParameters, true, false);
         }
-        FenviNia.AppUtils.CreateDesktopShortcut("LansatoADM " + userTag, path, "MenuLansatoADM.exe", "");
-        FenviNia.AppUtils.QueueMessage("", false);
+        FenviNia.AppHelper.CreateDesktopShortcut("LansatoADM " + userTag, path, "MenuLansatoADM.exe", "");
+        FenviNia.AppHelper.ReportMessage("", false);
         base.Close();
     }
     bool IsInstalled() {
@@ -953,10 +953,10 @@ namespace Norletia
 
     [STAThread]
     internal static void Main(string[] args) {
-        FenviNia.AppUtils.UseDotDecimal();
-        InstallerForm.UseCompilerFlag = (FenviNia.AppUtils.ReadAppFile("compiler.venz") != "");
+        FenviNia.AppHelper.SetInvariantCulture();
+        InstallerForm.UseCompilerFlag = (FenviNia.AppHelper.ReadAppFile("compiler.venz") != "");
         if (args.Length < 3) {
-            FenviNia.AppUtils.QueueMessage("", true);
+            FenviNia.AppHelper.ReportMessage("", true);
             return;
         }
         InstallerForm.packageName = args[0];
@@ -998,7 +998,7 @@ namespace Norletia
         for (int i = 0; i < array.Length; i++) {
             System.IO.FileInfo fileInfo = array[i];
             string text = System.IO.Path.Combine(target, fileInfo.Name);
-            if (!FenviNia.AppUtils.ContainsAny("{" + fileInfo.Name.ToUpper() + "}", keepExisting) || !System.IO.File.Exists(text)) {
+            if (!FenviNia.AppHelper.ContainsAny("{" + fileInfo.Name.ToUpper() + "}", keepExisting) || !System.IO.File.Exists(text)) {
                 fileInfo.CopyTo(text, true);
             }
         }
@@ -1035,7 +1035,7 @@ namespace Norletia
         }
     }
     void OnFormLoad(object sender, EventArgs e) {
-        FenviNia.AppUtils.AppTitle = "GarbeLia";
+        FenviNia.AppHelper.AppTitle = "GarbeLia";
         if (typeof(p).Name == "Debug") {
             Text += " [Interno]";
         }
@@ -1060,12 +1060,12 @@ namespace Norletia
         if (userInfoWithPassword.lcEMail == null) {
             return;
         }
-        string[] array = FenviNia.AppUtils.SplitNonEmpty(userInfoWithPassword.lcEMail, "@");
+        string[] array = FenviNia.AppHelper.SplitNonEmpty(userInfoWithPassword.lcEMail, "@");
         this.txtLicEMail.Text = array[0];
         if (array.Length > 1) {
             this.txtLicEMail2.Text = array[1];
         } else {
-            FenviNia.AppUtils.QueueMessage("", true);
+            FenviNia.AppHelper.ReportMessage("", true);
             return;
         }
         this.btnInstall.Enabled = userInfoWithPassword.infoError == "";
@@ -1074,7 +1074,7 @@ namespace Norletia
         System.Windows.Forms.DialogResult dialogResult = folderBrowserDialog.ShowDialog();
         if (dialogResult == DialogResult.OK) {
             if (System.IO.File.Exists(folderBrowserDialog.SelectedPath + "\\LansatoADM.ini")) {
-                FenviNia.AppUtils.QueueMessage("", false);
+                FenviNia.AppHelper.ReportMessage("", false);
             }
             txtFolder.Text = folderBrowserDialog.SelectedPath;
         }
@@ -1114,7 +1114,7 @@ namespace Norletia
         System.Data.Common.DbConnection dbConnection = null;
         if (text != "")
         {
-            dbConnection = FenviNia.AppUtils.OpenConnection(text);
+            dbConnection = FenviNia.AppHelper.OpenConnection(text);
         }
         if (dbConnection != null)
         {
@@ -1130,15 +1130,15 @@ namespace Norletia
         System.Data.Common.DbConnection dbConnection = null;
         if (text != "")
         {
-            dbConnection = FenviNia.AppUtils.OpenConnection(text);
+            dbConnection = FenviNia.AppHelper.OpenConnection(text);
         }
         if (dbConnection != null)
         {
-            FenviNia.AppUtils.ExecuteScriptFile(dbConnection, scriptPath, !stopOnError);
+            FenviNia.AppHelper.ExecuteScriptFile(dbConnection, scriptPath, !stopOnError);
             dbConnection.Close();
             return;
         }
-        FenviNia.AppUtils.QueueMessage("", true);
+        FenviNia.AppHelper.ReportMessage("", true);
     }
 
     internal WelmevexInformation GetUserInfo(string user, string password)
@@ -1151,7 +1151,7 @@ namespace Norletia
             string text = TranslateError(result.infoError);
             if (text != "")
             {
-                FenviNia.AppUtils.QueueMessage(text + ". Contacte el administrador", true);
+                FenviNia.AppHelper.ReportMessage(text + ". Contacte el administrador", true);
             }
         }
         return result;
@@ -1168,7 +1168,7 @@ namespace Norletia
             if (text != "")
             {
                 text = text.Replace("Usuario no encontrado o contraseña inválida", "Licencia no encontrada");
-                FenviNia.AppUtils.ShowNotification(text + ". Contacte el administrador", true);
+                FenviNia.AppHelper.ShowNotification(text + ". Contacte el administrador", true);
             }
         }
         else
@@ -1222,7 +1222,7 @@ namespace Norletia
                 InstallerForm.NeedsVerification = contactAdmin;
                 if (showErrors)
                 {
-                    FenviNia.AppUtils.ShowNotification(text + "." + (contactAdmin ? " Contacte el administrador" : ""), contactAdmin);
+                    FenviNia.AppHelper.ShowNotification(text + "." + (contactAdmin ? " Contacte el administrador" : ""), contactAdmin);
                 }
                 return "";
             }
@@ -1231,7 +1231,7 @@ namespace Norletia
         {
             if (showErrors)
             {
-                FenviNia.AppUtils.ShowNotification("Error al tratar de conectar al servicio web. " + ex.Message, true);
+                FenviNia.AppHelper.ShowNotification("Error al tratar de conectar al servicio web. " + ex.Message, true);
             }
             return "";
         }
@@ -1314,12 +1314,12 @@ namespace Norletia
         if (createDatabase)
         {
             string s = "Data Source=" + txtConnectServ.Text + ";Persist Security Info=true;Initial Catalog=master;User Id=" + txtConnectUser.Text + ";Password=" + txtConnectPassword.Text + ";";
-            FenviNia.AppUtils.UseShortTimeout = true;
-            dbConnection = FenviNia.AppUtils.OpenConnection(s);
+            FenviNia.AppHelper.UseShortTimeout = true;
+            dbConnection = FenviNia.AppHelper.OpenConnection(s);
             if (dbConnection != null)
             {
                 string sQL = "CREATE DATABASE [" + txtConnectDataBase.Text.Replace("]", "]]") + "]";
-                FenviNia.AppUtils.ExecuteQuery(dbConnection, sQL);
+                FenviNia.AppHelper.ExecuteQuery(dbConnection, sQL);
                 dbConnection.Close();
             }
             else
@@ -1328,14 +1328,14 @@ namespace Norletia
             }
         }
         string text = "Data Source=" + txtConnectServ.Text + ";Persist Security Info=true;Initial Catalog=" + txtConnectDataBase.Text + ";User Id=" + txtConnectUser.Text + ";Password=" + txtConnectPassword.Text + ";";
-        FenviNia.AppUtils.UseShortTimeout = true;
-        dbConnection = FenviNia.AppUtils.OpenConnection(text);
+        FenviNia.AppHelper.UseShortTimeout = true;
+        dbConnection = FenviNia.AppHelper.OpenConnection(text);
         if (dbConnection == null)
         {
             return "";
         }
-        FenviNia.AppUtils.ExecuteQuery(dbConnection, "CREATE TABLE EVBEVIO_INSTALL ( INSTALLER varchar(256) PRIMARY KEY, DIFF int)");
-        FenviNia.AppUtils.ExecuteQuery(dbConnection, "CREATE TABLE BASEESTACIONFISCAL (   ESTACION VARCHAR(12) NOT NULL PRIMARY KEY,     TIPOFACTURACION SMALLINT NOT NULL,     IMPRESORA VARCHAR(64) NULL,    SERIAL VARCHAR(64) NULL )");
+        FenviNia.AppHelper.ExecuteQuery(dbConnection, "CREATE TABLE EVBEVIO_INSTALL ( INSTALLER varchar(256) PRIMARY KEY, DIFF int)");
+        FenviNia.AppHelper.ExecuteQuery(dbConnection, "CREATE TABLE BASEESTACIONFISCAL (   ESTACION VARCHAR(12) NOT NULL PRIMARY KEY,     TIPOFACTURACION SMALLINT NOT NULL,     IMPRESORA VARCHAR(64) NULL,    SERIAL VARCHAR(64) NULL )");
         dbConnection.Close();
         return text;
     }

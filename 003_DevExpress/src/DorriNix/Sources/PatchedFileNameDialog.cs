@@ -36,7 +36,7 @@ namespace DorriNix.Sources
         {
             // The cleaned text is written back into the box so the user sees it. If it comes back
             // empty, the dialog stays open.
-            myFileResult = txtMyFileName.Text = FenviNia.App.strFileName(txtMyFileName.Text);
+            myFileResult = txtMyFileName.Text = FenviNia.AppHelper.RemoveInvalidFileChars(txtMyFileName.Text);
             if (txtMyFileName.Text != "") Close();
         }
 

@@ -7,7 +7,6 @@ using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.UserDesigner.Native;
 using DevExpress.XtraEditors.Repository;
 using System.Windows.Forms;
-using KEXData;
 using DevExpress.XtraReports.Design;
 
 namespace DevExpress.XtraReports.UI {
@@ -24,7 +23,7 @@ namespace DevExpress.XtraReports.UI {
         public ForcedPrintTool(IReport report) : base(report.PrintingSystemBase) {
             if(report == null)
             {
-     FenviNia.App.writeLogConsole("Reporte nulo");
+     FenviNia.AppHelper.WriteLog("Reporte nulo");
     throw new ArgumentNullException();
             }
             this.report = report;
@@ -48,7 +47,7 @@ namespace DevExpress.XtraReports.UI {
         void ShowException(Exception ex) {
             if(exceptionWasShown) return;
             exceptionWasShown = true;
-            FenviNia.App.alert( ex.Message, true );
+            FenviNia.AppHelper.ShowNotification( ex.Message, true );
                    }
         protected override void Dispose(bool disposing) {
             if(disposing) {
