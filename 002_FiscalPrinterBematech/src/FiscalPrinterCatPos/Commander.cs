@@ -76,5 +76,21 @@ namespace FiscalPrinterCatPos{
        ProgramLogo                = 0xcb,
        Discount                   = 0xFC, /*!<Discount */
        ReadWritePara              = 0xFF, /*!<Read/Write parameter*/
+
+       // Names the CatPos driver uses for the same commands.
+       CAT_CbOpenDrawer           = OpenDrawer,
+       CAT_CbCancel               = AllVoid,
+       CAT_CbOpenNonFiscalDoc     = OpenNonFisReceipt,
+       CAT_CbPrintNonFiscalText   = PrintNonFisFreeText,
+       CAT_CbCloseNonFiscalDoc    = CloseNonFisReceipt,
+       CAT_CbGetInformation       = ReadDeviceInfo,
+       CAT_CbOpenFiscalDoc        = OpenFiscalReceipt,
+       CAT_CbAddTextLine          = PrintFreeFiscalText,
+       CAT_CbAddItem              = SaleDepart,
+       CAT_CbMAssociatedInvoices  = Subtotal,
+       CAT_CbGlobalAdjustment     = Discount,
+       CAT_CbClosePayment         = Payment,
+       CAT_CbCloseFiscalDoc       = CloseFiscalReceipt,
+       CAT_CbPrintZReport         = PrintReports,
    }
 }

@@ -1,0 +1,118 @@
+// Core of the fiscal printer stand-ins in stubs/Devices: a plain fiscal printer that keeps the
+// open document, adds up items and payments, numbers each closed document, counts X and Z
+// reports, and writes every call it gets to a journal file. The journal is FISCAL_JOURNAL, or
+// fiscal-journal.txt in the program's folder. While a file fiscal-error.txt lies beside the
+// journal, every call fails and the device answers with its text ("paper out", "port closed").
+using System;
+using System.Globalization;
+using System.IO;
+
+namespace FiscalStandIn
+{
+    public enum DocumentKind { None = -1, Invoice = 0, CreditNote = 1, DebitNote = 2, NonFiscal = 3 }
+
+    public class FiscalDevice
+    {
+        public static int LastInvoice, LastCreditNote, LastDebitNote, LastNonFiscal, XReports, ZReports;
+        public const string SerialNumber = "STANDIN0001";
+        public const string TaxId = "155555555-2-2020";
+        public const string CompanyName = "IMPRESORA FISCAL DE PRUEBA";
+
+        private readonly string name;
+        public bool PortOpen;
+        public DocumentKind Open = DocumentKind.None;
+        public decimal Total, Paid;
+        public int Items, Payments;
+        public int LastNumber;
+
+        public FiscalDevice(string name) { this.name = name; }
+
+        public static string JournalPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("FISCAL_JOURNAL");
+                return string.IsNullOrEmpty(path) ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fiscal-journal.txt") : path;
+            }
+        }
+
+        /// <summary>The error the device answers with, "" when it works.</summary>
+        public static string Error
+        {
+            get
+            {
+                string path = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(JournalPath)), "fiscal-error.txt");
+                return File.Exists(path) ? File.ReadAllText(path).Trim() : "";
+            }
+        }
+
+        /// <summary>Writes the call to the journal; false when the device is in error.</summary>
+        public bool Call(string call, params object[] args)
+        {
+            string error = Error;
+            string[] texts = new string[args.Length];
+            for (int i = 0; i < args.Length; i++)
+                texts[i] = Convert.ToString(args[i], CultureInfo.InvariantCulture);
+            File.AppendAllText(JournalPath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + name + " " + call + "(" + string.Join(", ", texts) + ")" + (error != "" ? " -> ERROR " + error : "") + "\r\n");
+            return error == "";
+        }
+
+        public void OpenDocument(DocumentKind kind)
+        {
+            Open = kind;
+            Total = Paid = 0;
+            Items = Payments = 0;
+        }
+
+        public void AddItem(decimal amount)
+        {
+            if (Open == DocumentKind.None)
+                OpenDocument(DocumentKind.Invoice);
+            Total += amount;
+            Items++;
+        }
+
+        public void AddPayment(decimal amount)
+        {
+            Paid += amount;
+            Payments++;
+        }
+
+        /// <summary>Closes the open document and gives it the next number of its kind.</summary>
+        public int CloseDocument()
+        {
+            switch (Open)
+            {
+                case DocumentKind.Invoice: LastNumber = ++LastInvoice; break;
+                case DocumentKind.CreditNote: LastNumber = ++LastCreditNote; break;
+                case DocumentKind.DebitNote: LastNumber = ++LastDebitNote; break;
+                case DocumentKind.NonFiscal: LastNumber = ++LastNonFiscal; break;
+            }
+            Open = DocumentKind.None;
+            return LastNumber;
+        }
+
+        public void Cancel()
+        {
+            Open = DocumentKind.None;
+        }
+
+        public void Report(bool z)
+        {
+            if (z)
+                ZReports++;
+            else
+                XReports++;
+        }
+
+        public static decimal Number(string digits, int decimals)
+        {
+            decimal value;
+            if (!decimal.TryParse(digits.Trim(), NumberStyles.Number, CultureInfo.InvariantCulture, out value))
+                return 0;
+            for (int i = 0; i < decimals; i++)
+                value /= 10;
+            return value;
+        }
+    }
+}
