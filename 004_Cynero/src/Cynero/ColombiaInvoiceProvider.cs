@@ -1,4 +1,5 @@
 using Iris;
+using DorriNix;
 using KApplication3;
 using Norletia;
 using System;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Inventory;
 using Iris;
+using DorriNix;
 using KApplication3;
 using FenviNia;
 using Norletia;

@@ -4,7 +4,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 
 using DorriNix;
-using DorriNix.ServiceFFFiscal;
+using DorriNix.ServiceFiscal;
 using FenviNia;
 using Iris;
 using Norletia;
@@ -18,7 +18,7 @@ namespace Cynero
     /// </summary>
     internal class ElectronicInvoiceBuilder : NoCopyReceiptPrinter
     {
-        private DorriNix.ServiceFFFiscal.DocumentoElectronico document;
+        private DorriNix.ServiceFiscal.DocumentoElectronico document;
         private int itemCount;
         private decimal netTotal;
         private decimal itemsTotal;
@@ -238,7 +238,7 @@ namespace Cynero
             this.IsActive2 = false;
             TaxAccumulator.UseRounding = true;
             this.IsPaid = true;
-            this.document = new DorriNix.ServiceFFFiscal.DocumentoElectronico();
+            this.document = new DorriNix.ServiceFiscal.DocumentoElectronico();
             this.document.tipoSucursal = "1";
             this.document.datosTransaccion = new datosTransaccion();
             this.document.datosTransaccion.tipoEmision = "01";
@@ -276,7 +276,7 @@ namespace Cynero
             this.document.datosTransaccion.procesoGeneracion = "1";
             this.document.datosTransaccion.tipoVenta = "1";
             this.document.datosTransaccion.informacionInteres = "";
-            this.document.datosTransaccion.cliente = new DorriNix.ServiceFFFiscal.cliente();
+            this.document.datosTransaccion.cliente = new DorriNix.ServiceFiscal.cliente();
             this.document.datosTransaccion.cliente.tipoIdentificacion = "";
             // Foreign maps to 04, legal or natural taxpayer to 01, final consumer to 02, and every
             // other type to 03.

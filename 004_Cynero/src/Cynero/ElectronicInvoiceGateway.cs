@@ -8,7 +8,7 @@ using System.Drawing.Imaging;
 using System.Net.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using DorriNix.ServiceEBIFiscal;
+using DorriNix.ServiceFiscal;
 using FenviNia;
 using Iris;
 using Norletia;
@@ -288,7 +288,7 @@ namespace Cynero
         override internal bool PrintTicket(string code, string[] descriptionLines, List<string> extraLines, decimal unitPrice, decimal lineAmount, decimal quantity, string unitText, decimal taxRate, decimal amountA, decimal amountB,
             bool flagA, bool flagB, decimal amountC, decimal amountD, string note)
         {
-            document.listaItems.Add(new DorriNix.ServiceEBIFiscal.Item());
+            document.listaItems.Add(new DorriNix.ServiceFiscal.Item());
 
             document.listaItems[itemIndex].descripcion = AppHelper.JoinStrings(descriptionLines, " ");
 

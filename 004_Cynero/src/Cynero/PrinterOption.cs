@@ -38,8 +38,8 @@ namespace Cynero
     enum PrinterStatus
     {
         NaturalTaxpayer = 0, Ready = NaturalTaxpayer, Nat = NaturalTaxpayer, niguno = NaturalTaxpayer, Fisica = NaturalTaxpayer, Person = NaturalTaxpayer, cedula = NaturalTaxpayer, Regular = NaturalTaxpayer, Normal = NaturalTaxpayer, DOCSPOS = NaturalTaxpayer,
-        LegalTaxpayer = 1, Busy = LegalTaxpayer, Jur = LegalTaxpayer, rif = LegalTaxpayer, RUC = LegalTaxpayer, Company = LegalTaxpayer, ContribuyenteJuridico = LegalTaxpayer, ruc = LegalTaxpayer, DOCCRED = LegalTaxpayer,
-        FinalConsumer = 2, Error = FinalConsumer, Cte = FinalConsumer, cpf = FinalConsumer, DatosConsumidorFinal = FinalConsumer, consumidorFinal = FinalConsumer, ContribuyenteFinal = FinalConsumer, consumidor_final = FinalConsumer, cc = FinalConsumer, vacio = FinalConsumer, DOCNCFBScrpD = FinalConsumer,
+        LegalTaxpayer = 1, Busy = LegalTaxpayer, Jur = LegalTaxpayer, rif = LegalTaxpayer, RUC = LegalTaxpayer, Company = LegalTaxpayer, ContribuyenteJuridico = LegalTaxpayer, ruc = LegalTaxpayer, consumidorFinal = LegalTaxpayer, DOCCRED = LegalTaxpayer,
+        FinalConsumer = 2, Error = FinalConsumer, Cte = FinalConsumer, cpf = FinalConsumer, DatosConsumidorFinal = FinalConsumer, ContribuyenteFinal = FinalConsumer, consumidor_final = FinalConsumer, cc = FinalConsumer, vacio = FinalConsumer, DOCNCFBScrpD = FinalConsumer,
         Government = 3, Offline = Government, Gob = Government, _rif = Government, Consumidor = Government, DOCDFStatic = Government,
         Foreign = 4, CoverOpen = Foreign, Ext = Foreign, exterior = Foreign, Extranjero = Foreign, Foreigner = Foreign, pasaporte = Foreign, DOCMisStatic = Foreign,
         Special = 5, PaperOut = Special, DOCWeb = Special

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Data.Common;
 using System.Data.SqlClient;
 using FenviNia;
+using DorriNix;
 
 namespace KApplication3
 {

@@ -1,4 +1,4 @@
-namespace DorriNix.ServiceFFFiscal {
+namespace DorriNix.ServiceFiscal {
     using System.Runtime.Serialization;
     
     
@@ -586,7 +586,7 @@ namespace DorriNix.ServiceFFFiscal {
         }
     }
 }
-namespace DorriNix.ServiceFFFiscal {
+namespace DorriNix.ServiceFiscal {
     using System.Runtime.Serialization;
     
     
