@@ -391,7 +391,7 @@ namespace Cynero
             invoice.Items.Item[itemIndex].AdditionalInfo.Info.Add(new DigiInfo { Name = "IndicadorFacturacion", Value = taxIndicator + "" });
             invoice.Items.Item[itemIndex].AdditionalInfo.Info.Add(new DigiInfo { Name = "DescripcionItem", Value = invoice.Items.Item[itemIndex].Description });
             // The printed line gets the amount before discount, which is lineAmount + discount.
-            graphicBuilder.bja(code, FenviNia.AppHelper.JoinStrings(descriptionLines, " "), quantity, unitPrice, discount, taxRate, (lineAmount + discount), note);
+            graphicBuilder.AddItem(code, FenviNia.AppHelper.JoinStrings(descriptionLines, " "), quantity, unitPrice, discount, taxRate, (lineAmount + discount), note);
             itemIndex++;
             return true;
         }

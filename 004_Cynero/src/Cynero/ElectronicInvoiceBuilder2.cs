@@ -433,7 +433,7 @@ namespace Cynero
                 exonerado += SubSubTotal;
 
             // The printed line amount is before the discount.
-            graphicBuilder.addItem(description, AppHelper.JoinStrings(fixedDesc, " "), qty, price, discount, tax,
+            graphicBuilder.AddItem(description, AppHelper.JoinStrings(fixedDesc, " "), qty, price, discount, tax,
                 SubSubTotal + discount, bar);
             itemCount++;
 

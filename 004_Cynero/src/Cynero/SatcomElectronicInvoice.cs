@@ -291,7 +291,7 @@ namespace Cynero
 
             // The printed amount is the line's gross value before its discount, 3.75 in the
             // example above.
-            graphicBuilder.bja(code, string.Join(" ", descriptionLines), quantity, unitPrice, discount, taxRate, subtotal + discount, rich);
+            graphicBuilder.AddItem(code, string.Join(" ", descriptionLines), quantity, unitPrice, discount, taxRate, subtotal + discount, rich);
 
             // Incremented after the line is added, so detail Ids run 1, 2, 3 and so on.
             lineCount++;
