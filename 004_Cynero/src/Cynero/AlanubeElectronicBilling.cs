@@ -173,7 +173,7 @@ namespace Cynero
                
 
                 string xml = _Web.DownloadString(alanube_result.document.xml);
-                this.qr = FenviNia.AppHelper.ExtractBetween(xml, "<dQRCode>", "</dQRCode>");
+                this.any = FenviNia.AppHelper.ExtractBetween(xml, "<dQRCode>", "</dQRCode>");
 
                 return true;
 

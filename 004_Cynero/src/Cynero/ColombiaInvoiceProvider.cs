@@ -1,5 +1,4 @@
 using Iris;
-using DorriNix;
 using KApplication3;
 using Norletia;
 using System;
@@ -128,11 +127,11 @@ namespace Cynero
                 checkDigit = "";
             invoice.discrepancyresponsecode = Customer == PrinterOption.Invoice ? null : "2";
             invoice.discrepancyresponsedescription = Customer == PrinterOption.Invoice ? null : "ANULACIÓN DE LA FACTURA";
-            invoice.number = int.Parse(FenviNia.AppHelper.KeepDigits(documentNumber)).ToString();
+            invoice.USEJSON_number = int.Parse(FenviNia.AppHelper.KeepDigits(documentNumber)).ToString();
             invoice.type_document_id = (Customer == PrinterOption.Invoice ? "11" : "13");
             invoice.resolution_number = ConfigForm.GetSettingOrDefault("elecColAuthSop", "0");
-            invoice.date = IssueDate.ToString("yyyy-MM-dd");
-            invoice.time = IssueDate.ToString("HH:mm:ss");
+            invoice.USEJSON_date = IssueDate.ToString("yyyy-MM-dd");
+            invoice.USEJSON_time = IssueDate.ToString("HH:mm:ss");
             invoice.sendmail = true;
             invoice.sendmailtome = false;
             if (taxId.Replace(".", "").ToUpper().IndexOf("CC") != -1)
@@ -144,12 +143,12 @@ namespace Cynero
                 invoice.billing_reference = new BillingReference3();
                 invoice.billing_reference.issue_date = referenceDate.ToString("yyyy-MM-dd");
                 string[] referenceParts = FenviNia.AppHelper.SplitNonEmpty(reference, "|");
-                invoice.billing_reference.number = FenviNia.AppHelper.KeepNumeric(referenceParts[0]);
-                invoice.billing_reference.uuid = referenceParts[1];
+                invoice.billing_reference.USEJSON_number = FenviNia.AppHelper.KeepNumeric(referenceParts[0]);
+                invoice.billing_reference.USEJSON_uuid = referenceParts[1];
             }
             else
                 invoice.billing_reference = null;
-            invoice.seller = new CustomerSeller3();
+            invoice.USEJSON_seller = new CustomerSeller3();
 
             if (status == PrinterStatus.cc)
             {
@@ -166,47 +165,47 @@ namespace Cynero
             long.TryParse(taxId, out identification);
             if (identification == 0) identification = 222222222222;
 
-            invoice.seller.identification_number = identification;
-            invoice.seller.dv = FenviNia.AppHelper.ComputeCheckDigit(invoice.seller.identification_number);
+            invoice.USEJSON_seller.identification_number = identification;
+            invoice.USEJSON_seller.USEJSON_dv = FenviNia.AppHelper.ComputeCheckDigit(invoice.USEJSON_seller.identification_number);
             if (customerName == "") customerName = "No definido";
 
-            invoice.seller.name = customerName;
+            invoice.USEJSON_seller.USEJSON_name = customerName;
 
             long phoneNumber = 0;
             long.TryParse(ClientId, out phoneNumber);
             if (phoneNumber == 0) phoneNumber = 9999999;
-            invoice.seller.phone = phoneNumber.ToString();
+            invoice.USEJSON_seller.USEJSON_phone = phoneNumber.ToString();
 
             if (ClientName == "")
                 ClientName = "No definido";
-            invoice.seller.address = ClientName;
+            invoice.USEJSON_seller.USEJSON_address = ClientName;
             if (Terminal == "")
                 Terminal = "no@definido";
-            invoice.seller.email = Terminal;
-            invoice.seller.merchant_registration = "No tiene";
+            invoice.USEJSON_seller.USEJSON_email = Terminal;
+            invoice.USEJSON_seller.merchant_registration = "No tiene";
             FenviNia.AppHelper.WriteLog("cgiTaxID: " + Operator);
-            invoice.seller.type_document_identification_id = (Operator == "31" ? 3 : 6);
-            invoice.seller.type_organization_id = (status == PrinterStatus.consumidorFinal ? 1 : 2);
-            invoice.seller.type_liability_id = 7;
-            invoice.seller.type_regime_id = (status == PrinterStatus.consumidorFinal || status == PrinterStatus.Fisica ? 1 : 2); //1-Comun, 2-Simplificado.
+            invoice.USEJSON_seller.type_document_identification_id = (Operator == "31" ? 3 : 6);
+            invoice.USEJSON_seller.type_organization_id = (status == PrinterStatus.consumidorFinal ? 1 : 2);
+            invoice.USEJSON_seller.type_liability_id = 7;
+            invoice.USEJSON_seller.type_regime_id = (status == PrinterStatus.consumidorFinal || status == PrinterStatus.Fisica ? 1 : 2); //1-Comun, 2-Simplificado.
 
-            invoice.seller.postal_zone_code = 630001;
+            invoice.USEJSON_seller.postal_zone_code = 630001;
             if (status != PrinterStatus.cc)
             {
                 string stationCode = Station.Replace("-", "");
                 if (stationCode == "")
-                    invoice.seller.municipality_id = 1;
+                    invoice.USEJSON_seller.municipality_id = 1;
                 else
-                    invoice.seller.municipality_id = GetMunicipalityId(int.Parse(Station.Replace("-", "")));
+                    invoice.USEJSON_seller.municipality_id = GetMunicipalityId(int.Parse(Station.Replace("-", "")));
             }
             else
             {
                 FenviNia.AppHelper.WriteLog("Pasó por area B");
-                invoice.seller.municipality_id = 1;
-                invoice.seller.name = "consumidor final";
-                invoice.seller.phone = "-11";
-                invoice.seller.address = null;
-                invoice.seller.merchant_registration = null;
+                invoice.USEJSON_seller.municipality_id = 1;
+                invoice.USEJSON_seller.USEJSON_name = "consumidor final";
+                invoice.USEJSON_seller.USEJSON_phone = "-11";
+                invoice.USEJSON_seller.USEJSON_address = null;
+                invoice.USEJSON_seller.merchant_registration = null;
 
             }
             invoice.tax_totals = new List<TaxTotal>();
@@ -216,17 +215,17 @@ namespace Cynero
             if (Customer == PrinterOption.Debit)
             {
                 invoice.debit_note_lines = InvoiceLines;
-                invoice.prefix = null;
+                invoice.USEJSON_prefix = null;
             }
             else if (Customer == PrinterOption.Invoice)
             {
                 invoice.invoice_lines = InvoiceLines;
-                invoice.prefix = ConfigForm.GetSetting("elecColFixSoporte");
+                invoice.USEJSON_prefix = ConfigForm.GetSetting("elecColFixSoporte");
             }
             else
             {
                 invoice.credit_note_lines = InvoiceLines;
-                invoice.prefix = ConfigForm.GetSetting("elecColFixColSoporte");
+                invoice.USEJSON_prefix = ConfigForm.GetSetting("elecColFixColSoporte");
             }
 
             return true;
@@ -269,13 +268,13 @@ namespace Cynero
             InvoiceLines[InvoiceLines.Count - 1].invoiced_quantity = quantity;
             InvoiceLines[InvoiceLines.Count - 1].line_extension_amount = InvoicePrintService.FormatCursor((price * quantity) - discount);
             InvoiceLines[InvoiceLines.Count - 1].free_of_charge_indicator = false;
-            InvoiceLines[InvoiceLines.Count - 1].description = FenviNia.AppHelper.JoinStrings(descriptionLines, " ");
-            InvoiceLines[InvoiceLines.Count - 1].code = code;
+            InvoiceLines[InvoiceLines.Count - 1].USEJSON_description = FenviNia.AppHelper.JoinStrings(descriptionLines, " ");
+            InvoiceLines[InvoiceLines.Count - 1].USEJSON_code = code;
             InvoiceLines[InvoiceLines.Count - 1].type_item_identification_id = 4;
             InvoiceLines[InvoiceLines.Count - 1].price_amount = InvoicePrintService.FormatCursor(price * (isGift ? quantity : 1));
             InvoiceLines[InvoiceLines.Count - 1].base_quantity = quantity;
             InvoiceLines[InvoiceLines.Count - 1].type_generation_transmition_id = 1;
-            InvoiceLines[InvoiceLines.Count - 1].start_date = invoice.date;
+            InvoiceLines[InvoiceLines.Count - 1].start_date = invoice.USEJSON_date;
 
             //
             // Amount of line follows (suposedly) same formula as 
@@ -322,7 +321,7 @@ namespace Cynero
                     InvoiceLines[InvoiceLines.Count - 1].allowance_charges = new List<DescTotal> { new DescTotal() };
                     InvoiceLines[InvoiceLines.Count - 1].allowance_charges[0].discount_id = 1;
                     InvoiceLines[InvoiceLines.Count - 1].allowance_charges[0].allowance_charge_reason = "Descuento simple";
-                    InvoiceLines[InvoiceLines.Count - 1].allowance_charges[0].amount = InvoicePrintService.FormatCursor(discount);
+                    InvoiceLines[InvoiceLines.Count - 1].allowance_charges[0].USEJSON_amount = InvoicePrintService.FormatCursor(discount);
                     InvoiceLines[InvoiceLines.Count - 1].allowance_charges[0].charge_indicator = false;
                     InvoiceLines[InvoiceLines.Count - 1].allowance_charges[0].base_amount = InvoicePrintService.FormatCursor(price * quantity);
                 }
@@ -341,12 +340,12 @@ namespace Cynero
         {
             InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].tax_id = isSpecialTax ? 35 : rate == 0 ? 2 : Inventory.TaxDataTables.IncludedTaxes.Contains(rate) ? 4 : 1;
             if (rate != 0)
-                InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].percent = rate;
+                InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].USEJSON_percent = rate;
 
             TaxTotal total = null;
             foreach (TaxTotal existing
                 in invoice.tax_totals)
-                if (existing.tax_id == InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].tax_id && existing.percent == InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].percent)
+                if (existing.tax_id == InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].tax_id && existing.USEJSON_percent == InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].USEJSON_percent)
                     total = existing;
 
             if (total == null)
@@ -357,7 +356,7 @@ namespace Cynero
 
             total.tax_id = InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].tax_id;
             if (rate != 0)
-                total.percent = InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].percent;
+                total.USEJSON_percent = InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].USEJSON_percent;
 
             InvoiceLines[InvoiceLines.Count - 1].tax_totals[InvoiceLines[InvoiceLines.Count - 1].tax_totals.Count - 1].unit_measure_id = InvoiceLines[InvoiceLines.Count - 1].unit_measure_id;
 
@@ -450,7 +449,7 @@ namespace Cynero
         internal override decimal ComputeTotal(decimal discountPercent, decimal payableAmount, decimal discountAmount, decimal subtotal, decimal taxAmount1, decimal taxAmount2, decimal taxAmount3, bool includesTax, decimal tipAmount, bool hasTip, bool isExempt, decimal serviceAmount, decimal otherTax1, decimal otherTax2, decimal otherTax3)
         {
 
-            decimal settingsBase = Settings.bho[0];
+            decimal settingsBase = Settings.Gross[0];
             decimal netBase = FenviNia.AppHelper.RoundAwayFromZeroTo(subtotal - settingsBase, 2);
 
             decimal factor = subtotal == 0 ? 1 : (subtotal - discountAmount) / subtotal;
@@ -459,7 +458,7 @@ namespace Cynero
             invoice.legal_monetary_totals.line_extension_amount = InvoicePrintService.FormatCursor(subtotal + discountAmount);
             if (taxAmount1 + taxAmount2 == 0) invoice.legal_monetary_totals.tax_exclusive_amount = "0.00";
             else
-                if (Settings.bho[0] == 0) invoice.legal_monetary_totals.tax_exclusive_amount = InvoicePrintService.FormatCursor(subtotal + discountAmount);
+                if (Settings.Gross[0] == 0) invoice.legal_monetary_totals.tax_exclusive_amount = InvoicePrintService.FormatCursor(subtotal + discountAmount);
             else
             {
                 decimal discountShare = FenviNia.AppHelper.RoundAwayFromZeroTo(discountAmount * factor, 2);
@@ -481,15 +480,15 @@ namespace Cynero
                 invoice.allowance_charges[0].allowance_charge_reason = discountPercent == 0 ? "Descuento por Cortesía" : "Descuento global";
                 invoice.allowance_charges[0].charge_indicator = false;
                 invoice.allowance_charges[0].base_amount = InvoicePrintService.FormatCursor(subtotal + discountAmount);
-                invoice.allowance_charges[0].amount = InvoicePrintService.FormatCursor(discountAmount);
+                invoice.allowance_charges[0].USEJSON_amount = InvoicePrintService.FormatCursor(discountAmount);
             }
 
             foreach (TaxTotal total in invoice.tax_totals)
             {
-                if (total.percent != 0)
+                if (total.USEJSON_percent != 0)
                 {
                     total.taxable_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(factor * total.taxable_amount, 2);
-                    total.tax_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(factor * total.taxable_amount * (total.percent / 100), 2);
+                    total.tax_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(factor * total.taxable_amount * (total.USEJSON_percent / 100), 2);
                 }
             }
 
@@ -516,7 +515,7 @@ namespace Cynero
                 if (invoice.tax_totals.Count == 0)
                     invoice.tax_totals = null;
                 if (Memo != "")
-                    invoice.notes = Memo;
+                    invoice.USEJSON_notes = Memo;
 
                
 
@@ -535,12 +534,12 @@ namespace Cynero
 
                 if (result.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.StatusCode == "00")
                 {
-                    Sequence = (invoice.prefix == null ? "" : invoice.prefix) + invoice.number;
+                    Sequence = (invoice.USEJSON_prefix == null ? "" : invoice.USEJSON_prefix) + invoice.USEJSON_number;
                     any = (result.cuds == null ? (result.cufe == null ? result.cude : result.cufe) : result.cuds);
                 }
                 else
                 {
-                    string errorMessage = result.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.ErrorMessage.ARRstring != null ? result.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.ErrorMessage.ARRstring[0] : result.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.ErrorMessage.@string;
+                    string errorMessage = result.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.ErrorMessage.USEJSON_ARRstring != null ? result.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.ErrorMessage.USEJSON_ARRstring[0] : result.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.ErrorMessage.USEJSON_string;
                     FenviNia.AppHelper.ShowNotification(lastError = errorMessage, true);
                     return false;
                 }

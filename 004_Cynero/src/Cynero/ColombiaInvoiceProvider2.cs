@@ -353,7 +353,7 @@ namespace Cynero
             invoice.legal_monetary_totals = new LegalMonetaryTotals();
             invoice.legal_monetary_totals.line_extension_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(subtotal + discount, 2);
             if (vatAmount + otherTaxAmount == 0) invoice.legal_monetary_totals.tax_exclusive_amount = 0; //BASE GRABABLE
-            else if (Settings.bho[0] == 0) invoice.legal_monetary_totals.tax_exclusive_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(taxBaseTotal, 2);
+            else if (Settings.Gross[0] == 0) invoice.legal_monetary_totals.tax_exclusive_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(taxBaseTotal, 2);
             else invoice.legal_monetary_totals.tax_exclusive_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(taxableTotal, 2);
             if (invoice.legal_monetary_totals.tax_exclusive_amount != 0 && ItemWeakenerTotal != 0)
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Inventory;
 using Iris;
-using DorriNix;
 using KApplication3;
 using FenviNia;
 using Norletia;
@@ -385,7 +384,7 @@ namespace Cynero
 
         internal override decimal ComputeTotal(decimal paidAmount, decimal total, decimal discount, decimal subtotal, decimal tax, decimal otherTax, decimal value7, bool flag8, decimal value9, bool flag10, bool flag11, decimal courtesyAmount, decimal value13, decimal value14, decimal value15)
         {
-            decimal num = ProductTable.bho[0];
+            decimal num = Settings.Gross[0];
             decimal num2 = AppHelper.RoundAwayFromZeroTo(subtotal - num, 2);
             decimal num3 = (subtotal == 0m) ? 1m : (subtotal / (subtotal + discount));
             this.invoice.legal_monetary_totals = new LegalMonetaryTotals();
@@ -396,7 +395,7 @@ namespace Cynero
             }
             else
             {
-                if (ProductTable.bho[0] == 0m)
+                if (Settings.Gross[0] == 0m)
                 {
                     this.invoice.legal_monetary_totals.tax_exclusive_amount = InvoicePrintService.FormatCursor(AppHelper.RoundAwayFromZeroTo(this.taxableTotal, 2));
                 }

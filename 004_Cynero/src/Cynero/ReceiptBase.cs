@@ -71,6 +71,8 @@ namespace Cynero
         internal string ClientName = "";
         internal string ClientId = "";
         internal string ClientTaxId = "";
+        // QR text of an electronic document, as the service handed it back.
+        internal string any = "";
         internal TaxAccumulator Settings;
         internal bool ShouldShowValues()
         {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Data.Common;
 using System.Data.SqlClient;
 using FenviNia;
-using DorriNix;
 
 namespace KApplication3
 {
