@@ -322,7 +322,7 @@ namespace Cynero
                 if (checkDigit.Length == 2 && int.TryParse(checkDigit, out result))
                     this.document.datosTransaccion.cliente.digitoVerificadorRUC = checkDigit;
                 else
-                    this.document.datosTransaccion.cliente.digitoVerificadorRUC = Iris.CheckDigitCalculator.Generate(this.document.datosTransaccion.cliente.numeroRUC, customerType == PrinterStatus.LegalTaxpayer || customerType == PrinterStatus.Government);
+                    this.document.datosTransaccion.cliente.digitoVerificadorRUC = FenviNia.AppHelper.ComputeCheckDigit(long.Parse("0" + FenviNia.AppHelper.KeepDigits(this.document.datosTransaccion.cliente.numeroRUC))).ToString();
                 if (this.document.datosTransaccion.cliente.digitoVerificadorRUC == "--")
                     this.document.datosTransaccion.cliente.digitoVerificadorRUC = checkDigit;
                 if (location != null)

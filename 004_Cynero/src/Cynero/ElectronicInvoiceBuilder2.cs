@@ -284,7 +284,7 @@ namespace Cynero
                 if (taxidtype.Length == 2 && int.TryParse(taxidtype, out n))
                     dv = taxidtype;
                 else
-                    dv = CheckDigitCalculator.Generate(dp.Buyer.TaxID, typeBuyer == PrinterStatus.Jur || typeBuyer == PrinterStatus.Gob);
+                    dv = FenviNia.AppHelper.ComputeCheckDigit(long.Parse("0" + FenviNia.AppHelper.KeepDigits(dp.Buyer.TaxID))).ToString();
 
                 if (dv == "--")
                     dv = taxidtype;

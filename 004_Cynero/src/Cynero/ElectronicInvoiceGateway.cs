@@ -198,7 +198,7 @@ namespace Cynero
                 }
                 else
                 {
-                    document.datosTransaccion.cliente.digitoVerificadorRUC = CheckDigitCalculator.Generate(document.datosTransaccion.cliente.numeroRUC, status == PrinterStatus.rif || status == PrinterStatus._rif);
+                    document.datosTransaccion.cliente.digitoVerificadorRUC = FenviNia.AppHelper.ComputeCheckDigit(long.Parse("0" + FenviNia.AppHelper.KeepDigits(document.datosTransaccion.cliente.numeroRUC))).ToString();
                 }
 
                 // When the generator cannot produce a digit it returns "--". The supplied value,

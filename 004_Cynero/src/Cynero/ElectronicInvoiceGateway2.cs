@@ -233,7 +233,7 @@ namespace Cynero
                 }
                 else
                 {
-                    document.datosTransaccion.cliente.digitoVerificadorRUC = Iris.CheckDigitCalculator.Generate(document.datosTransaccion.cliente.numeroRUC, clientType == PrinterStatus.LegalTaxpayer || clientType == PrinterStatus.Government);
+                    document.datosTransaccion.cliente.digitoVerificadorRUC = FenviNia.AppHelper.ComputeCheckDigit(long.Parse("0" + FenviNia.AppHelper.KeepDigits(document.datosTransaccion.cliente.numeroRUC))).ToString();
                 }
                 // When the generator returns "--", the given check digit is used as it stands,
                 // even if empty.

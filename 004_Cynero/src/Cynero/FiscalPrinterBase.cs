@@ -31,6 +31,8 @@ namespace Cynero {
         int lineNumber = 0;
         internal bool UseLongPrice = false;
         internal bool ExtendedDescription = false;
+        // PrintLine sends numbered lines (PrefixAlt + digit + text) instead of "@" comments.
+        internal bool NumberedLines = false;
         internal int ItemCounter = 0;
         decimal changeAdjustment = 0;
         internal bool ZeroChange = false;
@@ -274,7 +276,7 @@ namespace Cynero {
             }
             IsActive2 = !Norletia.ConfigForm.IsFlagSet("configDoZeroes");
             if ((isCopy)) {
-                PrepareHeader();
+                PrintHeader();
             }
             // Kept so that IsValidRate can put the caller's id back into Sequence when
             // RestoreResult is set.

@@ -634,11 +634,11 @@ namespace Cynero
         internal override decimal ComputeTotal(decimal grossTotal, decimal taxTotal, decimal discount, decimal netTotal, decimal amount5, decimal amount6, decimal amount7, bool option8, decimal amount9, bool option10, bool option11, decimal amount12, decimal amount13, decimal amount14, decimal amount15)
         {
             string label = "Desc. Global";
-            // Rates are read at indexes 0, 120 and 80 and passed through FormatTwoDecimals. The
+            // BaseByRate is read at indexes 0, 120 and 80 and passed through FormatTwoDecimals. The
             // fourth value is always zero.
-            string rate1 = this.FormatTwoDecimals(Settings.Rates[0]);
-            string rate2 = this.FormatTwoDecimals(Settings.Rates[120]);
-            string rate3 = this.FormatTwoDecimals(Settings.Rates[80]);
+            string rate1 = this.FormatTwoDecimals(Settings.BaseByRate[0]);
+            string rate2 = this.FormatTwoDecimals(Settings.BaseByRate[120]);
+            string rate3 = this.FormatTwoDecimals(Settings.BaseByRate[80]);
             string rate4 = this.FormatTwoDecimals(0m);
             if (discount != 0m)
             {

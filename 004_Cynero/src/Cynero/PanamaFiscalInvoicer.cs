@@ -132,7 +132,7 @@ namespace Cynero
             else {
                 // A given DV is kept only if it is numeric and exactly two characters. Otherwise
                 // it is computed from rucID, and a "--" result falls back to whatever rucDv held.
-                qR.dv = CheckDigitCalculator.Generate(qR.rucID, FISCALIDTYPE == PrinterStatus.RUC || FISCALIDTYPE == PrinterStatus.Consumidor);
+                qR.dv = FenviNia.AppHelper.ComputeCheckDigit(long.Parse("0" + FenviNia.AppHelper.KeepDigits(qR.rucID))).ToString();
                 if (qR.dv == "--")
                     qR.dv = rucDv;
             }

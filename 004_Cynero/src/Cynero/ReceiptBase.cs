@@ -67,6 +67,8 @@ namespace Cynero
         internal bool IsSaved = false;
         internal List<string> BodyLines = new List<string>();
         internal bool HasFooterLine = false;
+        internal bool PricesIncludeTax = false;
+        internal string AuthorizationCode = "";
         internal List<string> FooterLines = new List<string>();
         internal string ClientName = "";
         internal string ClientId = "";
@@ -100,14 +102,16 @@ namespace Cynero
             // Payment kinds; drivers name the same kind differently.
             Cash, Efectivo = Cash, i_Cash = Cash, cash = Cash, Efe = Cash, EF = Cash, Din = Cash, CA = Cash,
             Check, Cheques = Check, Cheque = Check, cheque = Check, i_Check = Check, cp_Cheque = Check, Che = Check, CH = Check, CD = Check,
-            Card, CreditCard = Card, TarjetaCredito = Card, cp_TarCre = Card, i_Card = Card, card = Card, TC = Card, CR = Card, cp_PosCredito = Card, i_FirstMP = Card,
+            Card, CreditCard = Card, TarjetaCredito = Card, cp_TarCre = Card, i_Card = Card, card = Card, TC = Card, CR = Card, cp_PosCredito = Card, i_FirstMP = Card, Credito = Card,
             Debit, DebitCard = Debit, TarjetaDebito = Debit, cp_TarDeb = Debit, TD = Debit, Debito = Debit, debit = Debit, cp_PosDebito = Debit,
-            Transfer, Transferencia = Transfer, i_Transfer = Transfer, cp_Transf = Transfer, PagosElectronicos = Transfer, PagoMovil = Transfer, P2P = Transfer, ED = Transfer,
-            Deposit, Abonos = Deposit, cp_Abono = Deposit, Account_deposit = Deposit, AP = Deposit,
+            Transfer, Transferencia = Transfer, i_Transfer = Transfer, cp_Transf = Transfer, PagosElectronicos = Transfer, PagoMovil = Transfer, ED = Transfer,
+            Deposit, Abonos = Deposit, cp_Abono = Deposit, Account_deposit = Deposit, AP = Deposit, AddPago = Deposit,
             Foreign, Divisas = Foreign, ForeignCurrency = Foreign,
-            Credit, OnAccount = Credit, Credito = Credit, cp_Credito = Credit, CxC = Credit, credit = Credit, Cue = Credit, Cre = Credit,
-            Other, Oth = Other, OT = Other, i_Ticket = Other, Voucher = Other, ValesDigitales = Other, GiftCard = Other, Puntos = Other, Food_bonus = Other, WeChat = Other, AlipayI = Other, Rap = Other, lease = Other, NoPayment = Other, AddPago = Other, Documento_de_Donacion = Other,
-            Credit_note, Nota_de_Credito = Credit_note, NCr = Credit_note
+            Credit, OnAccount = Credit, cp_Credito = Credit, CxC = Credit, credit = Credit, Cue = Credit, Cre = Credit,
+            Other, Oth = Other, OT = Other, i_Ticket = Other, ValesDigitales = Other, GiftCard = Other, Puntos = Other, Food_bonus = Other, WeChat = Other, AlipayI = Other, Rap = Other, lease = Other, Documento_de_Donacion = Other,
+            Credit_note, Nota_de_Credito = Credit_note, NCr = Credit_note,
+            // Kinds some providers tell apart from the ones above.
+            Voucher, P2P, NoPayment
         }
         internal string FormatRate(decimal rate)
         {

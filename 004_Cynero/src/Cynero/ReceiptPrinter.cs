@@ -17,7 +17,6 @@ namespace Cynero
         private string currencySymbol;
         private decimal itemTaxTotal;
         internal bool isOrder;
-        private bool pricesIncludeTax;
         internal decimal lastTotal;
         internal decimal runningTotal;
         internal decimal taxTotal;
@@ -191,7 +190,7 @@ namespace Cynero
             // In tax-inclusive mode item prices and discounts show with tax added, and the totals
             // section prints one subtotal and no per-rate tax lines. This applies in Guatemala
             // always and in Chile only without a tax id.
-            pricesIncludeTax = Norletia.Country.GetCurrentCountry() == Norletia.Country.Guatemala || (Norletia.Country.GetCurrentCountry() == Norletia.Country.Chile && taxId == "");
+            PricesIncludeTax = Norletia.Country.GetCurrentCountry() == Norletia.Country.Guatemala || (Norletia.Country.GetCurrentCountry() == Norletia.Country.Chile && taxId == "");
             return true;
         }
 
@@ -240,7 +239,7 @@ namespace Cynero
             // percentages.
             decimal amountBeforeDiscount = runningTotal;
             lastTotal = runningTotal;
-            if (pricesIncludeTax) {
+            if (PricesIncludeTax) {
                 WriteAmountLine("SUBTOTAL:", runningTotal + surcharge, false);
             }
             decimal discountSum = 0;
@@ -256,21 +255,21 @@ namespace Cynero
                         if (Settings.BaseByRate[bucket] != 0) {
                             runningTotal -= Settings.BaseByRate[bucket];
                             discountSum += Settings.BaseByRate[bucket];
-                            if (pricesIncludeTax) {
+                            if (PricesIncludeTax) {
                                 discountLabel = "DESC GLOB " + (TaxAccumulator.BucketPercent(bucket).ToString()).PadLeft(2, ' ') + "%";
-                                WriteAmountLine(discountLabel, -(Settings.BaseByRate[bucket] + (pricesIncludeTax ? Settings.BaseByRate[bucket] * bucket / 100 : 0)), false);
+                                WriteAmountLine(discountLabel, -(Settings.BaseByRate[bucket] + (PricesIncludeTax ? Settings.BaseByRate[bucket] * bucket / 100 : 0)), false);
                                 PrintAmountLine("", "%", -(Settings.BaseByRate[bucket] * 100 / amountBeforeDiscount).RoundAwayFromZeroTo(0));
                             }
                         }
                     }
-                    if (!pricesIncludeTax && amountBeforeDiscount != 0) {
+                    if (!PricesIncludeTax && amountBeforeDiscount != 0) {
                         // The percentage prints with its sign. A 10.00 discount on 200.00 shows
                         // "DESC GLOB -5%".
                         totalDiscountLabel = "DESC GLOB " + (-(discountSum * 100 / amountBeforeDiscount)).RoundAwayFromZeroTo(0) + "%";
                         WriteAmountLine(totalDiscountLabel, -discountSum, false);
                     }
                 }
-                if (!pricesIncludeTax) {
+                if (!PricesIncludeTax) {
                     WriteAmountLine("SUBTOTAL:", runningTotal, false);
                 }
             } else {
@@ -278,7 +277,7 @@ namespace Cynero
                 // "Descuentos+Rebajas".
                 runningTotal -= globalDiscount;
             }
-            if (!pricesIncludeTax) {
+            if (!PricesIncludeTax) {
                 string rateSuffix = "";
                 if (Norletia.Country.GetCurrentCountry() == Norletia.Country.Honduras) {
                     WriteAmountLine(Iris.InvoicePrintService.NormalizeDateText("Importe Exonerado", 22), 0, false);
@@ -349,7 +348,7 @@ namespace Cynero
                 WriteAmountLine("Descuentos+Rebajas:", globalDiscount + discountTotal, false);
             }
             if (!serviceOnly) {
-                if (Norletia.ConfigForm.IsServiceChargeShown(serviceEnabled, serviceOverride) && pricesIncludeTax) {
+                if (Norletia.ConfigForm.IsServiceChargeShown(serviceEnabled, serviceOverride) && PricesIncludeTax) {
                     WriteAmountLine(Norletia.ConfigForm.IsFlagSet("askPOSPropina") ? "% LEY" : "SERVICIO VOLUNTARIO:", serviceAmount, false);
                 }
                 bool suggestedServiceAdded = false;
@@ -372,7 +371,7 @@ namespace Cynero
                         WriteAmountLine("MONTO X PERSONA:", (runningTotal / Iris.InvoicePrintService.RetryCount).RoundAwayFromZeroTo(2), true);
                     }
                     if (Norletia.Country.GetCurrentCountry() == Norletia.Country.Honduras) {
-                        PrintLine("Son L. " + totalToPay.NumberToSpanishWords());
+                        PrintLine("Son L. " + totalToPay.NumberToWords());
                     }
                 }
                 if (suggestedServiceAdded) {
@@ -437,7 +436,7 @@ namespace Cynero
             runningTotal += (lineAmount - discount);
             var lineTax = ((lineAmount - discount) * taxRate / 100).RoundAwayFromZeroTo(2);
             itemTaxTotal += lineTax;
-            var displayPrice = unitPrice + (pricesIncludeTax ? lineTax : 0);
+            var displayPrice = unitPrice + (PricesIncludeTax ? lineTax : 0);
             string quantityText = Iris.InvoicePrintService.ReadCursorText(quantity).Replace(".0", "") + " x " + (!Norletia.ConfigForm.IsFlagSet("useCommaThousand") ? Iris.InvoicePrintService.FormatCursor(displayPrice) : displayPrice.ToString("N2", new CultureInfo("en-US")));
             string description = descriptionParts.Length > 1 ? descriptionParts[1] : "";
             int part;
@@ -482,10 +481,10 @@ namespace Cynero
                 }
                 if (ShouldShowValues()) {
                     if (proxyPrinter == null && !UseLocalPrinter || (IsDirty || UseLocalPrinter)) {
-                        WriteAmountLine(quantityText, lineAmount + (pricesIncludeTax ? lineTax : 0), false);
+                        WriteAmountLine(quantityText, lineAmount + (PricesIncludeTax ? lineTax : 0), false);
                         if (discount != 0) {
                             decimal discountTax = (discount * taxRate / 100).RoundAwayFromZeroTo(2);
-                            WriteAmountLine("DESCUENTO:", -(discount + (pricesIncludeTax ? discountTax : 0)), false);
+                            WriteAmountLine("DESCUENTO:", -(discount + (PricesIncludeTax ? discountTax : 0)), false);
                             if (lineAmount != 0) {
                                 // The discount percentage is skipped for zero-amount lines to
                                 // avoid dividing by zero.

@@ -3,6 +3,8 @@ namespace Cynero {
 
 
     class TfhkaV1Printer : TfhkaPrinter {
+        internal TfhkaNet.IF.PA.Tfhka PaPrinter;
+        internal TfhkaNet.IF.PA.S1PrinterData PaStatus;
         #region GetPrinterHandle
         /// <summary>
         /// Drops the shared Printer and keeps the new PA handle in PaPrinter for the other methods.

@@ -3,6 +3,10 @@ namespace Cynero {
 
 
     class TfhkaV2Printer : TfhkaPrinter {
+        internal TfhkaNet.IF.VE.Tfhka VePrinter;
+        internal TfhkaNet.IF.VE.S1PrinterData VeStatus;
+        internal TfhkaNet.IF.VE.S2PrinterData VeCounters;
+        internal bool HardCopyMode;
         #region GetPrinterHandle
         internal override TfhkaCommon GetPrinterHandle() {
             RescueMode = true;

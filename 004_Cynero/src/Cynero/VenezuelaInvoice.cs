@@ -394,10 +394,10 @@ namespace Cynero
 			if (text.Contains(":IGTF:"))
 			{
 				text = text.Replace(" :IGTF:", "");
-				if (CurrencyRates.Rates != null && CurrencyRates.Rates.Count >= 1 && CurrencyRates.Rates[0].bhb != new decimal(0) && !ConfigForm.HasVersionedCore())
+				if (CurrencyRates.Rates != null && CurrencyRates.Rates.Count >= 1 && CurrencyRates.Rates[0].Rate != new decimal(0) && !ConfigForm.HasVersionedCore())
 				{
-					// TASA is 1 divided by the first rate entry's bhb. A zero bhb skips this step.
-					text = string.Concat(text, " MONEDA:", CurrencyRates.Rates[0].bha, " TASA:", new decimal(1) / CurrencyRates.Rates[0].bhb, " ");
+					// TASA is 1 divided by the first rate entry's Rate. A zero Rate skips this step.
+					text = string.Concat(text, " MONEDA:", CurrencyRates.Rates[0].BaseCurrency, " TASA:", new decimal(1) / CurrencyRates.Rates[0].Rate, " ");
 				}
 			}
 			if (text.Contains("MONEDA:"))

@@ -1279,7 +1279,7 @@ namespace Iris
         AppHelper.WriteLog("Parte de footer, " + printer.IsPrinted);
         if (printer.IsPrinted)
         {
-          printer.FooterStarted = true;
+          printer.HasFooterLine = true;
           printer.FlushFooter();
         }
 

@@ -52,6 +52,7 @@ namespace KApplications
         public string Name { get; set; }
         public DigiContact Contact { get; set; }
         public DigiBranchInfo BranchInfo { get; set; }
+        public DigiAdditionlInfo AdditionlInfo { get; set; }
     }
 
     public class DigiBuyer
@@ -120,6 +121,7 @@ namespace KApplications
 
     public class DigiXmlItem
     {
+        public string Type { get; set; }
         public DigiCodes Codes { get; set; }
         public string Description { get; set; }
         public string Qty { get; set; }
@@ -143,6 +145,7 @@ namespace KApplications
 
     public class DigiItemDiscount
     {
+        public string Code { get; set; }
         public string Amount { get; set; }
     }
 
@@ -174,6 +177,7 @@ namespace KApplications
     public class DigiRealTotals
     {
         public string QtyItems { get; set; }
+        public string TotalTaxableAmount { get; set; }
         public DigiTotalTaxes TotalTaxes { get; set; }
         public DigiTotalDiscounts TotalDiscounts { get; set; }
         public DigiGrandTotal GrandTotal { get; set; }
@@ -220,6 +224,7 @@ namespace KApplications
 
     public class DigiPayment
     {
+        public string Code { get; set; }
         public string Type { get; set; }
         public string Description { get; set; }
         public string Amount { get; set; }

@@ -19,6 +19,8 @@ namespace KApplications
         public string Punto { get; set; }
         public long NumeroDocumento { get; set; }
         public int CondicionVenta { get; set; }
+        public decimal TotalSinImpuestos { get; set; }
+        public decimal TotalConImpuestos { get; set; }
         public Cliente Cliente { get; set; }
         public DocumentosAsociados DocumentosAsociados { get; set; }
         public Detalles Detalles { get; set; }
@@ -156,6 +158,7 @@ namespace KApplications
         public decimal TotalRecibido { get; set; }
         public decimal TotalDescuentos { get; set; }
         public decimal TotalComprobante { get; set; }
+        public decimal Vuelto { get; set; }
     }
 
     public class InformacionAdicional

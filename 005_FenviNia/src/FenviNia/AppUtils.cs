@@ -261,16 +261,16 @@ namespace FenviNia {
 			return false;
 		}
 
-		internal static void ShowNotification(string message, bool isError) {
+		internal static void ShowNotification(string message, bool IsError) {
 			if (TrayIcon != null) {
 				Application.DoEvents();
 				TrayIcon.BalloonTipText = message;
-				TrayIcon.BalloonTipIcon = isError ? ToolTipIcon.Error : ToolTipIcon.Info;
+				TrayIcon.BalloonTipIcon = IsError ? ToolTipIcon.Error : ToolTipIcon.Info;
 				TrayIcon.ShowBalloonTip(5000);
 			} else {
 				if (!SuppressUi) {
 					LogMessage(message);
-					ReportMessage(message, isError);
+					ReportMessage(message, IsError);
 				} else {
 					LogMessage(message);
 				}
@@ -533,7 +533,7 @@ namespace FenviNia {
 			return System.Math.Round(value, MidpointRounding.AwayFromZero);
 		}
 
-		internal static decimal RoundAwayFromZeroTo(decimal value, int decimals) {
+		internal static decimal RoundAwayFromZeroTo(this decimal value, int decimals) {
 			return System.Math.Round(value, decimals, MidpointRounding.AwayFromZero);
 		}
 
@@ -553,7 +553,7 @@ namespace FenviNia {
 			return LogAndReturn(code, "Código de Error: " + code);
 		}
 
-		public static string NumberToWords(decimal amount) {
+		public static string NumberToWords(this decimal amount) {
 			int whole = (int)System.Math.Truncate(amount);
 			decimal cents = (int)RoundAwayFromZero((amount - whole) * 100m);
 			string words = IntegerToWords(whole) + (cents != 0m ? " CON " + NumberToWords(cents) + "/100" : "");
