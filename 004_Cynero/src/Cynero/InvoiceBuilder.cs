@@ -651,7 +651,7 @@ taxEntry.SchemeName = ResolveSchemeName(taxEntry.SchemeId, null);
 
 					// Signing works on the serialized text. Nothing may alter the XML after this
 					// point, or the signature no longer covers it.
-					ubl = Hera.WebServiceBridge.SignXml(certificatePath, certificatePassword, ubl, signingTime);
+					ubl = Hera.WebServiceBridge.SignXml(ubl, certificatePath, certificatePassword, signingTime);
 
 					// Both file names take the year from the current clock and pad BranchCode in
 					// place.
@@ -670,7 +670,7 @@ taxEntry.SchemeName = ResolveSchemeName(taxEntry.SchemeId, null);
 					// A success reply has the form "<authorization>{CUTTER}<cufe>". Any reply
 					// without the marker is returned as the error text. A reply with the marker
 					// but only one non-empty part ends in the catch.
-					respString = Hera.WebServiceBridge.SendDocument(zipBytes, zipFileName, url, certificatePath, certificatePassword);
+					respString = Hera.WebServiceBridge.SendDocument(zipBytes, zipFileName, certificatePath, certificatePassword, url);
 					// Nota: el ZIP de BuildZip() ya contiene el XML nombrado por fileName.
 
 					if (!respString.Contains("{CUTTER}"))
@@ -736,7 +736,7 @@ taxEntry.SchemeName = ResolveSchemeName(taxEntry.SchemeId, null);
 			private static byte[] BuildZip(string xmlFileName, string xmlContent)
 			{
 				// Crea un ZIP válido con el XML dentro (en memoria)
-				byte[] zipBytes = Hera.WebServiceBridge.ZipXml(xmlFileName, xmlContent);
+				byte[] zipBytes = Hera.WebServiceBridge.ZipXml(xmlContent, xmlFileName);
 
 				// Guardar copia del ZIP generado en disco, junto al ensamblado (o en zipxml_out)
 				try

@@ -433,13 +433,13 @@ namespace DorriNix
                 }
 
                 string jsonResponse;
-                Boolean sent = invoiceBuilder.SendInvoice(memo, customerEmail, emailToSend, Norletia.ConfigForm.IsDemoConfig(), _settCertPath, _settCertPassword,
+                Boolean sent = invoiceBuilder.CloseDocument(memo, customerEmail, emailToSend, Norletia.ConfigForm.IsDemoConfig(), _settCertPath, _settCertPassword,
                     IssueDate, "900000000", "YOUR_SOFTWARE_ID",
                     "YOUR_SOFTWARE_PIN", "YOUR_TECHNICAL_KEY",
                     "000", Norletia.ConfigForm.GetSettingOrDefault("elecColAuth", "0"),
                     "2025-07-14", "2027-07-14", "1", "1000", "MI EMPRESA DE PRUEBA SAS", "05001", "ANTIOQUIA", "MEDELLIN", "CALLE 1 # 2-3", "111211", "4774", "R-99-PN", "00000000", "5550000", "facturas@empresa-prueba.example",
                     out Sequence,
-                    out Cufe,
+                    out AuthorizationCode,
                     out jsonResponse,
                     out lastError);
 
@@ -456,7 +456,7 @@ namespace DorriNix
                 }
 
                 FenviNia.AppHelper.WriteLog("DIAN OK: " + Sequence);
-                FenviNia.AppHelper.WriteLog("CUFE: " + Cufe);
+                FenviNia.AppHelper.WriteLog("CUFE: " + AuthorizationCode);
 
                 return true;
             }

@@ -1699,12 +1699,21 @@ namespace FenviNia {
 		}
 
 		/// <summary>
+		/// The address of a remote service: with the setting serviceBaseUrl, scheme and host give way
+		/// to it and become the first segment of the path (https://host/api/x goes to
+		/// {serviceBaseUrl}/host/api/x), so that all services can be pointed at one local server.
+		/// </summary>
+		internal static string ServiceUrl(string url) {
+			string baseUrl = Norletia.ConfigForm.GetSetting("serviceBaseUrl");
+			return baseUrl == "" ? url : baseUrl.TrimEnd('/') + "/" + url.Substring(url.IndexOf("://") + 3);
+		}
+
+		/// <summary>
 		/// Calls a REST service and reads its JSON answer into T (null on failure, with the answer
 		/// or the exception text in error). A url that starts with get:// is read with GET over
 		/// https; otherwise the body is POSTed (also with no body when isPost is set): a string as it
-		/// is, any other object as JSON. auth goes into the Authorization header. The setting
-		/// serviceBaseUrl, when set, takes the place of scheme and host, which become the first
-		/// segment of the path: https://host/api/x goes to {serviceBaseUrl}/host/api/x.
+		/// is, any other object as JSON. auth goes into the Authorization header; the address goes
+		/// through ServiceUrl.
 		/// </summary>
 		internal static T SendRequest<T>(string url, object body, string auth, bool IsPost, out string error) where T : class {
 			error = "";
@@ -1713,10 +1722,7 @@ namespace FenviNia {
 			if (isGet) {
 				url = "https://" + url.Substring(6);
 			}
-			string baseUrl = Norletia.ConfigForm.GetSetting("serviceBaseUrl");
-			if (baseUrl != "") {
-				url = baseUrl.TrimEnd('/') + "/" + url.Substring(url.IndexOf("://") + 3);
-			}
+			url = ServiceUrl(url);
 			try {
 				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 				if (auth != null && auth != "") {
