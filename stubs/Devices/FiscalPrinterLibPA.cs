@@ -27,6 +27,11 @@ namespace FiscalPrinterLibPA
         public int UltimaFactura { get { return FiscalDevice.LastInvoice; } }
         public int UltimaNotaCredito { get { return FiscalDevice.LastCreditNote; } }
 
+        public event Action<int> ErrorImpresora;
+        public event Action<int> ErrorFiscal;
+        public event Action<int> ImpresoraNoResponde;
+
+        /// <summary>A failed call raises ImpresoraNoResponde when the port is closed, else ErrorImpresora.</summary>
         private void Do(string call, params object[] args)
         {
             bool ok = device.Call(call, args);
@@ -34,6 +39,9 @@ namespace FiscalPrinterLibPA
             HuboFaltaPapel = !ok && lastError.ToLower().Contains("paper");
             HuboErrorMecanico = !ok && !HuboFaltaPapel;
             HuboErrorFiscal = false;
+            Action<int> handler = ok ? null : lastError.ToLower().Contains("port") ? ImpresoraNoResponde : ErrorImpresora;
+            if (handler != null)
+                handler(1);
         }
 
         public void Comenzar() { Do("Comenzar", Puerto); device.PortOpen = lastError == ""; if (lastError != "") throw new Exception(lastError); }

@@ -314,7 +314,7 @@ namespace Iris
         }
         else
         {
-          printer = new DefaultFiscalPrinter();
+          printer = new ReceiptPrinter();
         }
       }
       if (sour == "Sewoo (PA)")
@@ -422,11 +422,11 @@ namespace Iris
       if (IsColombiaMode)
       {
         if (sour == "Fc. Elec. Colombia")
-          printer = new ColombiaInvoiceClient();
+          printer = new ColombiaInvoiceProvider(false);
         if (sour == "FELCOLOMBIA")
-          printer = new ColombiaProviderClient(false);
+          printer = new ColombiaInvoiceProvider(false);
         if (sour == "LORRINIX PROPIA")
-          printer = new ColombiaProviderClient(true);
+          printer = new ColombiaInvoiceProvider(true);
       }
 
       if (ConfigForm.IsFlagSet("useBanescoPrinter"))
