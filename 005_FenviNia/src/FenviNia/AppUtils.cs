@@ -1679,23 +1679,32 @@ namespace FenviNia {
 			}
 		}
 
-		private static HashSet<string> prefixedNames = null;
-
 		/// <summary>
-		/// Gives back the USEJSON_ prefix to each key that some model declares with it.
+		/// Gives back the USEJSON_ prefix to each key whose member the target type declares with
+		/// it, down through nested objects and lists.
 		/// </summary>
-		private static string RestorePrefixes(string json) {
-			if (prefixedNames == null) {
-				prefixedNames = new HashSet<string>();
-				foreach (Type type in typeof(AppHelper).Assembly.GetTypes()) {
-					foreach (System.Reflection.MemberInfo member in type.GetMembers(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)) {
-						if (member.Name.StartsWith("USEJSON_")) {
-							prefixedNames.Add(member.Name.Substring(8));
-						}
+		private static object RestorePrefixes(object node, Type type) {
+			Dictionary<string, object> values = node as Dictionary<string, object>;
+			if (values != null) {
+				Dictionary<string, object> renamed = new Dictionary<string, object>();
+				foreach (KeyValuePair<string, object> pair in values) {
+					System.Reflection.MemberInfo[] members = type.GetMember(pair.Key);
+					if (members.Length == 0 && type.GetMember("USEJSON_" + pair.Key).Length != 0) {
+						members = type.GetMember("USEJSON_" + pair.Key);
 					}
+					Type memberType = members.Length == 0 ? typeof(object) : members[0] is System.Reflection.PropertyInfo ? ((System.Reflection.PropertyInfo)members[0]).PropertyType : members[0] is System.Reflection.FieldInfo ? ((System.Reflection.FieldInfo)members[0]).FieldType : typeof(object);
+					renamed[members.Length == 0 ? pair.Key : members[0].Name] = RestorePrefixes(pair.Value, memberType);
+				}
+				return renamed;
+			}
+			System.Collections.IList list = node as System.Collections.IList;
+			if (list != null) {
+				Type element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : typeof(object);
+				for (int i = 0; i < list.Count; i++) {
+					list[i] = RestorePrefixes(list[i], element);
 				}
 			}
-			return System.Text.RegularExpressions.Regex.Replace(json, "\"([A-Za-z0-9_]+)\"(\\s*):", m => prefixedNames.Contains(m.Groups[1].Value) ? "\"USEJSON_" + m.Groups[1].Value + "\"" + m.Groups[2].Value + ":" : m.Value);
+			return node;
 		}
 
 		/// <summary>
@@ -1759,7 +1768,8 @@ namespace FenviNia {
 				if (typeof(T) == typeof(string)) {
 					return (T)(object)LastResponse;
 				}
-				return new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<T>(RestorePrefixes(LastResponse));
+				System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
+				return serializer.ConvertToType<T>(RestorePrefixes(serializer.DeserializeObject(LastResponse), typeof(T)));
 			} catch (Exception ex) {
 				error = ex.Message;
 				WriteLog("SendRequest " + url + ": " + ex.Message);
