@@ -18,7 +18,7 @@ namespace Cynero
 
 			// File.CreateText replaces any earlier log. This must run before PrintLine or HasTaxId,
 			// which use writer.
-			writer	= File.CreateText(AppDomain.CurrentDomain.BaseDirectory + "Cynero.Print.txt");
+			writer	= File.CreateText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cynero.Print.txt"));
 
 			return true;
 
@@ -28,6 +28,14 @@ namespace Cynero
 		{
 
 			writer.Close();
+
+			return true;
+
+		}
+
+		// The receipt is written line by line as it is built; there is no PrintDocument to print.
+		internal override bool	PrintReceipt()
+		{
 
 			return true;
 

@@ -1781,10 +1781,10 @@ namespace Iris
     {
       String ds = "";
       if (fi == FolderKind.Output)
-        ds = AppHelper.AppDirectory + "\\Txt\\" + "Salida";
+        ds = Path.Combine(AppHelper.AppDirectory, "Txt", "Salida");
 
       if (fi == FolderKind.Input)
-        ds = AppHelper.AppDirectory + "\\Txt\\" + "Entrada";
+        ds = Path.Combine(AppHelper.AppDirectory, "Txt", "Entrada");
 
       if (ds == "")
         AppHelper.ShowNotification("", true);

@@ -106,7 +106,7 @@ namespace FenviNia {
 		}
 
 		internal static string GetAppDirectory() {
-			return System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\";
+			return AppDirectory + "\\";
 		}
 
 		internal static string ReadTextOrEmpty(string path) {
@@ -1612,7 +1612,7 @@ namespace FenviNia {
 
 		internal static void WriteLog(string message) {
 			try {
-				string path = System.AppDomain.CurrentDomain.BaseDirectory + AppTitle + ".timeline";
+				string path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, AppTitle + ".timeline");
 				string userName = System.Environment.UserName;
 				string identity = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
 				System.IO.TextWriter writer = new System.IO.StreamWriter(path, true);
