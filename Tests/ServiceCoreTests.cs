@@ -18,7 +18,7 @@ static class Settings
 {
     internal static void Load(params string[] lines)
     {
-        File.WriteAllText(Path.Combine(AppHelper.GetAppDirectory(), ConfigForm.SettingsFileName), string.Join("\r\n", lines) + "\r\n");
+        File.WriteAllText(Path.Combine(AppHelper.AppDirectory, ConfigForm.SettingsFileName), string.Join("\r\n", lines) + "\r\n");
         ConfigForm.LoadSettings();
     }
 }

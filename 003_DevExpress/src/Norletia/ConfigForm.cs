@@ -41,7 +41,7 @@ namespace Norletia
      internal static void LoadSettings()
      {
       settings.Clear();
-      foreach (String line in FenviNia.AppHelper.ReadAppFile(SettingsFileName).Split('\n'))
+      foreach (String line in FenviNia.AppHelper.ReadTextOrEmpty(System.IO.Path.Combine(FenviNia.AppHelper.AppDirectory, SettingsFileName)).Split('\n'))
       {
         int eq = line.IndexOf('=');
         if (eq > 0)

@@ -24,10 +24,11 @@ namespace Cynero
 
 		}
 
+		// A control file (X, Z) opens no document, so there may be no writer to close.
 		internal override bool HasTaxId()
 		{
 
-			writer.Close();
+			writer?.Close();
 
 			return true;
 
