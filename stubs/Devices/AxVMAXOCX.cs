@@ -1,7 +1,5 @@
 // Stand-in for the ActiveX wrapper AxVMAXOCX (Vmax Venezuela, AxVMAX): an AxHost with only the
-// called members, on the plain fiscal printer FiscalDevice. Calls answer true when they worked;
-// amounts travel as text.
-using System.Globalization;
+// called members, on the plain fiscal printer FiscalDevice. Calls answer true when they worked.
 using System.Windows.Forms;
 using FiscalStandIn;
 
@@ -25,11 +23,9 @@ namespace AxVMAXOCX
 
         private bool Do(string call, params object[] args) { return device.Call(call, args); }
 
-        private static decimal Amount(string text)
-        {
-            decimal value;
-            return decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out value) ? value : 0;
-        }
+        // Quantities travel in thousandths, prices and amounts in hundredths (digits only).
+        private static decimal Quantity(string text) { return FiscalDevice.Number(text, 3); }
+        private static decimal Amount(string text) { return FiscalDevice.Number(text, 2); }
 
         public bool AbrirPuerto() { device.PortOpen = Do("AbrirPuerto", NPuerto); return device.PortOpen; }
         public bool CerrarPuerto() { device.PortOpen = false; return Do("CerrarPuerto"); }
@@ -58,14 +54,14 @@ namespace AxVMAXOCX
         public bool Item(ref string description, ref string quantity, ref string price, ref string tax, ref short count)
         {
             bool ok = Do("Item", description, quantity, price, tax, count);
-            if (ok) device.AddItem(Amount(quantity) * Amount(price));
+            if (ok) device.AddItem(Quantity(quantity) * Amount(price));
             return ok;
         }
 
         public bool ItemDev(ref string description, ref string quantity, ref string price, ref string tax, ref short count)
         {
             bool ok = Do("ItemDev", description, quantity, price, tax, count);
-            if (ok) device.AddItem(Amount(quantity) * Amount(price));
+            if (ok) device.AddItem(Quantity(quantity) * Amount(price));
             return ok;
         }
 

@@ -86,10 +86,10 @@ namespace VmaxCom
     {
         public VmaxComClass() : base("VmaxCom") { }
 
-        public uint AbrirPuerto(ushort port, uint baud) { return AbrirPuerto(port, (int)baud); }
-        public uint LineaCNF(string text, int a, int b, int c, int d) { return LineaCNF(text, a, b, c, d, false); }
-        public uint ComentarioCF(string text, int a, int b, int c, int d) { return ComentarioCF(text, a, b, c, d, false); }
-        public uint ItemCF(int kind, string description, string code, uint quantity, string unit, uint price, byte tax, string a, string b) { return ItemCF((ushort)kind, description, code, quantity, unit, price, tax, a, b); }
+        public uint AbrirPuerto(ushort port, uint baud) { return base.AbrirPuerto(port, (int)baud); }
+        public uint LineaCNF(string text, int a, int b, int c, int d) { return base.LineaCNF(text, a, b, c, d, false); }
+        public uint ComentarioCF(string text, int a, int b, int c, int d) { return base.ComentarioCF(text, a, b, c, d, false); }
+        public uint ItemCF(int kind, string description, string code, uint quantity, string unit, uint price, byte tax, string a, string b) { return base.ItemCF((ushort)kind, description, code, quantity, unit, price, tax, a, b); }
         public uint PagoCF(int kind, ushort code, string name, uint cents) { return base.PagoCF(kind, code, name, cents); }
     }
 }

@@ -4,6 +4,7 @@
 // fiscal-journal.txt in the program's folder. While a file fiscal-error.txt lies beside the
 // journal, every call fails and the device answers with its text ("paper out", "port closed").
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 
@@ -46,10 +47,16 @@ namespace FiscalStandIn
             }
         }
 
-        /// <summary>Writes the call to the journal; false when the device is in error.</summary>
+        private static readonly HashSet<string> printingCalls = new HashSet<string> {
+            "SendCmd", "SendCmdFel", "OpenReceipt", "OpenBon", "ReportDaily", "AbrirCF", "AbrirCF_2", "AbrirCNF", "AbrirDNF",
+            "ReporteX", "ReporteZ", "CierreDiario", "AbrirComprobanteFiscal", "AbrirComprobanteNoFiscal", "SendRequest", "Enviar" };
+
+        /// <summary>Writes the call to the journal; false when the device is in error for it.</summary>
         public bool Call(string call, params object[] args)
         {
             string error = Error;
+            if (!error.ToLower().Contains("port") && Open == DocumentKind.None && !printingCalls.Contains(call))
+                error = "";
             string[] texts = new string[args.Length];
             for (int i = 0; i < args.Length; i++)
                 texts[i] = Convert.ToString(args[i], CultureInfo.InvariantCulture);

@@ -9,7 +9,8 @@ namespace FiscalStandIn
     /// <summary>
     /// Interprets HKA commands: "jR"/"iR"/"jS"/"iS" open a document, "jF"/"iF" make it a credit
     /// note; an item is a rate character (' ' to '#', or "d"/"`" and a digit for credit and debit
-    /// notes) with price (10 digits, 2 decimals) and quantity (8 digits, 3 decimals); "2"+code+
+    /// notes) with price (10 digits, 2 decimals) and quantity (8 digits, 3 decimals), or in the
+    /// extended form "GF+"/"GC+", rate digit, price, "||", quantity, "||"; "2"+code+
     /// amount (2 decimals) pays; the document closes when paid, or with "101", "102" or "199";
     /// "7" cancels; "I0X"/"I0Z" print the X and Z reports; "800"/"80*"/"810" are the non-fiscal
     /// document.
@@ -48,6 +49,15 @@ namespace FiscalStandIn
                 if (Open != DocumentKind.None && Total > 0 && Paid >= Total) CloseDocument();
                 return true;
             }
+            if (cmd.StartsWith("GF+") || cmd.StartsWith("GC+"))
+            {
+                // Extended item: "GF+" (invoice) or "GC+" (credit note), rate digit, price "10,00",
+                // "||", quantity "2,000", "||", description.
+                string[] parts = cmd.Substring(4).Split(new[] { "||" }, StringSplitOptions.None);
+                if (Items == 0) Open = cmd[1] == 'C' ? DocumentKind.CreditNote : DocumentKind.Invoice;
+                AddItem(Number(parts[0].Replace(",", "."), 0) * Number(parts[1].Replace(",", "."), 0));
+                return true;
+            }
             int start = cmd.Length > 0 && " !\"#".IndexOf(cmd[0]) != -1 ? 1 : cmd.Length > 1 && (cmd[0] == 'd' || cmd[0] == '`') && char.IsDigit(cmd[1]) ? 2 : -1;
             if (start != -1 && cmd.Length >= start + 18)
             {
@@ -58,7 +68,14 @@ namespace FiscalStandIn
             return true;
         }
 
-        public int Status { get { return !PortOpen || Error != "" ? 0 : Open == DocumentKind.None ? 4 : 5; } }
+        public int Status { get { return !PortOpen ? 0 : Open == DocumentKind.None ? 4 : 5; } }
+
+        /// <summary>The last number of a kind; while a document of that kind is open, its own number.</summary>
+        public int Number(DocumentKind kind)
+        {
+            int last = kind == DocumentKind.Invoice ? LastInvoice : kind == DocumentKind.CreditNote ? LastCreditNote : LastDebitNote;
+            return Open == kind ? last + 1 : last;
+        }
     }
 }
 
@@ -128,7 +145,7 @@ namespace TfhkaNet.IF.PA
         public S1PrinterData GetS1PrinterData()
         {
             device.Call("GetS1PrinterData");
-            return new S1PrinterData { LastInvoiceNumber = FiscalDevice.LastInvoice, LastCreditNoteNumber = FiscalDevice.LastCreditNote, LastDebitNoteNumber = FiscalDevice.LastDebitNote, DailyClosureCounter = FiscalDevice.ZReports, RegisteredMachineNumber = FiscalDevice.SerialNumber, RUC = FiscalDevice.TaxId };
+            return new S1PrinterData { LastInvoiceNumber = device.Number(DocumentKind.Invoice), LastCreditNoteNumber = device.Number(DocumentKind.CreditNote), LastDebitNoteNumber = device.Number(DocumentKind.DebitNote), DailyClosureCounter = FiscalDevice.ZReports, RegisteredMachineNumber = FiscalDevice.SerialNumber, RUC = FiscalDevice.TaxId };
         }
 
         public S2PrinterData GetS2APrinterData()
@@ -174,7 +191,7 @@ namespace TfhkaNet.IF.VE
         public S1PrinterData GetS1PrinterData()
         {
             device.Call("GetS1PrinterData");
-            return new S1PrinterData { LastInvoiceNumber = FiscalDevice.LastInvoice, LastCreditNoteNumber = FiscalDevice.LastCreditNote, LastDebitNoteNumber = FiscalDevice.LastDebitNote, DailyClosureCounter = FiscalDevice.ZReports, RegisteredMachineNumber = FiscalDevice.SerialNumber, RIF = FiscalDevice.TaxId };
+            return new S1PrinterData { LastInvoiceNumber = device.Number(DocumentKind.Invoice), LastCreditNoteNumber = device.Number(DocumentKind.CreditNote), LastDebitNoteNumber = device.Number(DocumentKind.DebitNote), DailyClosureCounter = FiscalDevice.ZReports, RegisteredMachineNumber = FiscalDevice.SerialNumber, RIF = FiscalDevice.TaxId };
         }
 
         public S2PrinterData GetS2PrinterData()

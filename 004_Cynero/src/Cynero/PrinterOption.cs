@@ -6,11 +6,12 @@ namespace Cynero
     /// </summary>
     enum PrinterOption
     {
-        Invoice = 0, IG_BILL = Invoice, cp_Fac = Invoice, i_Invoice = Invoice, Factura = Invoice, TCF = Invoice, boleta = Invoice, Normal = Invoice,
-        CreditNote = 1, IG_CREDIT_NOTE = CreditNote, cp_Acr = CreditNote, i_CredNote = CreditNote, NotaCredito = CreditNote, nota_credito = CreditNote, Credito = CreditNote, Credit = CreditNote,
-        DebitNote = 2, IG_DEBIT_NOTE = DebitNote, cp_Deb = DebitNote, Debit = DebitNote,
-        NonFiscal = 3,
-        Z = 4,
+        // The zero value is the Z report (FiscalPrinterBase.PrintCopy sends "RZ" for it).
+        Z = 0,
+        Invoice = 1, IG_BILL = Invoice, cp_Fac = Invoice, i_Invoice = Invoice, Factura = Invoice, TCF = Invoice, boleta = Invoice, Normal = Invoice,
+        CreditNote = 2, IG_CREDIT_NOTE = CreditNote, cp_Acr = CreditNote, i_CredNote = CreditNote, NotaCredito = CreditNote, nota_credito = CreditNote, Credito = CreditNote, Credit = CreditNote,
+        DebitNote = 3, IG_DEBIT_NOTE = DebitNote, cp_Deb = DebitNote, Debit = DebitNote,
+        NonFiscal = 4,
         Duplicate = 5
     }
 

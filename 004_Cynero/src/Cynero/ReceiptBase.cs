@@ -99,16 +99,17 @@ namespace Cynero
             Tip,
             Change,
             Payment,
-            // Payment kinds; drivers name the same kind differently.
-            Cash, Efectivo = Cash, i_Cash = Cash, cash = Cash, Efe = Cash, EF = Cash, Din = Cash, CA = Cash,
-            Check, Cheques = Check, Cheque = Check, cheque = Check, i_Check = Check, cp_Cheque = Check, Che = Check, CH = Check, CD = Check,
-            Card, CreditCard = Card, TarjetaCredito = Card, cp_TarCre = Card, i_Card = Card, card = Card, TC = Card, CR = Card, cp_PosCredito = Card, i_FirstMP = Card, Credito = Card,
-            Debit, DebitCard = Debit, TarjetaDebito = Debit, cp_TarDeb = Debit, TD = Debit, Debito = Debit, debit = Debit, cp_PosDebito = Debit,
-            Transfer, Transferencia = Transfer, i_Transfer = Transfer, cp_Transf = Transfer, PagosElectronicos = Transfer, PagoMovil = Transfer, ED = Transfer,
+            // Payment kinds; drivers name the same kind differently (each alias placed by the code or
+            // label the driver gives it).
+            Cash, Efectivo = Cash, i_Cash = Cash, cash = Cash, Efe = Cash, EF = Cash, Din = Cash, CA = Cash, cp_TarCre = Cash,
+            Check, Cheques = Check, Cheque = Check, cheque = Check, i_Card = Check, cp_Transf = Check, Che = Check, CH = Check, CD = Check,
+            Card, CreditCard = Card, TarjetaCredito = Card, cp_TarDeb = Card, i_Check = Card, card = Card, TC = Card, CR = Card, Credito = Card,
+            Debit, DebitCard = Debit, TarjetaDebito = Debit, cp_Credito = Debit, TD = Debit, Debito = Debit, debit = Debit,
+            Transfer, Transferencia = Transfer, i_Transfer = Transfer, cp_Cheque = Transfer, Divisas = Transfer, ED = Transfer,
             Deposit, Abonos = Deposit, cp_Abono = Deposit, Account_deposit = Deposit, AP = Deposit, AddPago = Deposit,
-            Foreign, Divisas = Foreign, ForeignCurrency = Foreign,
-            Credit, OnAccount = Credit, cp_Credito = Credit, CxC = Credit, credit = Credit, Cue = Credit, Cre = Credit,
-            Other, Oth = Other, OT = Other, i_Ticket = Other, ValesDigitales = Other, GiftCard = Other, Puntos = Other, Food_bonus = Other, WeChat = Other, AlipayI = Other, Rap = Other, lease = Other, Documento_de_Donacion = Other,
+            Foreign, ForeignCurrency = Foreign, i_FirstMP = Foreign,
+            Credit, OnAccount = Credit, cp_PosDebito = Credit, PagoMovil = Credit, CxC = Credit, credit = Credit, Cue = Credit, Cre = Credit,
+            Other, Oth = Other, OT = Other, i_Ticket = Other, cp_PosCredito = Other, PagosElectronicos = Other, ValesDigitales = Other, GiftCard = Other, Puntos = Other, Food_bonus = Other, WeChat = Other, AlipayI = Other, Rap = Other, lease = Other, Documento_de_Donacion = Other,
             Credit_note, Nota_de_Credito = Credit_note, NCr = Credit_note,
             // Kinds some providers tell apart from the ones above.
             Voucher, P2P, NoPayment

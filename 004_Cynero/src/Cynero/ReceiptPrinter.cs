@@ -79,7 +79,7 @@ namespace Cynero
         internal ReceiptPrinter(ReceiptBase _proxyPrinter) {
             if(Norletia.ConfigForm.IsFlagSet("useBanescoPrinter")) {
                 proxyPrinter = new PanamaFiscalInvoicer();
-            }
+            } else
             proxyPrinter = _proxyPrinter;
             printerNameOverride = "";
             copyCountOverride = 0;
