@@ -103,7 +103,7 @@ public class FiscalModelTests
         {
             Item[] items = { Line("P001", "SIETE", "10.00", "2", "0.00", "7"), Line("P002", "EXENTO", "5.00", "1", "0.00", "0") };
             device.Folder.Process("FACTURA0005.txt", Invoice("FAC-5", "00000005", "CLIENTE", items, "*1.00", "25.40", "TARJETA", "10.00", "EFECTIVO", "15.40"));
-            string calls = device.Calls;
+            string calls = device.Calls, number = device.Folder.Status("FACTURA0005.TXT")[2].PadLeft(7, '0');
 
             // Rate character ' ' + index (7 % is the first rate), price in 10 digits, quantity in 8.
             Assert.Contains("SendCmd(!000000100000002000P001 SIETE)", calls);
@@ -113,7 +113,7 @@ public class FiscalModelTests
             Assert.Contains("SendCmd(209000000000960)", calls);
             Assert.Contains("SendCmd(205000000001540)", calls);
             // doCopy reprints the invoice by its number.
-            Assert.Contains("SendCmd(RF00000010000001)", calls);
+            Assert.Contains("SendCmd(RF" + number + number + ")", calls);
         }
     }
 
