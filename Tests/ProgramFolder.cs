@@ -17,7 +17,10 @@ sealed class ProgramFolder : IDisposable
 
     internal ProgramFolder(params string[] settings)
     {
-        foreach (string dir in new[] { "Txt/Salida", "Txt/Entrada", "TXT/SALIDA", "TXT/ENTRADA" })
+        Directory.CreateDirectory(Root);
+        foreach (string data in new[] { "ubicaciones.dat", "colombia_data.txt", "UnidMedida.csv" })
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, data), Path.Combine(Root, data));
+        foreach (string dir in new[] { "Txt/Salida", "Txt/Entrada", "TXT/SALIDA", "TXT/ENTRADA", "Info" })
             Directory.CreateDirectory(Path.Combine(Root, dir));
         AppHelper.AppDirectory = Root;
         AppHelper.IsServiceMode = AppHelper.SilentMode = true;
@@ -91,6 +94,18 @@ static class InvoiceFile
     {
         return new[] { "RIF", "J-12345678-9", "CLIENTE", customer, "FECHA", "15/03/2024 10:30", "DIRECCION", "CALLE 1", "CIUDAD", "TELEFONO", "0212-5550000",
             "CORRELATIVO", control, "ORDEN DE COMPRA", "OC-77", "L", "", "VENDEDOR", "V01" }
+            .Concat(Items(items)).Concat(Tail(discount, total, payments, "0.00", id)).ToArray();
+    }
+
+    /// <summary>
+    /// A document for an electronic model (any kind): tax regime (line 5), e-mail (line 7), the
+    /// location code (line 14, one of ubicaciones.dat) and the date with its time (line 22) in the
+    /// head; items from line 25. Payment names carry a two-digit code ("06EFECTIVO").
+    /// </summary>
+    internal static string[] Electronic(string id, string control, string customer, Item[] items, string discount, string total, params string[] payments)
+    {
+        return new[] { "RUC", "155555555-2-2020", "CLIENTE", customer, "REGIMEN", "01-2", "EMAIL", "cliente@example.test", "X", "", "DIRECCION", "CALLE 1", "CIUDAD",
+            "UBICACION", "8-8-1", "TELEFONO", "66666666", "CORRELATIVO", control, "OC", "OC-77", "FECHA", "15/03/2024 10:30", "VENDEDOR", "V01" }
             .Concat(Items(items)).Concat(Tail(discount, total, payments, "0.00", id)).ToArray();
     }
 

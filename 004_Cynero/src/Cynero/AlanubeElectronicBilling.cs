@@ -19,6 +19,7 @@ namespace Cynero
 
         internal AlanubeElectronicBilling()
         {
+            this.document = new DorriNix.NubeRoot() { Items = new List<DorriNix.NubeItem>(), totals = new DorriNix.NubeTotals() { paymentMethods = new List<DorriNix.NubePaymentMethod>() }, information = new DorriNix.NubeInformation() };
         }
 
         internal override string ReadInput()
@@ -173,7 +174,7 @@ namespace Cynero
                
 
                 string xml = _Web.DownloadString(alanube_result.document.xml);
-                this.any = FenviNia.AppHelper.ExtractBetween(xml, "<dQRCode>", "</dQRCode>");
+                this.AuthorizationCode = FenviNia.AppHelper.ExtractBetween(xml, "<dQRCode>", "</dQRCode>");
 
                 return true;
 

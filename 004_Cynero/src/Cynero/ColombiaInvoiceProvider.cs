@@ -535,7 +535,7 @@ namespace Cynero
                 if (result.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.StatusCode == "00")
                 {
                     Sequence = (invoice.USEJSON_prefix == null ? "" : invoice.USEJSON_prefix) + invoice.USEJSON_number;
-                    any = (result.cuds == null ? (result.cufe == null ? result.cude : result.cufe) : result.cuds);
+                    AuthorizationCode = (result.cuds == null ? (result.cufe == null ? result.cude : result.cufe) : result.cuds);
                 }
                 else
                 {
@@ -544,7 +544,7 @@ namespace Cynero
                     return false;
                 }
                 FenviNia.AppHelper.WriteLog(Sequence);
-                FenviNia.AppHelper.WriteLog(any);
+                FenviNia.AppHelper.WriteLog(AuthorizationCode);
 
                 return true;
 

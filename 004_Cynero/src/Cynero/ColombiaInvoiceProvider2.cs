@@ -438,7 +438,7 @@ namespace Cynero
                 {
                     FenviNia.AppHelper.WriteLog("Selecta441");
                     Sequence = document.document.number;
-                    any = document.document.uuid;
+                    AuthorizationCode = document.document.uuid;
 
                     if (Terminal == "") Terminal = "no@definido";
 
@@ -461,10 +461,10 @@ namespace Cynero
                     FenviNia.AppHelper.WriteLog("Selecta44");
                     Sequence = result.document.number;
                     FenviNia.AppHelper.WriteLog("Selecta443");
-                    any = result.document.uuid;
+                    AuthorizationCode = result.document.uuid;
                 }
                 FenviNia.AppHelper.WriteLog(Sequence);
-                FenviNia.AppHelper.WriteLog(any);
+                FenviNia.AppHelper.WriteLog(AuthorizationCode);
                 return true;
             }
             catch (Exception ex)

@@ -485,7 +485,7 @@ namespace Cynero
                     if (facturaColombiaSyncroResult.ResponseDian.Envelope.Body.SendBillSyncResponse == null || facturaColombiaSyncroResult.ResponseDian.Envelope.Body.SendBillSyncResponse.SendBillSyncResult.StatusCode == "00")
                     {
                         this.Sequence = this.invoice.USEJSON_prefix + this.invoice.USEJSON_number;
-                        this.any = ((facturaColombiaSyncroResult.cufe == null) ? facturaColombiaSyncroResult.cude : facturaColombiaSyncroResult.cufe);
+                        this.AuthorizationCode = ((facturaColombiaSyncroResult.cufe == null) ? facturaColombiaSyncroResult.cude : facturaColombiaSyncroResult.cufe);
                     }
                     else
                     {
@@ -497,7 +497,7 @@ namespace Cynero
                         return result;
                     }
                     AppHelper.WriteLog("docNumber: " + this.Sequence);
-                    AppHelper.WriteLog("docQR: " + this.any);
+                    AppHelper.WriteLog("docQR: " + this.AuthorizationCode);
                     result = true;
                 }
             }

@@ -728,7 +728,7 @@ namespace Cynero
                                 Reference = response.TRACKID;
                                 CreatedAt = DateTime.ParseExact(response.FECHA_DE_CERTIFICACION, "M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
                                 lastError = "";
-                                any = response.LINK_CONSULTA_DGII;
+                                AuthorizationCode = response.LINK_CONSULTA_DGII;
                                 recovered = true;
                             }
                         }
@@ -744,14 +744,14 @@ namespace Cynero
                     {
                         FenviNia.AppHelper.WriteLog("readec");
                         Sequence = result.suggestedFileName;
-                        any = result.USEJSON_url;
+                        AuthorizationCode = result.USEJSON_url;
                         CreatedAt = result.issuedTimeStamp;
                         Reference = result.authNumber;
                     }
-                    graphicBuilder.addFinalData(Sequence, any, Reference, "", CreatedAt, "");
+                    graphicBuilder.addFinalData(Sequence, AuthorizationCode, Reference, "", CreatedAt, "");
                     graphicBuilder.createFinalFile(Customer);
                     FenviNia.AppHelper.WriteLog("DF NUM: " + Sequence);
-                    FenviNia.AppHelper.WriteLog("DF LQR: " + any);
+                    FenviNia.AppHelper.WriteLog("DF LQR: " + AuthorizationCode);
                     return true;
                 }
             }
@@ -1128,7 +1128,7 @@ namespace Cynero
                                     if (response != null)
                                     {
                                         cufe = response.CUFE;
-                                        protocol = any = FenviNia.AppHelper.DecodeBase64(response.DTE);
+                                        protocol = AuthorizationCode = FenviNia.AppHelper.DecodeBase64(response.DTE);
                                         protocol = FenviNia.AppHelper.ExtractBetween(protocol, "<dProtAut>", "</dProtAut>");
                                         certifiedAt = DateTime.ParseExact(response.FECHA_DE_CERTIFICACION, "M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
                                         errorText = "";

@@ -467,7 +467,7 @@ namespace Cynero
                 // Keeps the CUFE, QR, authorization protocol number and the DGI receipt date on
                 // the receipt.
                 this.Sequence = enviarResponse.cufe;
-                this.any = enviarResponse.qr;
+                this.AuthorizationCode = enviarResponse.qr;
                 this.Reference = enviarResponse.nroProtocoloAutorizacion;
                 this.CreatedAt = ReceiptPrinter.ParseTimestamp(enviarResponse.fechaRecepcionDGI);
                 return true;

@@ -782,7 +782,7 @@ namespace Cynero
                                 if (res != null)
                                 {
                                     cufe = res.CUFE;
-                                    aut = any = AppHelper.DecodeBase64(res.DTE);
+                                    aut = AuthorizationCode = AppHelper.DecodeBase64(res.DTE);
                                     aut = AppHelper.ExtractBetween(aut, "<dProtAut>", "</dProtAut>");
                                     // Only this exact invariant format is accepted. Any other
                                     // throws, and the outer catch then stops the remaining files.
@@ -911,7 +911,7 @@ namespace Cynero
                             if (resp != null)
                             {
                                 cufe = resp.CUFE;
-                                Reference = any = AppHelper.DecodeBase64(resp.DTE);
+                                Reference = AuthorizationCode = AppHelper.DecodeBase64(resp.DTE);
                                 Reference = AppHelper.ExtractBetween(Reference, "<dProtAut>", "</dProtAut>");
                                 CreatedAt =
                                     DateTime.ParseExact(resp.FECHA_DE_CERTIFICACION, "M/d/yyyy h:mm:ss tt",
@@ -1123,7 +1123,7 @@ namespace Cynero
                         // both Sequence and Reference, the CDATA text into urlQR, and the current
                         // time into CreatedAt. IsTaxIncluded = true marks the result as
                         // offline-generated.
-                        if (!GenerateOffline(iidn, logErrorNB, ref LastMessage, ref Sequence, ref Reference, ref any, ref CreatedAt))
+                        if (!GenerateOffline(iidn, logErrorNB, ref LastMessage, ref Sequence, ref Reference, ref AuthorizationCode, ref CreatedAt))
                             return false;
                         IsTaxIncluded = true;
                         finished = true;
@@ -1135,7 +1135,7 @@ namespace Cynero
                     if (System.IO.File.Exists(AppHelper.AppDirectory + @"\forceResult"))
                     {
                         Sequence = "0120000000000-000-00000-0000002023122700000000030010126764785344";
-                        any = "https://dgi-fep.mef.gob.pa/Consultas/FacturasPorQR?chFE=FE0120000000000-0-000000-0000002024011800000000000010100000000000&iAmb=1&digestValue=DIGEST_PLACEHOLDER&jwt=JWT_PLACEHOLDER";
+                        AuthorizationCode = "https://dgi-fep.mef.gob.pa/Consultas/FacturasPorQR?chFE=FE0120000000000-0-000000-0000002024011800000000000010100000000000&iAmb=1&digestValue=DIGEST_PLACEHOLDER&jwt=JWT_PLACEHOLDER";
                         CreatedAt = DateTime.Now;
                         Reference = "20048746734646446";
                         finished = true;
@@ -1233,13 +1233,13 @@ namespace Cynero
                             if (res != null)
                             {
                                 Sequence = res.CUFE;
-                                Reference = any = AppHelper.DecodeBase64(res.DTE);
+                                Reference = AuthorizationCode = AppHelper.DecodeBase64(res.DTE);
                                 CreatedAt = DateTime.ParseExact(res.FECHA_DE_CERTIFICACION, "M/d/yyyy h:mm:ss tt",
                                     System.Globalization.CultureInfo.InvariantCulture);
                                 LastMessage = "";
                                 // The decoded document is XML. The QR link sits inside a CDATA
                                 // section and may keep escaped ampersands.
-                                any = AppHelper.ExtractBetween(any, "CDATA[", "]]").Replace("&amp;", "&");
+                                AuthorizationCode = AppHelper.ExtractBetween(AuthorizationCode, "CDATA[", "]]").Replace("&amp;", "&");
                                 Reference = AppHelper.ExtractBetween(Reference, "<dProtAut>", "</dProtAut>");
                                 recovered = true;
                             }
@@ -1254,7 +1254,7 @@ namespace Cynero
                     else
                     {
                         Sequence = resp.authNumber;
-                        any = resp.USEJSON_url;
+                        AuthorizationCode = resp.USEJSON_url;
                         CreatedAt = resp.enrolledTimeStamp;
                         Reference = resp.additionalInfo.ProtocoloAutorizacion;
                     }
@@ -1262,15 +1262,15 @@ namespace Cynero
 
                 // The link can arrive XML-escaped from any path, so it is unescaped once here
                 // before printing.
-                any = any.Replace("&amp;", "&");
+                AuthorizationCode = AuthorizationCode.Replace("&amp;", "&");
 
-                graphicBuilder.addFinalData(Sequence, any, Reference, elecType == PrinterStatus.Ext ? "Extranjero" : 
+                graphicBuilder.addFinalData(Sequence, AuthorizationCode, Reference, elecType == PrinterStatus.Ext ? "Extranjero" : 
                     (elecType == PrinterStatus.Gob ? "Gobierno" : 
                     (elecType == PrinterStatus.Jur ? "Contribuyente Jurídico" :
                         (elecType == PrinterStatus.Nat ? "Contribuyente Natural" : "Consumidor Final"))), CreatedAt, dinfo.Value);
                 graphicBuilder.createFinalFile(Customer);
                 AppHelper.WriteLog("DF NUM: " + Sequence);
-                AppHelper.WriteLog("DF LQR: " + any);
+                AppHelper.WriteLog("DF LQR: " + AuthorizationCode);
 
                 return true;
             }

@@ -634,7 +634,7 @@ namespace Cynero
                 // These returned values (CUFE, QR, authorization number and reception date) are
                 // what identify the authorized document afterwards.
                 Sequence = response.cufe;
-                any = response.qr;
+                AuthorizationCode = response.qr;
                 Reference = response.nroProtocoloAutorizacion;
                 CreatedAt = ReceiptPrinter.ParseTimestamp(response.fechaRecepcionDGI);
 

@@ -656,7 +656,7 @@ namespace Cynero
                         return false;
                     }
                     Sequence = FenviNia.AppHelper.ExtractBetween(FenviNia.AppHelper.LastCommandOutput, "\r\nCufe: ", "\r\n");
-                    any = FenviNia.AppHelper.ExtractBetween(FenviNia.AppHelper.LastCommandOutput, "\nQr: ", "\r\n");
+                    AuthorizationCode = FenviNia.AppHelper.ExtractBetween(FenviNia.AppHelper.LastCommandOutput, "\nQr: ", "\r\n");
                     Reference = FenviNia.AppHelper.ExtractBetween(FenviNia.AppHelper.LastCommandOutput, "NroProtAutorizacion: ", "\r\n");
                     // In this path the creation time is local. The web-service path uses the
                     // reception time returned by the service.
@@ -675,7 +675,7 @@ namespace Cynero
                 FenviNia.AppHelper.WriteLog(response.qr ?? "");
                 FenviNia.AppHelper.WriteLog(response.nroProtocoloAutorizacion ?? "");
                 FenviNia.AppHelper.WriteLog(response.fechaRecepcionDGI ?? "");
-                Sequence = response.cufe; any = response.qr; Reference = response.nroProtocoloAutorizacion; CreatedAt = ReceiptPrinter.ParseTimestamp(response.fechaRecepcionDGI);
+                Sequence = response.cufe; AuthorizationCode = response.qr; Reference = response.nroProtocoloAutorizacion; CreatedAt = ReceiptPrinter.ParseTimestamp(response.fechaRecepcionDGI);
 
             }
             catch (Exception ex)

@@ -66,7 +66,7 @@ namespace Cynero
             inv.invoice.emissionType = "01";
             inv.invoice.senEmail = 1;
             inv.invoice.USEJSON_print = 1;
-            inv.invoice.QrCode = any;
+            inv.invoice.QrCode = AuthorizationCode;
             inv.invoice.Cufe = Sequence;
             inv.invoice.protocolAuth = Reference;
             // CreatedAt is written without its own offset and a fixed -05:00 is appended. Emission

@@ -68,13 +68,12 @@ namespace Cynero
         internal List<string> BodyLines = new List<string>();
         internal bool HasFooterLine = false;
         internal bool PricesIncludeTax = false;
+        // QR (consultation) text of an electronic document, as the service handed it back.
         internal string AuthorizationCode = "";
         internal List<string> FooterLines = new List<string>();
         internal string ClientName = "";
         internal string ClientId = "";
         internal string ClientTaxId = "";
-        // QR text of an electronic document, as the service handed it back.
-        internal string any = "";
         internal TaxAccumulator Settings;
         internal bool ShouldShowValues()
         {

@@ -662,21 +662,21 @@ namespace Cynero
                     // UrlQRCode arrives as Base64 of UTF-8 text. Invalid Base64 throws into the
                     // catch below.
                     var qrBytes = Convert.FromBase64String(resp.InformacionAdicional.UrlQRCode);
-                    any = Encoding.UTF8.GetString(qrBytes);
+                    AuthorizationCode = Encoding.UTF8.GetString(qrBytes);
                 }
                 else
                 {
-                    any = "";
+                    AuthorizationCode = "";
                 }
 
                 Reference = resp.NumeroAutorizacion;
                 CreatedAt = resp.FechaAutorizacion;
 
-                graphicBuilder.addFinalData(Sequence, any, Reference, "", CreatedAt, "");
+                graphicBuilder.addFinalData(Sequence, AuthorizationCode, Reference, "", CreatedAt, "");
                 graphicBuilder.createFinalFile(Customer);
 
                 AppHelper.WriteLog("SATCOM NUM: " + Sequence);
-                AppHelper.WriteLog("SATCOM LQR: " + any);
+                AppHelper.WriteLog("SATCOM LQR: " + AuthorizationCode);
 
                 return true;
             }

@@ -557,7 +557,7 @@ namespace Cynero
 					// Uses the "control::document" form. SaveReceipt splits an affected invoice on
 					// "::" and keeps the part after it.
 					Sequence = tKVenRootResultado.resultado.numeroControl + "::" + tKVenRootResultado.resultado.numeroDocumento;
-					any = tKVenRootResultado.resultado.urlConsulta;
+					AuthorizationCode = tKVenRootResultado.resultado.urlConsulta;
 					Reference = tKVenRootResultado.resultado.numeroControl;
 					// The service's date and time must match this 12-hour pattern. A mismatch
 					// throws, and the catch below turns it into a failed send.

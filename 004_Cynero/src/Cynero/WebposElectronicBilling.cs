@@ -267,7 +267,7 @@ namespace Cynero
 
 
                 this.Sequence = result.cufe;
-                this.any = result.qrContent;
+                this.AuthorizationCode = result.qrContent;
                 this.Reference = result.authNumber;
                 this.CreatedAt = result.authDate;
 

@@ -1692,6 +1692,9 @@ namespace FenviNia {
 					if (members.Length == 0 && type.GetMember("USEJSON_" + pair.Key).Length != 0) {
 						members = type.GetMember("USEJSON_" + pair.Key);
 					}
+					if (pair.Value is System.Collections.IList && type.GetMember("USEJSON_ARR" + pair.Key).Length != 0) {
+						members = type.GetMember("USEJSON_ARR" + pair.Key);
+					}
 					Type memberType = members.Length == 0 ? typeof(object) : members[0] is System.Reflection.PropertyInfo ? ((System.Reflection.PropertyInfo)members[0]).PropertyType : members[0] is System.Reflection.FieldInfo ? ((System.Reflection.FieldInfo)members[0]).FieldType : typeof(object);
 					renamed[members.Length == 0 ? pair.Key : members[0].Name] = RestorePrefixes(pair.Value, memberType);
 				}
@@ -1769,7 +1772,7 @@ namespace FenviNia {
 					return (T)(object)LastResponse;
 				}
 				System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-				return serializer.ConvertToType<T>(RestorePrefixes(serializer.DeserializeObject(LastResponse), typeof(T)));
+				return serializer.Deserialize<T>(serializer.Serialize(RestorePrefixes(serializer.DeserializeObject(LastResponse), typeof(T))));
 			} catch (Exception ex) {
 				error = ex.Message;
 				WriteLog("SendRequest " + url + ": " + ex.Message);

@@ -1,0 +1,53 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+using static InvoiceFile;
+
+public class EInvoiceTests
+{
+    /// <summary>Sends the sample electronic invoice with the model through the local service stand-in and reads the status file.</summary>
+    static string[] Send(string model, string location)
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = new ProgramFolder("configPrinter=" + model, "configPort=COM1", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw",
+            "elecDigiFacTaxID=155555555-2-2020", "elecDigiFacCodUbi=" + (model.Contains("Dominicana") ? "010203" : "8-8-1"), "elecDigiFacAddress=CALLE 1", "elecDigiFacName=EMPRESA",
+            "elecColToken=ctok", "elecDemo=1", "elecSucursal=0001", "elecSucursalPunto=001", "elecColFix=SETP", "elecColAuth=18760000001"))
+        {
+            string[] invoice = Electronic("FAC-0001", "00000001", "CLIENTE DE PRUEBA", new[] { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") }, "0.00", "21.40", "06EFECTIVO", "21.40");
+            invoice[14] = location;
+            folder.Process("FACTURA0001.txt", invoice);
+            return folder.Status("FACTURA0001.TXT");
+        }
+    }
+
+    [Theory]
+    [InlineData("EBI Electrónica", "8-8-1")]
+    [InlineData("TFHKA Electrónica", "8-8-1")]
+    [InlineData("Factura Facil", "8-8-1")]
+    [InlineData("DigiFac Panama", "8-8-1")]
+    [InlineData("DigiFac Dominicana", "01-010203")]
+    [InlineData("TFHKA Digital (VE)", "8-8-1")]
+    [InlineData("SATCOM", "8-8-1")]
+    [InlineData("Fc. Elec. WEBPOS", "8-8-1")]
+    [InlineData("FELCOLOMBIA", "11001")]
+    [InlineData("LORRINIX PROPIA", "11001")]
+    [InlineData("Fc. Elec. Colombia", "8-8-1")]
+    public void InvoiceIsSentAndTheStatusCarriesTheServiceAnswer(string model, string location)
+    {
+        string[] status = Send(model, location);
+
+        Assert.Equal("FAC-0001", status[0]);
+        Assert.NotEqual("ERROR", status[2]);
+        // The stand-in derives the CUFE from the document it got; it comes back as the sequence, the QR or the authorization.
+        Assert.Contains(status, line => Regex.IsMatch(line, "FE[0-9A-F]{38}"));
+    }
+
+    [Fact]
+    public void DocumentTheServiceRejectsEndsAsErrorWithItsMessage()
+    {
+        // A La Nube's document has no receiver: the service names the missing field.
+        string[] status = Send("A La Nube Panama", "8-8-1");
+
+        Assert.Equal(new[] { "FAC-0001", "00000001", "ERROR", "EL CAMPO RECEIVER ES REQUERIDO" }, status.Take(4));
+    }
+}
