@@ -19,7 +19,7 @@ namespace Taumas
         {
             bool createdNew;
             new Mutex(true, "Manager-EvbevioInstaller", out createdNew);
-            if (!createdNew)
+            if (createdNew)
             {
                 InitializeComponent();
             }

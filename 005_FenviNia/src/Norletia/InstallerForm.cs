@@ -759,6 +759,10 @@ namespace Norletia
         }
         boxPort.Items.Clear();
         foreach (string current in SerialPort.GetPortNames()) {
+            boxPort.Items.Add(current);
+            if (current == lastPort) {
+                boxPort.SelectedItem = current;
+            }
         }
         txtPrinter.Text = text;
     }

@@ -10,8 +10,12 @@ namespace DorriNix.Welmevex {
     [WebServiceBinding(Name = "WelmevexSoap", Namespace = "http://tempuri.org/")]
     public class Welmevex : SoapHttpClientProtocol {
 
+        // Read before the first proxy is made: under Mono the base class puts System.Web's
+        // configuration in place of the program's .config.
+        static readonly string ServiceUrl = System.Configuration.ConfigurationManager.AppSettings["WelmevexUrl"] ?? "http://localhost/Welmevex.asmx";
+
         public Welmevex() {
-            this.Url = System.Configuration.ConfigurationManager.AppSettings["WelmevexUrl"] ?? "http://localhost/Welmevex.asmx";
+            this.Url = ServiceUrl;
         }
 
         [SoapDocumentMethod("http://tempuri.org/GetUserInfoWithPassword", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using FenviNia;
+using Norletia;
+using Xunit;
+
+public class InstallerFormTests
+{
+    static T Get<T>(InstallerForm form, string field) { return (T)typeof(InstallerForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form); }
+
+    static void Click(InstallerForm form, string handler) { typeof(InstallerForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty }); }
+
+    /// <summary>The form as the installer's start makes it (its OCX registration through the regsvr32 stand-in); messages go to the log.</summary>
+    static InstallerForm Form()
+    {
+        string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Regsvr32"));
+        Environment.SetEnvironmentVariable("PATH", stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
+        AppHelper.AppDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
+        AppHelper.SilentMode = true;
+        return new InstallerForm();
+    }
+
+    [Fact]
+    public void LoginIsRefusedByTheLicenceServiceAndInstallStaysDisabled()
+    {
+        // Mono's SOAP client puts System.Web's configuration in place of the program's; the other
+        // tests of this process (the service's WCF endpoint) get the program's back afterwards.
+        FieldInfo configSystem = Type.GetType("System.Configuration.ConfigurationManager, System.Configuration, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a").GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+        object programConfig = configSystem.GetValue(null);
+        try { Login(); } finally { configSystem.SetValue(null, programConfig); }
+    }
+
+    static void Login()
+    {
+        using (new LicenceServer(8090))
+        using (InstallerForm form = Form())
+        {
+            Get<TextBox>(form, "txtLicUser").Text = "usuario";
+            Get<TextBox>(form, "txtLicPassword").Text = "clave";
+            Click(form, "OnLoginClick");
+
+            Assert.False(Get<Button>(form, "btnInstall").Enabled);
+            Assert.Contains("ERROR: Usuario no encontrado o contraseña inválida. Contacte el administrador", File.ReadAllText(ProgramFolder.LogFile));
+            Assert.Equal("", InstallerForm.RequestLicenseKey("EMPRESA", "COMPRADOR", "155555555-2-2020", "6666", "a@b.test", "", "NIX-1", "1507", DateTime.MinValue, 365, true));
+            Assert.Equal(-1, InstallerForm.CheckSfl("NIX-1"));
+        }
+    }
+
+    [Fact]
+    public void DetectReadsTheVersionOfTheStandInPrinter()
+    {
+        using (InstallerForm form = Form())
+        {
+            Get<ComboBox>(form, "boxClass").SelectedItem = "Bematech";
+            Click(form, "OnDetectPrinterClick");
+
+            Assert.NotEqual("", Get<TextBox>(form, "txtPrinter").Text);
+        }
+    }
+
+    [Fact]
+    public void EncodedNumberGivesTheDaysOfItsFirstDivisorFrom11To19()
+    {
+        MethodInfo decode = typeof(InstallerForm).GetMethod("DecodeValue", BindingFlags.NonPublic | BindingFlags.Static);
+
+        Assert.Equal(365, decode.Invoke(null, new object[] { 4015 }));
+        Assert.Equal(10, decode.Invoke(null, new object[] { 190 }));
+        Assert.Equal(-1, decode.Invoke(null, new object[] { 23 }));
+    }
+
+    [Fact]
+    public void ServiceInstallerAddsItsInstallersOnItsFirstRun()
+    {
+        Assert.Equal(2, new Taumas.ManagerInstaller().Installers.Count);
+    }
+}
