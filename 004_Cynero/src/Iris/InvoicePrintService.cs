@@ -1769,7 +1769,8 @@ namespace Iris
     /// <returns>Ordered array of files</returns>
     private static FileInfo[] GetFilesByCreation(DirectoryInfo di)
     {
-      return di.GetFiles("*.txt").OrderBy(f => f.CreationTime).ToArray();
+      // The extension in any case, as Windows matches "*.txt" (Mono matches patterns by case).
+      return di.GetFiles().Where(f => f.Extension.Equals(".txt", StringComparison.OrdinalIgnoreCase)).OrderBy(f => f.CreationTime).ToArray();
     }
 
     /// <summary>

@@ -10,9 +10,15 @@ namespace DorriNix.Welmevex {
     [WebServiceBinding(Name = "WelmevexSoap", Namespace = "http://tempuri.org/")]
     public class Welmevex : SoapHttpClientProtocol {
 
-        // Read before the first proxy is made: under Mono the base class puts System.Web's
-        // configuration in place of the program's .config.
-        static readonly string ServiceUrl = System.Configuration.ConfigurationManager.AppSettings["WelmevexUrl"] ?? "http://localhost/Welmevex.asmx";
+        // Read from the program's .config file itself: under Mono, once System.Web is in use (the
+        // SOAP client, the JSON serializer), its configuration stands in for ConfigurationManager's.
+        static readonly string ServiceUrl = ReadServiceUrl();
+
+        static string ReadServiceUrl() {
+            string file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+            System.Xml.Linq.XElement setting = !System.IO.File.Exists(file) ? null : System.Linq.Enumerable.FirstOrDefault(System.Xml.Linq.XDocument.Load(file).Descendants("add"), e => (string)e.Attribute("key") == "WelmevexUrl");
+            return setting == null ? "http://localhost/Welmevex.asmx" : (string)setting.Attribute("value");
+        }
 
         public Welmevex() {
             this.Url = ServiceUrl;
