@@ -1070,11 +1070,12 @@ namespace Iris
       try
       {
         SmtpClient sc = new SmtpClient();
-        sc.Host = "smtp.mail.yahoo.com";
+        sc.Host = ConfigForm.GetSetting("smtpHost") == "" ? "smtp.mail.yahoo.com" : ConfigForm.GetSetting("smtpHost");
         sc.Port = 587;
         sc.DeliveryMethod = SmtpDeliveryMethod.Network;
         sc.UseDefaultCredentials = false;
         MailMessage mm = new MailMessage();
+        mm.From = new MailAddress(ConfigForm.GetSetting("smtpSender"));
         string[] toAdd = AppHelper.SplitNonEmpty(ou.Title, ";");
         foreach (var s in toAdd)
         {
