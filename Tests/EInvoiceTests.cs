@@ -50,4 +50,18 @@ public class EInvoiceTests
 
         Assert.Equal(new[] { "FAC-0001", "00000001", "ERROR", "EL CAMPO RECEIVER ES REQUERIDO" }, status.Take(4));
     }
+
+    [Fact]
+    public void RucLookUpIsAnsweredByTheServiceIntoRucResult()
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = new ProgramFolder("configPrinter=EBI Electrónica", "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw", "elecDemo=1"))
+        {
+            new Iris.InvoicePrintService().WriteRucResult("155555555-2-2020");
+
+            string[] answer = System.IO.File.ReadAllText(System.IO.Path.Combine(folder.Root, "Txt/RUCResult")).Split('|');
+            Assert.Equal(new[] { "OK", "N", "155555555-2-2020" }, answer.Take(3));
+            Assert.Equal("CONTRIBUYENTE 155555555-2-2020", answer[4]);
+        }
+    }
 }

@@ -49,6 +49,26 @@ public class InstallerFormTests
     }
 
     [Fact]
+    public void UpdateOpensTheDatabaseOfItsFolderAndStopsAtTheLicenceLibrary()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "update-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "LansatoADM.ini"), "MSSQL=127.0.0.1,EVBEVIO,sa,clave\r\n");
+        File.WriteAllText(Path.Combine(folder, "Manager-Evbevio.sx"), "");
+        using (new TdsServer(1433, Path.Combine(folder, "evbevio.db")))
+        using (InstallerForm form = Form())
+        {
+            Get<TextBox>(form, "txtFolder").Text = folder;
+            Click(form, "OnInstallClick");
+
+            // The connection opened; CFXSU gives no device query, so the licence is refused.
+            Assert.Equal("ERROR", AppHelper.CompanyCode);
+            System.Data.SqlClient.SqlConnection.ClearAllPools();
+        }
+        Directory.Delete(folder, true);
+    }
+
+    [Fact]
     public void DetectReadsTheVersionOfTheStandInPrinter()
     {
         using (InstallerForm form = Form())

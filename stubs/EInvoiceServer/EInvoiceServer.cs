@@ -228,7 +228,7 @@ public class EInvoiceServer : IDisposable
             string ruc = Field(envelope, "ruc"), kind = Field(envelope, "tipoRuc");
             result = "<ConsultarRucDVResponse xmlns=\"http://tempuri.org/\"><ConsultarRucDVResult xmlns:a=\"http://schemas.datacontract.org/2004/07/Services.Response\">"
                 + (ruc == "" ? "<a:codigo>400</a:codigo><a:mensaje>ruc es requerido</a:mensaje>"
-                : "<a:codigo>200</a:codigo><a:infoRuc><a:dv>" + (Math.Abs(ruc.GetHashCode()) % 100).ToString("00") + "</a:dv><a:razonSocial>CONTRIBUYENTE " + ruc + "</a:razonSocial><a:ruc>" + ruc + "</a:ruc><a:tipoRuc>" + kind + "</a:tipoRuc></a:infoRuc><a:mensaje>ok</a:mensaje>")
+                : "<a:codigo>200</a:codigo><a:infoRuc><a:tipoRuc>" + kind + "</a:tipoRuc><a:ruc>" + ruc + "</a:ruc><a:dv>" + (Math.Abs(ruc.GetHashCode()) % 100).ToString("00") + "</a:dv><a:razonSocial>CONTRIBUYENTE " + ruc + "</a:razonSocial></a:infoRuc><a:mensaje>ok</a:mensaje>")
                 + "</ConsultarRucDVResult></ConsultarRucDVResponse>";
         }
         else

@@ -5,9 +5,15 @@ namespace Iris
 {
   static class ServiceProgram
   {
-    static void Main()
+    // With the arguments "RUC <number>" it answers a RUC look-up in Txt\RUCResult instead.
+    static void Main(string[] args)
     {
       AppHelper.IsServiceMode = AppHelper.SilentMode = true;
+      if (args.Length == 2 && args[0] == "RUC")
+      {
+        new InvoicePrintService().WriteRucResult(args[1]);
+        return;
+      }
       ServiceBase.Run(new InvoicePrintService());
     }
   }
