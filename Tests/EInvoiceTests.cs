@@ -6,7 +6,7 @@ using static InvoiceFile;
 public class EInvoiceTests
 {
     /// <summary>Sends the sample electronic invoice with the model through the local service stand-in and reads the status file.</summary>
-    static string[] Send(string model, string location)
+    static string[] Send(string model, string location, string name = "FACTURA0001")
     {
         using (var server = new EInvoiceServer(8089))
         using (var folder = new ProgramFolder("configPrinter=" + model, "configPort=COM1", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw",
@@ -15,8 +15,8 @@ public class EInvoiceTests
         {
             string[] invoice = Electronic("FAC-0001", "00000001", "CLIENTE DE PRUEBA", new[] { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") }, "0.00", "21.40", "06EFECTIVO", "21.40");
             invoice[14] = location;
-            folder.Process("FACTURA0001.txt", invoice);
-            return folder.Status("FACTURA0001.TXT");
+            folder.Process(name + ".txt", invoice);
+            return folder.Status(name + ".TXT");
         }
     }
 
@@ -32,14 +32,15 @@ public class EInvoiceTests
     [InlineData("FELCOLOMBIA", "11001")]
     [InlineData("LORRINIX PROPIA", "11001")]
     [InlineData("Fc. Elec. Colombia", "8-8-1")]
-    public void InvoiceIsSentAndTheStatusCarriesTheServiceAnswer(string model, string location)
+    public void InvoiceAndCreditNoteAreSentAndTheStatusCarriesTheServiceAnswer(string model, string location)
     {
-        string[] status = Send(model, location);
-
-        Assert.Equal("FAC-0001", status[0]);
-        Assert.NotEqual("ERROR", status[2]);
-        // The stand-in derives the CUFE from the document it got; it comes back as the sequence, the QR or the authorization.
-        Assert.Contains(status, line => Regex.IsMatch(line, "FE[0-9A-F]{38}"));
+        foreach (string[] status in new[] { Send(model, location), Send(model, location, "NOTACREDITO0003") })
+        {
+            Assert.Equal("FAC-0001", status[0]);
+            Assert.NotEqual("ERROR", status[2]);
+            // The stand-in derives the CUFE from the document it got; it comes back as the sequence, the QR or the authorization.
+            Assert.Contains(status, line => Regex.IsMatch(line, "FE[0-9A-F]{38}"));
+        }
     }
 
     [Fact]
@@ -62,6 +63,24 @@ public class EInvoiceTests
             string[] answer = System.IO.File.ReadAllText(System.IO.Path.Combine(folder.Root, "Txt/RUCResult")).Split('|');
             Assert.Equal(new[] { "OK", "N", "155555555-2-2020" }, answer.Take(3));
             Assert.Equal("CONTRIBUYENTE 155555555-2-2020", answer[4]);
+        }
+    }
+
+    [Fact]
+    public void RequestCarriesEachItemsTaxTheGlobalDiscountAndTheTotals()
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = new ProgramFolder("configPrinter=EBI Electrónica", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw", "elecDemo=1"))
+        {
+            Item[] items = { Line("P001", "GRAVADO", "10.00", "2", "0.00", "7"), Line("P002", "EXENTO", "5.00", "1", "0.00", "0") };
+            folder.Process("FACTURA0001.txt", Electronic("FAC-0001", "00000001", "CLIENTE", items, "*2.00", "24.40", "06EFECTIVO", "24.40"));
+            string body = Regex.Replace(server.LastRequest, "d4p1:", "");
+
+            Assert.Matches("<codigo>P001</codigo>.*<tasaITBMS>01</tasaITBMS><valorITBMS>1.40000</valorITBMS>.*<codigo>P002</codigo>.*<tasaITBMS>00</tasaITBMS><valorITBMS>0.00000</valorITBMS>", body);
+            Assert.Contains("<totalPrecioNeto>25.00</totalPrecioNeto><totalITBMS>1.40</totalITBMS>", body);
+            Assert.Contains("<descDescuento>Descuento Global</descDescuento>", body);
+            Assert.Contains("<totalFactura>24.40</totalFactura>", body);
+            Assert.Contains("<nroItems>2</nroItems><totalTodosItems>26.40</totalTodosItems>", body);
         }
     }
 }

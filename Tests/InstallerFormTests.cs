@@ -25,15 +25,6 @@ public class InstallerFormTests
     [Fact]
     public void LoginIsRefusedByTheLicenceServiceAndInstallStaysDisabled()
     {
-        // Mono's SOAP client puts System.Web's configuration in place of the program's; the other
-        // tests of this process (the service's WCF endpoint) get the program's back afterwards.
-        FieldInfo configSystem = Type.GetType("System.Configuration.ConfigurationManager, System.Configuration, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a").GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-        object programConfig = configSystem.GetValue(null);
-        try { Login(); } finally { configSystem.SetValue(null, programConfig); }
-    }
-
-    static void Login()
-    {
         using (new LicenceServer(8090))
         using (InstallerForm form = Form())
         {

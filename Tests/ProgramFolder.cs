@@ -15,8 +15,22 @@ sealed class ProgramFolder : IDisposable
     readonly string previousAppDirectory = AppHelper.AppDirectory;
     internal readonly string Root = "/EVB-" + Guid.NewGuid().ToString("N").ToUpper();
 
+    /// <summary>
+    /// Puts the program's .config back in ConfigurationManager's place: under Mono, once System.Web
+    /// is in use in this process (the JSON serializer, the SOAP client), its configuration stands
+    /// there and the WCF endpoint of the .config is no longer found. The service runs one model a
+    /// process; the tests run many.
+    /// </summary>
+    internal static void UseProgramConfig()
+    {
+        Type manager = Type.GetType("System.Configuration.ConfigurationManager, System.Configuration, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
+        manager.GetField("configSystem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .SetValue(null, Activator.CreateInstance(manager.Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
+    }
+
     internal ProgramFolder(params string[] settings)
     {
+        UseProgramConfig();
         Directory.CreateDirectory(Root);
         foreach (string data in new[] { "ubicaciones.dat", "colombia_data.txt", "UnidMedida.csv" })
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, data), Path.Combine(Root, data));

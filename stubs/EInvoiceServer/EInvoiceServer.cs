@@ -25,6 +25,8 @@ public class EInvoiceServer : IDisposable
     readonly Dictionary<int, string> issuedXml = new Dictionary<int, string>();
     int counter;
     public readonly string BaseUrl;
+    /// <summary>The body of the last request, as the service got it.</summary>
+    public string LastRequest = "";
 
     public EInvoiceServer(int port)
     {
@@ -105,7 +107,7 @@ public class EInvoiceServer : IDisposable
 
     void Handle(HttpListenerContext context)
     {
-        string path = context.Request.Url.AbsolutePath, body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+        string path = context.Request.Url.AbsolutePath, body = LastRequest = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
         string[] parts = path.Trim('/').Split('/');
         string host = parts[0], route = "/" + string.Join("/", parts.Skip(1));
 
