@@ -83,4 +83,34 @@ public class EInvoiceTests
             Assert.Contains("<nroItems>2</nroItems><totalTodosItems>26.40</totalTodosItems>", body);
         }
     }
+
+    static void Run(string file, string arguments)
+    {
+        using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardError = true }))
+        {
+            process.StandardError.ReadToEnd();
+            process.WaitForExit();
+        }
+    }
+
+    [Fact]
+    public void IntegratedColombianModelSignsWithItsCertificateAndGetsTheCufeFromDian()
+    {
+        // The model reads Certificado.p12 (with the password its code names) from the working directory.
+        string key = System.IO.Path.GetTempFileName(), certificate = System.IO.Path.GetTempFileName(), p12 = System.IO.Path.GetFullPath("Certificado.p12");
+        Run("openssl", "req -x509 -newkey rsa:2048 -nodes -keyout " + key + " -out " + certificate + " -subj /CN=EMPRESA -days 30");
+        Run("openssl", "pkcs12 -export -in " + certificate + " -inkey " + key + " -out " + p12 + " -passout pass:YOUR_CERT_PASSWORD -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1");
+        try
+        {
+            string[] status = Send("LORRINIX INTEGRADO", "11001");
+
+            Assert.Matches("^FE[0-9A-F]{38}$", status[2]);
+        }
+        finally
+        {
+            System.IO.File.Delete(p12);
+            System.IO.File.Delete(key);
+            System.IO.File.Delete(certificate);
+        }
+    }
 }
