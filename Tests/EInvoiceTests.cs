@@ -113,4 +113,30 @@ public class EInvoiceTests
             System.IO.File.Delete(certificate);
         }
     }
+
+    [Fact]
+    public void CheckDigitFollowsTheNitRule()
+    {
+        // 11 less the weighted sum's remainder; a remainder of 0 or 1 is the digit itself; over 15 digits is refused.
+        Assert.Equal(new[] { 4, 8, 1, 0, -11 }, new[] { 800197268L, 890903938L, 800197266L, 800197262L, 1234567890123456L }.Select(FenviNia.AppHelper.ComputeCheckDigit));
+    }
+
+    [Fact]
+    public void DuplicateDocumentIsRecoveredFromWhatTheServiceCertifiedBefore()
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = new ProgramFolder("configPrinter=DigiFac Panama", "configPort=COM1", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw",
+            "elecDemo=1", "elecDigiFacTaxID=155555555-2-2020", "elecDigiFacCodUbi=8-8-1", "elecSucursal=0001", "elecSucursalPunto=001"))
+        {
+            string[] invoice = Electronic("FAC-0001", "00000001", "CLIENTE", new[] { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") }, "0.00", "21.40", "06EFECTIVO", "21.40");
+            folder.Process("FACTURA0001.txt", invoice);
+            string[] first = folder.Status("FACTURA0001.TXT");
+            folder.Process("FACTURA0001.txt", invoice);
+            string[] again = folder.Status("FACTURA0001.TXT");
+
+            Assert.Matches("^FE[0-9A-F]{38}$", first[2]);
+            // The service answers "duplicado"; the CUFE, QR and protocol come from its record of the first.
+            Assert.Equal(new[] { first[2], first[4], first[6] }, new[] { again[2], again[4], again[6] });
+        }
+    }
 }

@@ -23,6 +23,8 @@ public class EInvoiceServer : IDisposable
     readonly HttpListener listener = new HttpListener();
     readonly JavaScriptSerializer json = new JavaScriptSerializer();
     readonly Dictionary<int, string> issuedXml = new Dictionary<int, string>();
+    /// <summary>Digifact documents by type and number: CUFE, protocol, certification date.</summary>
+    readonly Dictionary<string, string[]> certified = new Dictionary<string, string[]>();
     int counter;
     public readonly string BaseUrl;
     /// <summary>The body of the last request, as the service got it.</summary>
@@ -174,6 +176,15 @@ public class EInvoiceServer : IDisposable
             }
             if (route.Contains("SHAREDINFO"))
             {
+                // DATA2 = STAXID|<tax id>|NUMFACT|<number>|TIPODOC|<type>: a document certified before is served back.
+                string[] data = (context.Request.QueryString["DATA2"] ?? "").Split('|');
+                string[] found;
+                if (data.Length > 5 && certified.TryGetValue(data[5] + "-" + data[3].TrimStart('0'), out found))
+                {
+                    string dte = "<rFE><gNoFirm><dQRCode><![CDATA[" + Qr(found[0]) + "]]></dQRCode></gNoFirm><gDGen><dProtAut>" + found[1] + "</dProtAut></gDGen></rFE>";
+                    Json(context, 200, new { RESPONSE = new[] { new { CUFE = found[0], DTE = Convert.ToBase64String(Encoding.UTF8.GetBytes(dte)), FECHA_DE_CERTIFICACION = found[2] } } });
+                    return;
+                }
                 Json(context, 200, new { RESPONSE = new[] { new { GUID = Cufe(context.Request.Url.Query), TRACKID = Next().ToString(), FECHA_DE_CERTIFICACION = DateTime.Now.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture), LINK_CONSULTA_DGII = Qr(Cufe(context.Request.Url.Query)) } } });
                 return;
             }
@@ -188,8 +199,13 @@ public class EInvoiceServer : IDisposable
             XElement document = XElement.Parse(body);
             foreach (string name in new[] { "Header", "Seller", "Buyer", "Items", "Totals" })
                 if (document.Element(name) == null) { Json(context, 200, new { codigo = "400", descripcion = "Falta " + name, mensaje = "Documento rechazado" }); return; }
+            XElement numberInfo = document.Descendants("Info").FirstOrDefault(e => (string)e.Attribute("Name") == "NumeroDF");
+            string number = (string)document.Element("Header").Element("DocType") + "-" + (numberInfo == null ? "" : ((string)numberInfo.Attribute("Value")).TrimStart('0'));
+            if (numberInfo != null && certified.ContainsKey(number))
+            { Json(context, 200, new { authNumber = "", codigo = "400", descripcion = "Documento duplicado", mensaje = "Documento rechazado", infoDetails = new[] { new { dCodRes = "1513" } } }); return; }
             int n = Next(); string cufe = Cufe(body);
             issuedXml[n] = body;
+            certified[number] = new[] { cufe, n.ToString("0000000000"), DateTime.Now.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture) };
             Json(context, 200, new { suggestedFileName = (host.EndsWith(".do") || host.StartsWith("testnucdo") ? "E31" : "FE") + n.ToString("0000000000"), url = Qr(cufe), authNumber = cufe, issuedTimeStamp = DateTime.Now, enrolledTimeStamp = DateTime.Now, additionalInfo = new { ProtocoloAutorizacion = n.ToString("0000000000") }, codigo = "200", mensaje = "ok" });
             return;
         }
