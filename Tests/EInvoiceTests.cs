@@ -139,4 +139,24 @@ public class EInvoiceTests
             Assert.Equal(new[] { first[2], first[4], first[6] }, new[] { again[2], again[4], again[6] });
         }
     }
+
+    [Fact]
+    public void OfflineDocumentIsIssuedByTheContingencyHelper()
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = new ProgramFolder("configPrinter=DigiFac Panama", "configPort=COM1", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw",
+            "elecDemo=1", "elecDigiFacTaxID=155555555-2-2020", "elecDigiFacCodUbi=8-8-1", "elecSucursal=0001", "elecSucursalPunto=001", "fFacilOffline=1"))
+        {
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder.Root, "Contg"));
+            System.IO.File.Copy(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "ContgHelper.exe"), System.IO.Path.Combine(folder.Root, "ContgHelper.exe"));
+            folder.Process("FACTURA0001.txt", Electronic("FAC-0001", "00000001", "CLIENTE", new[] { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") }, "0.00", "21.40", "06EFECTIVO", "21.40"));
+            string[] status = folder.Status("FACTURA0001.TXT");
+
+            Assert.Matches("^FE[0-9A-F]{38}$", status[2]);
+            Assert.Contains("chFE=" + status[2], status[4]);
+            // The contingency mark (issued offline) and the document kept for its later upload.
+            Assert.Equal("2", status.Last(line => line != ""));
+            Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(folder.Root, "Contg"), "*.xml"));
+        }
+    }
 }
