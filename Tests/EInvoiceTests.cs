@@ -5,17 +5,29 @@ using static InvoiceFile;
 
 public class EInvoiceTests
 {
+    /// <summary>A program folder with the model and the settings the providers read, pointed at the service stand-in.</summary>
+    static ProgramFolder Folder(EInvoiceServer server, string model, params string[] more)
+    {
+        return new ProgramFolder(new[] { "configPrinter=" + model, "configPort=COM1", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw",
+            "elecDigiFacTaxID=155555555-2-2020", "elecDigiFacCodUbi=" + (model.Contains("Dominicana") ? "010203" : "8-8-1"), "elecDigiFacAddress=CALLE 1", "elecDigiFacName=EMPRESA",
+            "elecColToken=ctok", "elecDemo=1", "elecSucursal=0001", "elecSucursalPunto=001", "elecColFix=SETP", "elecColAuth=18760000001" }.Concat(more).ToArray());
+    }
+
+    /// <summary>The sample electronic invoice, its location code (line 14) as given.</summary>
+    static string[] Sample(string location = "8-8-1")
+    {
+        string[] invoice = Electronic("FAC-0001", "00000001", "CLIENTE DE PRUEBA", new[] { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") }, "0.00", "21.40", "06EFECTIVO", "21.40");
+        invoice[14] = location;
+        return invoice;
+    }
+
     /// <summary>Sends the sample electronic invoice with the model through the local service stand-in and reads the status file.</summary>
     static string[] Send(string model, string location, string name = "FACTURA0001")
     {
         using (var server = new EInvoiceServer(8089))
-        using (var folder = new ProgramFolder("configPrinter=" + model, "configPort=COM1", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw",
-            "elecDigiFacTaxID=155555555-2-2020", "elecDigiFacCodUbi=" + (model.Contains("Dominicana") ? "010203" : "8-8-1"), "elecDigiFacAddress=CALLE 1", "elecDigiFacName=EMPRESA",
-            "elecColToken=ctok", "elecDemo=1", "elecSucursal=0001", "elecSucursalPunto=001", "elecColFix=SETP", "elecColAuth=18760000001"))
+        using (var folder = Folder(server, model))
         {
-            string[] invoice = Electronic("FAC-0001", "00000001", "CLIENTE DE PRUEBA", new[] { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") }, "0.00", "21.40", "06EFECTIVO", "21.40");
-            invoice[14] = location;
-            folder.Process(name + ".txt", invoice);
+            folder.Process(name + ".txt", Sample(location));
             return folder.Status(name + ".TXT");
         }
     }
@@ -56,7 +68,7 @@ public class EInvoiceTests
     public void RucLookUpIsAnsweredByTheServiceIntoRucResult()
     {
         using (var server = new EInvoiceServer(8089))
-        using (var folder = new ProgramFolder("configPrinter=EBI Electrónica", "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw", "elecDemo=1"))
+        using (var folder = Folder(server, "EBI Electrónica"))
         {
             new Iris.InvoicePrintService().WriteRucResult("155555555-2-2020");
 
@@ -70,7 +82,7 @@ public class EInvoiceTests
     public void RequestCarriesEachItemsTaxTheGlobalDiscountAndTheTotals()
     {
         using (var server = new EInvoiceServer(8089))
-        using (var folder = new ProgramFolder("configPrinter=EBI Electrónica", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw", "elecDemo=1"))
+        using (var folder = Folder(server, "EBI Electrónica"))
         {
             Item[] items = { Line("P001", "GRAVADO", "10.00", "2", "0.00", "7"), Line("P002", "EXENTO", "5.00", "1", "0.00", "0") };
             folder.Process("FACTURA0001.txt", Electronic("FAC-0001", "00000001", "CLIENTE", items, "*2.00", "24.40", "06EFECTIVO", "24.40"));
@@ -125,10 +137,9 @@ public class EInvoiceTests
     public void DuplicateDocumentIsRecoveredFromWhatTheServiceCertifiedBefore()
     {
         using (var server = new EInvoiceServer(8089))
-        using (var folder = new ProgramFolder("configPrinter=DigiFac Panama", "configPort=COM1", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw",
-            "elecDemo=1", "elecDigiFacTaxID=155555555-2-2020", "elecDigiFacCodUbi=8-8-1", "elecSucursal=0001", "elecSucursalPunto=001"))
+        using (var folder = Folder(server, "DigiFac Panama"))
         {
-            string[] invoice = Electronic("FAC-0001", "00000001", "CLIENTE", new[] { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") }, "0.00", "21.40", "06EFECTIVO", "21.40");
+            string[] invoice = Sample();
             folder.Process("FACTURA0001.txt", invoice);
             string[] first = folder.Status("FACTURA0001.TXT");
             folder.Process("FACTURA0001.txt", invoice);
@@ -144,12 +155,11 @@ public class EInvoiceTests
     public void OfflineDocumentIsIssuedByTheContingencyHelper()
     {
         using (var server = new EInvoiceServer(8089))
-        using (var folder = new ProgramFolder("configPrinter=DigiFac Panama", "configPort=COM1", "serviceBaseUrl=" + server.BaseUrl, "elecTFHKAToken=tok", "elecTFHKATokenPassword=pw",
-            "elecDemo=1", "elecDigiFacTaxID=155555555-2-2020", "elecDigiFacCodUbi=8-8-1", "elecSucursal=0001", "elecSucursalPunto=001", "fFacilOffline=1"))
+        using (var folder = Folder(server, "DigiFac Panama", "fFacilOffline=1"))
         {
             System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder.Root, "Contg"));
             System.IO.File.Copy(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "ContgHelper.exe"), System.IO.Path.Combine(folder.Root, "ContgHelper.exe"));
-            folder.Process("FACTURA0001.txt", Electronic("FAC-0001", "00000001", "CLIENTE", new[] { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") }, "0.00", "21.40", "06EFECTIVO", "21.40"));
+            folder.Process("FACTURA0001.txt", Sample());
             string[] status = folder.Status("FACTURA0001.TXT");
 
             Assert.Matches("^FE[0-9A-F]{38}$", status[2]);
