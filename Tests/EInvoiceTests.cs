@@ -152,6 +152,22 @@ public class EInvoiceTests
     }
 
     [Fact]
+    public void PanamaGraphicReceiptIsAPdfShowingTheCufeProtocolAndQr()
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = Folder(server, "DigiFac Panama", "receiptHeader=EMPRESA S.A.**ENTER**CALLE 1"))
+        {
+            folder.Process("NOTACREDITO0003.txt", Sample());
+            string[] status = folder.Status("NOTACREDITO0003.TXT");
+            string html = System.IO.Directory.GetFiles(folder.Root, "*.html").Single(name => !name.EndsWith("RepresentacionGrafica.html"));
+
+            Assert.True(System.IO.File.Exists(System.IO.Path.ChangeExtension(html, "pdf")));
+            Assert.Matches("EMPRESA S.A.<br>CALLE 1<br>.*NOTA DE CR&#201;DITO.*PRODUCTO UNO.*CUFE: " + status[2] + "<br>Protocolo de autorización: " + status[6]
+                + ".*<img src=\"data:image/png;base64,", System.IO.File.ReadAllText(html).Replace("\n", ""));
+        }
+    }
+
+    [Fact]
     public void OfflineDocumentIsIssuedByTheContingencyHelper()
     {
         using (var server = new EInvoiceServer(8089))

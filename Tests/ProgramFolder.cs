@@ -32,7 +32,7 @@ sealed class ProgramFolder : IDisposable
     {
         UseProgramConfig();
         Directory.CreateDirectory(Root);
-        foreach (string data in new[] { "ubicaciones.dat", "colombia_data.txt", "UnidMedida.csv" })
+        foreach (string data in new[] { "ubicaciones.dat", "colombia_data.txt", "UnidMedida.csv", "RepresentacionGrafica.html", "wkhtmltopdf.exe", "QRCodeGenerator.exe" })
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, data), Path.Combine(Root, data));
         foreach (string dir in new[] { "Txt/Salida", "Txt/Entrada", "TXT/SALIDA", "TXT/ENTRADA", "Info" })
             Directory.CreateDirectory(Path.Combine(Root, dir));

@@ -142,14 +142,106 @@ namespace DorriNix
             my_iTpEmis = _my_iTpEmis;
         }
 
+        /// <summary>
+        /// Fills the template RepresentacionGrafica.html of the program folder with the receipt
+        /// header lines, the document collected so far and the data of addFinalData.
+        /// </summary>
         public void CrearHtml()
         {
+            html = File.ReadAllText(Path.Combine(AppHelper.AppDirectory, "RepresentacionGrafica.html"));
+            string[] encabezado = AppHelper.SplitNonEmpty(ConfigForm.GetSetting(ConfigForm.ReceiptHeaderKey), "**ENTER**");
+            CrearIndicesTemplate("encabezado", encabezado.Length);
+            for (int f = 0; f < encabezado.Length; f++)
+            {
+                ReemplazarTemplate("encabezado", encabezado[f], -1, f);
+            }
+            rFEGDGen header = xml_objeto.myHeader;
+            ReemplazarTemplate("numero", header.myNumberFac);
+            ReemplazarTemplate("emision", header.myFechaEm.ToString("dd/MM/yyyy HH:mm:ss"));
+            ReemplazarTemplate("tipoEmision", my_iTpEmis ?? "");
+            ReemplazarTemplate("receptor", header.myClient.myName ?? "", 40);
+            ReemplazarTemplate("tipoReceptor", tipoCliente ?? "");
+            ReemplazarTemplate("comentarios", header.myComentarios ?? "", 40);
+            if (header.myClient.myRUCObj == null)
+            {
+                RemoverTemplateNulo("ruc");
+            }
+            else
+            {
+                ReemplazarTemplate("ruc", header.myClient.myRUCObj.RucNumber);
+                ReemplazarTemplate("digito", header.myClient.myRUCObj.VerifierDigit ?? "");
+            }
+            if (header.myOrigFact == null)
+            {
+                RemoverTemplateNulo("origen");
+            }
+            else
+            {
+                ReemplazarTemplate("origen", header.myOrigFact.myOrigFact2.myOrigFact3.myCUFE);
+            }
+            List<rFEGItem> items = xml_objeto.gItem ?? new List<rFEGItem>();
+            CrearIndicesTemplate("item", items.Count);
+            for (int f = 0; f < items.Count; f++)
+            {
+                ReemplazarTemplate("codigo", items[f].cix ?? "", -1, f);
+                ReemplazarTemplate("descripcion", items[f].itemName ?? "", 40, f);
+                ReemplazarTemplate("cantidad", items[f].itemCantidad, -1, f);
+                ReemplazarTemplate("precio", items[f].myPrecios.itemPrecio, -1, f);
+                ReemplazarTemplate("descuento", items[f].myPrecios.itemPrecioDescuentoTotal, -1, f);
+                ReemplazarTemplate("itbms", items[f].myTaxes.itemITBMs, -1, f);
+                ReemplazarTemplate("importe", items[f].myPrecios.itemTotal, -1, f);
+            }
+            DocumentTotals totals = xml_objeto.myTotals;
+            ReemplazarTemplate("articulos", totals.countItems.ToString());
+            ReemplazarTemplate("subtotal", totals.extraTotal);
+            ReemplazarTemplate("gravado", totals.dTotGravado);
+            ReemplazarTemplate("exento", totals.dTotExento);
+            ReemplazarTemplate("rebaja", totals.myDescuento);
+            ReemplazarTemplate("impuesto", totals.myITBMS);
+            ReemplazarTemplate("total", totals.myTotal);
+            List<rFEGTotGFormaPago> pagos = totals.myPagos ?? new List<rFEGTotGFormaPago>();
+            CrearIndicesTemplate("pago", pagos.Count);
+            for (int f = 0; f < pagos.Count; f++)
+            {
+                ReemplazarTemplate("formaPago", pagos[f].descrPago ?? "", -1, f);
+                ReemplazarTemplate("valorPago", pagos[f].dVlrCuota, -1, f);
+            }
+            // myVuelto is the total less the payments, so the change is its opposite.
+            ReemplazarTemplate("vuelto", -totals.myVuelto);
+            ReemplazarTemplate("cufe", biz ?? "");
+            ReemplazarTemplate("autorizacion", nu_autorizacion_fiscal ?? "");
+            ReemplazarTemplate("recepcion", fe_envio_entidad_fiscal.ToString("dd/MM/yyyy HH:mm:ss"));
+            if (string.IsNullOrEmpty(url_consulta_resultado))
+            {
+                RemoverTemplateNulo("qr");
+            }
+            else
+            {
+                deleteQRStr = CrearCodigoQR(url_consulta_resultado);
+                ReemplazarTemplate("qr", "data:image/png;base64," + Convert.ToBase64String(File.ReadAllBytes(deleteQRStr)));
+                ReemplazarTemplate("consulta", url_consulta_resultado, 40);
+            }
         }
 
 
+        /// <summary>
+        /// Writes the graphic representation of the sent document as a PDF in the program folder
+        /// (its name goes to the log) and deletes the QR image it was made with.
+        /// </summary>
         internal void createFinalFile(PrinterOption option)
         {
-            _ = InvoicePrintService.IsTestMode;
+            if (InvoicePrintService.IsTestMode)
+            {
+                return;
+            }
+            CrearHtml();
+            ReemplazarTemplate("documento", option == PrinterOption.CreditNote ? "NOTA DE CRÉDITO" : "FACTURA");
+            string pdf = ObtenerPdf();
+            if (deleteQRStr != "")
+            {
+                File.Delete(deleteQRStr);
+            }
+            AppHelper.WriteLog("Representación gráfica: " + pdf);
         }
 
 
