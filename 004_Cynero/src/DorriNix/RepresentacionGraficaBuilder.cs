@@ -158,10 +158,10 @@ namespace DorriNix
             rFEGDGen header = xml_objeto.myHeader;
             ReemplazarTemplate("numero", header.myNumberFac);
             ReemplazarTemplate("emision", header.myFechaEm.ToString("dd/MM/yyyy HH:mm:ss"));
-            ReemplazarTemplate("tipoEmision", my_iTpEmis ?? "");
-            ReemplazarTemplate("receptor", header.myClient.myName ?? "", 40);
-            ReemplazarTemplate("tipoReceptor", tipoCliente ?? "");
-            ReemplazarTemplate("comentarios", header.myComentarios ?? "", 40);
+            ReemplazarTemplate("tipoEmision", my_iTpEmis);
+            ReemplazarTemplate("receptor", header.myClient.myName, 40);
+            ReemplazarTemplate("tipoReceptor", tipoCliente);
+            ReemplazarTemplate("comentarios", header.myComentarios, 40);
             if (header.myClient.myRUCObj == null)
             {
                 RemoverTemplateNulo("ruc");
@@ -169,7 +169,7 @@ namespace DorriNix
             else
             {
                 ReemplazarTemplate("ruc", header.myClient.myRUCObj.RucNumber);
-                ReemplazarTemplate("digito", header.myClient.myRUCObj.VerifierDigit ?? "");
+                ReemplazarTemplate("digito", header.myClient.myRUCObj.VerifierDigit);
             }
             if (header.myOrigFact == null)
             {
@@ -183,8 +183,8 @@ namespace DorriNix
             CrearIndicesTemplate("item", items.Count);
             for (int f = 0; f < items.Count; f++)
             {
-                ReemplazarTemplate("codigo", items[f].cix ?? "", -1, f);
-                ReemplazarTemplate("descripcion", items[f].itemName ?? "", 40, f);
+                ReemplazarTemplate("codigo", items[f].cix, -1, f);
+                ReemplazarTemplate("descripcion", items[f].itemName, 40, f);
                 ReemplazarTemplate("cantidad", items[f].itemCantidad, -1, f);
                 ReemplazarTemplate("precio", items[f].myPrecios.itemPrecio, -1, f);
                 ReemplazarTemplate("descuento", items[f].myPrecios.itemPrecioDescuentoTotal, -1, f);
@@ -203,13 +203,13 @@ namespace DorriNix
             CrearIndicesTemplate("pago", pagos.Count);
             for (int f = 0; f < pagos.Count; f++)
             {
-                ReemplazarTemplate("formaPago", pagos[f].descrPago ?? "", -1, f);
+                ReemplazarTemplate("formaPago", pagos[f].descrPago, -1, f);
                 ReemplazarTemplate("valorPago", pagos[f].dVlrCuota, -1, f);
             }
             // myVuelto is the total less the payments, so the change is its opposite.
             ReemplazarTemplate("vuelto", -totals.myVuelto);
-            ReemplazarTemplate("cufe", biz ?? "");
-            ReemplazarTemplate("autorizacion", nu_autorizacion_fiscal ?? "");
+            ReemplazarTemplate("cufe", biz);
+            ReemplazarTemplate("autorizacion", nu_autorizacion_fiscal);
             ReemplazarTemplate("recepcion", fe_envio_entidad_fiscal.ToString("dd/MM/yyyy HH:mm:ss"));
             if (string.IsNullOrEmpty(url_consulta_resultado))
             {
