@@ -72,6 +72,34 @@ public class FiscalModelTests
         }
     }
 
+    const string HkaItems = "SendCmd(!000000042500003000P001 UNO)|SendCmd( 000000011000002000P002 DOS)|SendCmd(\"000000065000001000P003 TRES)";
+    const string HasarItems = "ImprimirItem(UNO        , 3, 4.25, 7, )|ImprimirItem(DOS        , 2, 1.1, 0, )|ImprimirItem(TRES        , 1, 6.5, 10, )";
+
+    /// <summary>
+    /// The drivers pay what the device reports as due (HKA: the amount payable, Epson mode: the
+    /// subtotal in cents, given to each payment), so the device's sum of the items with their
+    /// tax, read in the widths the model writes, decides the journal's payments.
+    /// </summary>
+    [Theory]
+    [InlineData("TFHKA (PA) 2.0", HkaItems + "|SendCmd(205000000002299)|SendCmd(d1000000042500001000P001 DEVOLUCION)|SendCmd(205000000000455)")]
+    [InlineData("TFHKA (PA) 1.0", HkaItems + "|SendCmd(205000000002299)|SendCmd(d1000000042500001000P001 DEVOLUCION)|SendCmd(205000000000455)")]
+    [InlineData("TFHKA TALLY (PA)", HkaItems + "|SendCmd(205000000002299)|SendCmd(d1000000042500001000P001 DEVOLUCION)|SendCmd(205000000000455)")]
+    [InlineData("TFHKA (DO)", "SendCmd(!000000042500000300P001 UNO)|SendCmd( 000000011000000200P002 DOS)|SendCmd(\"000000065000000100P003 TRES)|SendCmd(202000000002299)|SendCmd(!000000042500000100P001 DEVOLUCION)|SendCmd(202000000000455)")]
+    [InlineData("Hasar 1120", HasarItems + "|ImprimirPago(PAGO-EFECTIVO, 22.99, opBase, mpEfectivo)|ImprimirItem(DEVOLUCION        , 1, 4.25, 7, )|ImprimirPago(PAGO-EFECTIVO, 4.55, opBase, mpEfectivo)")]
+    [InlineData("Epson", HasarItems + "|ImprimirPago(PAGO-EFECTIVO, 22.99, opBase, mpEfectivo)|ImprimirItem(DEVOLUCION        , 1, 4.25, 7, )|ImprimirPago(PAGO-EFECTIVO, 4.55, opBase, mpEfectivo)")]
+    public void JournalCarriesTheDocumentsItemsAndPayments(string model, string itemsAndPayments)
+    {
+        using (var device = new Device("configPrinter=" + model, "configPort=COM1"))
+        {
+            Item[] items = { Line("P001", "UNO", "4.25", "3", "0.00", "7"), Line("P002", "DOS", "1.10", "2", "0.00", "0"), Line("P003", "TRES", "6.50", "1", "0.00", "10") };
+            device.Folder.Process("FACTURA0001.txt", Invoice("FAC-1", "00000001", "CLIENTE", items, "0.00", "22.99", "EFECTIVO", "22.99"));
+            device.Folder.Process("NOTACREDITO0002.txt", CreditNote("NC-2", "00000001", "JUAN", new[] { Line("P001", "DEVOLUCION", "4.25", "1", "0.00", "7") }, "4.55", "EFECTIVO", "4.55"));
+
+            var calls = device.Calls.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Substring(line.IndexOf(' ', 20) + 1));
+            Assert.Equal(itemsAndPayments.Split('|'), calls.Where(call => System.Text.RegularExpressions.Regex.IsMatch(call, "^(SendCmd\\(([ !\"#2]|d\\d)\\d|Imprimir(Item|Pago)\\()")));
+        }
+    }
+
     [Theory]
     [InlineData("TFHKA (VE)", "PAPER OUT")]
     [InlineData("Bematech", "FIN DE PAPEL; ")]
@@ -108,9 +136,10 @@ public class FiscalModelTests
             // Rate character ' ' + index (7 % is the first rate), price in 10 digits, quantity in 8.
             Assert.Contains("SendCmd(!000000100000002000P001 SIETE)", calls);
             Assert.Contains("SendCmd( 000000050000001000P002 EXENTO)", calls);
-            // The gross 1.00 discount comes off the net as 0.96; the card pays what is left of it.
+            // The gross 1.00 discount is sent as 0.96 off the subtotal, spread over the rates; the
+            // card pays the cent the device's total then differs by.
             Assert.Contains("SendCmd(q-000000096)", calls);
-            Assert.Contains("SendCmd(209000000000960)", calls);
+            Assert.Contains("SendCmd(209000000000999)", calls);
             Assert.Contains("SendCmd(205000000001540)", calls);
             // doCopy reprints the invoice by its number.
             Assert.Contains("SendCmd(RF" + number + number + ")", calls);

@@ -1,12 +1,13 @@
 // Core of the fiscal printer stand-ins in stubs/Devices: a plain fiscal printer that keeps the
-// open document, adds up items and payments, numbers each closed document, counts X and Z
-// reports, and writes every call it gets to a journal file. The journal is FISCAL_JOURNAL, or
+// open document, adds up items with their tax and payments, numbers each closed document, counts
+// X and Z reports, and writes every call it gets to a journal file. The journal is FISCAL_JOURNAL, or
 // fiscal-journal.txt in the program's folder. While a file fiscal-error.txt lies beside the
 // journal, every call fails and the device answers with its text ("paper out", "port closed").
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace FiscalStandIn
 {
@@ -22,7 +23,11 @@ namespace FiscalStandIn
         private readonly string name;
         public bool PortOpen;
         public DocumentKind Open = DocumentKind.None;
+        /// <summary>The amount due of the open document, each item's tax included, and what it was paid.</summary>
         public decimal Total, Paid;
+        /// <summary>The open document's net amount at each tax rate, and the rate of its last item.</summary>
+        public readonly Dictionary<decimal, decimal> Net = new Dictionary<decimal, decimal>();
+        public decimal LastRate;
         public int Items, Payments;
         public int LastNumber;
 
@@ -69,14 +74,46 @@ namespace FiscalStandIn
             Open = kind;
             Total = Paid = 0;
             Items = Payments = 0;
+            Net.Clear();
         }
 
-        public void AddItem(decimal amount)
+        /// <summary>The tax rates programmed into the device, by index: 0, then those of taxes.txt beside the program (one a line), else 7, 10 and 15, as the service has them.</summary>
+        public static decimal Rate(int index)
+        {
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "taxes.txt");
+            decimal[] rates = File.Exists(path) ? File.ReadAllLines(path).Select(line => decimal.Parse(line, CultureInfo.InvariantCulture)).ToArray() : new[] { 7m, 10m, 15m };
+            return index <= 0 || index > rates.Length ? 0 : rates[index - 1];
+        }
+
+        /// <summary>Adds an item's net amount at its tax rate (a percent); the amount due takes its tax, rounded to the cent.</summary>
+        public void AddItem(decimal amount, decimal rate = 0)
         {
             if (Open == DocumentKind.None)
                 OpenDocument(DocumentKind.Invoice);
-            Total += amount;
+            Add(amount, rate);
             Items++;
+        }
+
+        private void Add(decimal amount, decimal rate)
+        {
+            decimal net;
+            Net.TryGetValue(rate, out net);
+            Net[rate] = net + amount;
+            LastRate = rate;
+            Total += amount + Math.Round(amount * rate / 100, 2, MidpointRounding.AwayFromZero);
+        }
+
+        /// <summary>A net discount: off the last item, or after the subtotal off each rate in proportion to its amount.</summary>
+        public void Discount(decimal amount, bool subtotal)
+        {
+            if (!subtotal)
+            {
+                Add(-amount, LastRate);
+                return;
+            }
+            decimal all = Net.Values.Sum();
+            foreach (decimal rate in Net.Keys.ToList())
+                Add(-Math.Round(amount * Net[rate] / all, 2, MidpointRounding.AwayFromZero), rate);
         }
 
         public void AddPayment(decimal amount)

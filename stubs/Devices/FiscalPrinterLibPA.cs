@@ -70,7 +70,7 @@ namespace FiscalPrinterLibPA
         public void ImprimirItem(string description, double quantity, double price, double rate, string code)
         {
             Do("ImprimirItem", description, quantity, price, rate, code);
-            device.AddItem((decimal)(quantity * price));
+            device.AddItem((decimal)(quantity * price), (decimal)rate);
         }
         public void ImprimirTextoFiscal(string text) { Do("ImprimirTextoFiscal", text); }
         public void DescuentoGeneral(string description, double percent, MediosDePago kind)
@@ -80,8 +80,9 @@ namespace FiscalPrinterLibPA
         }
         public void Subtotal(ref object p0, ref object p1, ref object p2, ref object p3, ref object p4, ref object p5, ref object p6, ref object p7, ref object p8, ref object p9, ref object p10, ref object p11, ref object p12, ref object amount)
         {
+            // The amount due, tax included; the Epson TM-T900FA answers it in cents.
             Do("Subtotal");
-            amount = (double)device.Total;
+            amount = (double)(Modelo == ModelosDeImpresoras.miEpsonTMT900FA ? Math.Round(device.Total, 2) * 100 : device.Total);
         }
         public void ImprimirPago(string description, double amount, TiposDeOperacionesMediosDePago operation, MediosDePago kind)
         {

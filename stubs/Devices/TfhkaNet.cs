@@ -2,6 +2,7 @@
 // TfhkaNet.IF, .IF.PA, .IF.VE, .IF.DO) and for TFHKADIR, the older HKA library: only the called
 // members. Both read the HKA text commands with HkaDevice, a plain fiscal printer (FiscalDevice).
 using System;
+using System.Linq;
 using FiscalStandIn;
 
 namespace FiscalStandIn
@@ -9,14 +10,19 @@ namespace FiscalStandIn
     /// <summary>
     /// Interprets HKA commands: "jR"/"iR"/"jS"/"iS" open a document, "jF"/"iF" make it a credit
     /// note; an item is a rate character (' ' to '#', or "d"/"`" and a digit for credit and debit
-    /// notes) with price (10 digits, 2 decimals) and quantity (8 digits, 3 decimals), or in the
-    /// extended form "GF+"/"GC+", rate digit, price, "||", quantity, "||"; "2"+code+
+    /// notes: the index of a programmed rate) with price (10 digits, 2 decimals) and quantity (8
+    /// digits, QuantityDecimals), 16 and 17 digits on the wide-field models, or in the extended
+    /// form "GF+"/"GC+", rate digit, price, "||", quantity, "||"; "q-" + amount (DiscountDecimals)
+    /// takes a discount off the last item, or after the subtotal "3" off the subtotal; "2"+code+
     /// amount (2 decimals) pays; the document closes when paid, or with "101", "102" or "199";
     /// "7" cancels; "I0X"/"I0Z" print the X and Z reports; "800"/"80*"/"810" are the non-fiscal
     /// document.
     /// </summary>
     public class HkaDevice : FiscalDevice
     {
+        public int QuantityDecimals = 3, DiscountDecimals = 2;
+        private bool subtotal;
+
         public HkaDevice(string name) : base(name) { }
 
         public bool Command(string cmd)
@@ -31,8 +37,11 @@ namespace FiscalStandIn
             if (cmd.StartsWith("jR") || cmd.StartsWith("iR") || cmd.StartsWith("jS") || cmd.StartsWith("iS"))
             {
                 if (Open == DocumentKind.None) OpenDocument(DocumentKind.Invoice);
+                subtotal = false;
                 return true;
             }
+            if (cmd == "3") { subtotal = true; return true; }
+            if (cmd.StartsWith("q-")) { Discount(Number(cmd.Substring(2), DiscountDecimals), subtotal); return true; }
             if (cmd.StartsWith("jF") || cmd.StartsWith("iF"))
             {
                 if (Open == DocumentKind.None || Items == 0) OpenDocument(DocumentKind.CreditNote);
@@ -55,7 +64,7 @@ namespace FiscalStandIn
                 // "||", quantity "2,000", "||", description.
                 string[] parts = cmd.Substring(4).Split(new[] { "||" }, StringSplitOptions.None);
                 if (Items == 0) Open = cmd[1] == 'C' ? DocumentKind.CreditNote : DocumentKind.Invoice;
-                AddItem(Number(parts[0].Replace(",", "."), 0) * Number(parts[1].Replace(",", "."), 0));
+                AddItem(Number(parts[0].Replace(",", "."), 0) * Number(parts[1].Replace(",", "."), 0), Rate(cmd[3] - '0'));
                 return true;
             }
             int start = cmd.Length > 0 && " !\"#".IndexOf(cmd[0]) != -1 ? 1 : cmd.Length > 1 && (cmd[0] == 'd' || cmd[0] == '`') && char.IsDigit(cmd[1]) ? 2 : -1;
@@ -63,7 +72,8 @@ namespace FiscalStandIn
             {
                 if (start == 2 && Open == DocumentKind.None) OpenDocument(cmd[0] == 'd' ? DocumentKind.CreditNote : DocumentKind.DebitNote);
                 if (start == 2 && Items == 0) Open = cmd[0] == 'd' ? DocumentKind.CreditNote : DocumentKind.DebitNote;
-                AddItem(Number(cmd.Substring(start, 10), 2) * Number(cmd.Substring(start + 10, 8), 3));
+                int priceWidth = cmd.Substring(start).TakeWhile(char.IsDigit).Count() >= 33 ? 16 : 10;
+                AddItem(Number(cmd.Substring(start, priceWidth), 2) * Number(cmd.Substring(start + priceWidth, priceWidth == 16 ? 17 : 8), QuantityDecimals), Rate(start == 1 ? cmd[0] - ' ' : cmd[1] - '0'));
             }
             return true;
         }
@@ -225,7 +235,8 @@ namespace TfhkaNet.IF.DO
 
     public class Tfhka : TfhkaCommon
     {
-        public Tfhka() : base("TfhkaNet.DO") { }
+        /// <summary>Quantities come with 2 decimals and discounts with 3 from this model's driver.</summary>
+        public Tfhka() : base("TfhkaNet.DO") { device.QuantityDecimals = 2; device.DiscountDecimals = 3; }
 
         public S1PrinterData GetS1PrinterData()
         {
