@@ -64,17 +64,53 @@ public class EInvoiceTests
         Assert.Equal(new[] { "FAC-0001", "00000001", "ERROR", "EL CAMPO RECEIVER ES REQUERIDO" }, status.Take(4));
     }
 
+    /// <summary>DigiFac Panama and SATCOM ask for a natural person first and then for a juridical one.</summary>
+    [Theory]
+    [InlineData("EBI Electrónica", "155555555-2-2020", "OK|N")]
+    [InlineData("Factura Facil", "8-765-4321", "OK|N")]
+    [InlineData("DigiFac Panama", "155555555-2-2020", "OK|J")]
+    [InlineData("SATCOM", "155555555-2-2020", "OK|J")]
+    [InlineData("SATCOM", "12345", "ERROR|RUC o Cédula No encontrado")]
+    public void RucLookUpIsAnsweredByTheServiceIntoRucResult(string model, string ruc, string answer)
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = Folder(server, model))
+        {
+            new Iris.InvoicePrintService().WriteRucResult(ruc);
+
+            string[] result = System.IO.File.ReadAllText(System.IO.Path.Combine(folder.Root, "Txt/RUCResult")).Split('|');
+            Assert.Equal(answer.Split('|'), result.Take(2));
+            if (result[0] == "OK")
+                Assert.Equal(new[] { ruc, "CONTRIBUYENTE " + ruc }, new[] { result[2], result[4] });
+        }
+    }
+
     [Fact]
-    public void RucLookUpIsAnsweredByTheServiceIntoRucResult()
+    public void WithholdingIsTheDocumentsRetencionesAmount()
     {
         using (var server = new EInvoiceServer(8089))
         using (var folder = Folder(server, "EBI Electrónica"))
         {
-            new Iris.InvoicePrintService().WriteRucResult("155555555-2-2020");
+            folder.Process("FACTURA0001.txt", Sample().Concat(new[] { "RETENCIONES----------------------------", "2.50" }).ToArray());
+            string withheld = Regex.Replace(server.LastRequest, "d4p1:", "");
+            folder.Process("FACTURA0002.txt", Sample());
 
-            string[] answer = System.IO.File.ReadAllText(System.IO.Path.Combine(folder.Root, "Txt/RUCResult")).Split('|');
-            Assert.Equal(new[] { "OK", "N", "155555555-2-2020" }, answer.Take(3));
-            Assert.Equal("CONTRIBUYENTE 155555555-2-2020", answer[4]);
+            Assert.Contains("<codigoRetencion>4</codigoRetencion><montoRetencion>2.50</montoRetencion>", withheld);
+            Assert.DoesNotContain("Retencion", server.LastRequest);
+        }
+    }
+
+    [Fact]
+    public void ColombianTaxableTotalAddsEachTaxedLineOnce()
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = Folder(server, "Fc. Elec. Colombia"))
+        {
+            Item[] items = { Line("P001", "IVA UNO", "90000.00", "1", "0.00", "19"), Line("P002", "IVA DOS", "60000.00", "1", "10000.00", "19"),
+                Line("P003", "IVA CINCO", "42000.00", "1", "0.00", "5"), Line("P004", "EXENTO", "20000.00", "1", "0.00", "0") };
+            folder.Process("FACTURA0001.txt", Electronic("FAC-0001", "00000001", "CLIENTE", items, "0.00", "230700.00", "06EFECTIVO", "230700.00"));
+
+            Assert.Contains("\"tax_exclusive_amount\":182000", server.LastRequest);
         }
     }
 

@@ -14,6 +14,7 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web.Script.Serialization;
 using System.Xml.Linq;
@@ -121,12 +122,21 @@ public class EInvoiceServer : IDisposable
         object request = body.Trim().StartsWith("{") || body.Trim().StartsWith("[") ? json.DeserializeObject(body) : null;
         string missing;
 
-        // Factura Fácil / Satcom RUC look-ups: the RUC is the last segment or the Ruc parameter.
+        // RUC look-ups of Factura Fácil (/checkRUC/<password>/<ruc>/N), Digifact (GetInfoRuc?RUC=&TIPO=)
+        // and Satcom (ConsultaRUCyDV?Ruc=&TipoRuc=): found for a well-formed cédula or RUC of the kind
+        // asked for, natural ("1") when its first part is a province or letter code, else juridical ("2").
         if (route.Contains("/checkRUC/") || route.Contains("ConsultaRUCyDV") || route.Contains("GetInfoRuc"))
         {
-            string ruc = context.Request.QueryString["Ruc"] ?? parts.Last();
-            string dv = (Math.Abs(ruc.GetHashCode()) % 100).ToString("00");
-            Json(context, 200, new { valido = true, ruc = ruc, dv = dv, razonSocial = "CONTRIBUYENTE " + ruc, Ruc = ruc, DV = dv, Nombre = "CONTRIBUYENTE " + ruc, TipoRuc = "2" });
+            string ruc = context.Request.QueryString["Ruc"] ?? parts[parts.Length - 2];
+            Match form = Regex.Match(ruc, @"^(?:(\d{1,2}|E|N|PE)|\d{3,10})-\d{1,4}-\d{1,6}$");
+            string kind = form.Groups[1].Success ? "1" : "2", dv = (Math.Abs(ruc.GetHashCode()) % 100).ToString("00"), name = "CONTRIBUYENTE " + ruc;
+            bool found = form.Success && (context.Request.QueryString["TipoRuc"] ?? context.Request.QueryString["TIPO"] ?? kind) == kind;
+            if (route.Contains("/checkRUC/"))
+                Json(context, 200, new { valido = found, tipoRuc = kind, ruc = ruc, dv = dv, razonSocial = name });
+            else if (route.Contains("GetInfoRuc"))
+                Json(context, 200, new { Ok = found, TipoRuc = kind, Ruc = ruc, DV = dv, Nombre = name });
+            else
+                Json(context, 200, new { gResProcField = new[] { new { dMsgResField = found ? "CONTRIBUYENTE EXISTENTE" : "CONTRIBUYENTE NO EXISTENTE" } }, dRucField = ruc, dDVField = dv, dNombField = name });
             return;
         }
         // Alanube

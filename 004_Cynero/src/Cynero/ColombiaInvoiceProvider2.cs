@@ -235,7 +235,7 @@ namespace Cynero
             }
             else
             {
-                taxableTotal += decimal.Parse(total.taxable_amount);
+                taxableTotal += taxableAmount;
                 total.per_unit_amount = total.base_unit_measure = null;
             }
         }

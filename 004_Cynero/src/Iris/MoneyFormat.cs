@@ -101,7 +101,8 @@ namespace Iris
         internal decimal GetIgtfBase() { return Amount("IGTFBase"); }
         internal decimal GetIgtfAmount() { return Amount("igtfPercent"); }
         internal decimal GetCashAdjustment() { return outstanding; }
-        internal decimal GetCurrencyRate() { return ExchangeRate; }
+        /// <summary>The document's withholding (its RETENCIONES amount), which every driver's SaveReceipt takes.</summary>
+        internal decimal GetCurrencyRate() { return Amount("MONTORETIMP"); }
         internal bool ShowsTip() { return GetTip() != 0; }
 
         internal void SetOutstanding(decimal amount)
