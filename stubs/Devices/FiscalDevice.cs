@@ -26,8 +26,8 @@ namespace FiscalStandIn
         /// <summary>The amount due of the open document, each item's tax included, and what it was paid.</summary>
         public decimal Total, Paid;
         /// <summary>The open document's net amount at each tax rate, and the rate of its last item.</summary>
-        public readonly Dictionary<decimal, decimal> Net = new Dictionary<decimal, decimal>();
-        public decimal LastRate;
+        private readonly Dictionary<decimal, decimal> net = new Dictionary<decimal, decimal>();
+        private decimal lastRate;
         public int Items, Payments;
         public int LastNumber;
 
@@ -74,7 +74,7 @@ namespace FiscalStandIn
             Open = kind;
             Total = Paid = 0;
             Items = Payments = 0;
-            Net.Clear();
+            net.Clear();
         }
 
         /// <summary>The tax rates programmed into the device, by index: 0, then those of taxes.txt beside the program (one a line), else 7, 10 and 15, as the service has them.</summary>
@@ -96,10 +96,10 @@ namespace FiscalStandIn
 
         private void Add(decimal amount, decimal rate)
         {
-            decimal net;
-            Net.TryGetValue(rate, out net);
-            Net[rate] = net + amount;
-            LastRate = rate;
+            decimal sum;
+            net.TryGetValue(rate, out sum);
+            net[rate] = sum + amount;
+            lastRate = rate;
             Total += amount + Math.Round(amount * rate / 100, 2, MidpointRounding.AwayFromZero);
         }
 
@@ -108,12 +108,12 @@ namespace FiscalStandIn
         {
             if (!subtotal)
             {
-                Add(-amount, LastRate);
+                Add(-amount, lastRate);
                 return;
             }
-            decimal all = Net.Values.Sum();
-            foreach (decimal rate in Net.Keys.ToList())
-                Add(-Math.Round(amount * Net[rate] / all, 2, MidpointRounding.AwayFromZero), rate);
+            decimal all = net.Values.Sum();
+            foreach (decimal rate in net.Keys.ToList())
+                Add(-Math.Round(amount * net[rate] / all, 2, MidpointRounding.AwayFromZero), rate);
         }
 
         public void AddPayment(decimal amount)
