@@ -72,8 +72,10 @@ public class FiscalModelTests
         }
     }
 
-    const string HkaItems = "SendCmd(!000000042500003000P001 UNO)|SendCmd( 000000011000002000P002 DOS)|SendCmd(\"000000065000001000P003 TRES)";
-    const string HasarItems = "ImprimirItem(UNO        , 3, 4.25, 7, )|ImprimirItem(DOS        , 2, 1.1, 0, )|ImprimirItem(TRES        , 1, 6.5, 10, )";
+    const string HkaPaJournal = "SendCmd(!000000042500003000P001 UNO)|SendCmd( 000000011000002000P002 DOS)|SendCmd(\"000000065000001000P003 TRES)"
+        + "|SendCmd(205000000002299)|SendCmd(d1000000042500001000P001 DEVOLUCION)|SendCmd(205000000000455)";
+    const string HasarJournal = "ImprimirItem(UNO        , 3, 4.25, 7, )|ImprimirItem(DOS        , 2, 1.1, 0, )|ImprimirItem(TRES        , 1, 6.5, 10, )"
+        + "|ImprimirPago(PAGO-EFECTIVO, 22.99, opBase, mpEfectivo)|ImprimirItem(DEVOLUCION        , 1, 4.25, 7, )|ImprimirPago(PAGO-EFECTIVO, 4.55, opBase, mpEfectivo)";
 
     /// <summary>
     /// The drivers pay what the device reports as due (HKA: the amount payable, Epson mode: the
@@ -81,12 +83,12 @@ public class FiscalModelTests
     /// tax, read in the widths the model writes, decides the journal's payments.
     /// </summary>
     [Theory]
-    [InlineData("TFHKA (PA) 2.0", HkaItems + "|SendCmd(205000000002299)|SendCmd(d1000000042500001000P001 DEVOLUCION)|SendCmd(205000000000455)")]
-    [InlineData("TFHKA (PA) 1.0", HkaItems + "|SendCmd(205000000002299)|SendCmd(d1000000042500001000P001 DEVOLUCION)|SendCmd(205000000000455)")]
-    [InlineData("TFHKA TALLY (PA)", HkaItems + "|SendCmd(205000000002299)|SendCmd(d1000000042500001000P001 DEVOLUCION)|SendCmd(205000000000455)")]
+    [InlineData("TFHKA (PA) 2.0", HkaPaJournal)]
+    [InlineData("TFHKA (PA) 1.0", HkaPaJournal)]
+    [InlineData("TFHKA TALLY (PA)", HkaPaJournal)]
     [InlineData("TFHKA (DO)", "SendCmd(!000000042500000300P001 UNO)|SendCmd( 000000011000000200P002 DOS)|SendCmd(\"000000065000000100P003 TRES)|SendCmd(202000000002299)|SendCmd(!000000042500000100P001 DEVOLUCION)|SendCmd(202000000000455)")]
-    [InlineData("Hasar 1120", HasarItems + "|ImprimirPago(PAGO-EFECTIVO, 22.99, opBase, mpEfectivo)|ImprimirItem(DEVOLUCION        , 1, 4.25, 7, )|ImprimirPago(PAGO-EFECTIVO, 4.55, opBase, mpEfectivo)")]
-    [InlineData("Epson", HasarItems + "|ImprimirPago(PAGO-EFECTIVO, 22.99, opBase, mpEfectivo)|ImprimirItem(DEVOLUCION        , 1, 4.25, 7, )|ImprimirPago(PAGO-EFECTIVO, 4.55, opBase, mpEfectivo)")]
+    [InlineData("Hasar 1120", HasarJournal)]
+    [InlineData("Epson", HasarJournal)]
     public void JournalCarriesTheDocumentsItemsAndPayments(string model, string itemsAndPayments)
     {
         using (var device = new Device("configPrinter=" + model, "configPort=COM1"))

@@ -84,6 +84,9 @@ public class EInvoiceServer : IDisposable
 
     string Qr(string cufe) { return BaseUrl + "/qr/" + cufe; }
 
+    /// <summary>The check digits the look-ups answer for a RUC: derived from it, two digits.</summary>
+    static string Dv(string ruc) { return (Math.Abs(ruc.GetHashCode()) % 100).ToString("00"); }
+
     /// <summary>The first required field (a path of names through the JSON) that is missing or empty.</summary>
     static string Missing(object document, params string[] paths)
     {
@@ -129,7 +132,7 @@ public class EInvoiceServer : IDisposable
         {
             string ruc = context.Request.QueryString["Ruc"] ?? parts[parts.Length - 2];
             Match form = Regex.Match(ruc, @"^(?:(\d{1,2}|E|N|PE)|\d{3,10})-\d{1,4}-\d{1,6}$");
-            string kind = form.Groups[1].Success ? "1" : "2", dv = (Math.Abs(ruc.GetHashCode()) % 100).ToString("00"), name = "CONTRIBUYENTE " + ruc;
+            string kind = form.Groups[1].Success ? "1" : "2", dv = Dv(ruc), name = "CONTRIBUYENTE " + ruc;
             bool found = form.Success && (context.Request.QueryString["TipoRuc"] ?? context.Request.QueryString["TIPO"] ?? kind) == kind;
             if (route.Contains("/checkRUC/"))
                 Json(context, 200, new { valido = found, tipoRuc = kind, ruc = ruc, dv = dv, razonSocial = name });
@@ -256,7 +259,7 @@ public class EInvoiceServer : IDisposable
             string ruc = Field(envelope, "ruc"), kind = Field(envelope, "tipoRuc");
             result = "<ConsultarRucDVResponse xmlns=\"http://tempuri.org/\"><ConsultarRucDVResult xmlns:a=\"http://schemas.datacontract.org/2004/07/Services.Response\">"
                 + (ruc == "" ? "<a:codigo>400</a:codigo><a:mensaje>ruc es requerido</a:mensaje>"
-                : "<a:codigo>200</a:codigo><a:infoRuc><a:tipoRuc>" + kind + "</a:tipoRuc><a:ruc>" + ruc + "</a:ruc><a:dv>" + (Math.Abs(ruc.GetHashCode()) % 100).ToString("00") + "</a:dv><a:razonSocial>CONTRIBUYENTE " + ruc + "</a:razonSocial></a:infoRuc><a:mensaje>ok</a:mensaje>")
+                : "<a:codigo>200</a:codigo><a:infoRuc><a:tipoRuc>" + kind + "</a:tipoRuc><a:ruc>" + ruc + "</a:ruc><a:dv>" + Dv(ruc) + "</a:dv><a:razonSocial>CONTRIBUYENTE " + ruc + "</a:razonSocial></a:infoRuc><a:mensaje>ok</a:mensaje>")
                 + "</ConsultarRucDVResult></ConsultarRucDVResponse>";
         }
         else
