@@ -173,6 +173,9 @@ public class FiscalModelTests
             Assert.Equal(0, FiscalPrinterEpsonFiscal32.EpsonFiscal.Main(new string[0]));
             Assert.Contains("Com4 frame 1: seq E5 cmd 00 01", device.Calls);
             Assert.Contains("Com4 CloseHandle", device.Calls);
+
+            device.Fail("port closed");
+            Assert.Equal(1, FiscalPrinterEpsonFiscal32.EpsonFiscal.Main(new string[0]));
         }
     }
 }

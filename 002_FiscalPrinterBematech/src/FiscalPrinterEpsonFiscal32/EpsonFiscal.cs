@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.ComponentModel;
 
 namespace FiscalPrinterEpsonFiscal32
 {
@@ -141,7 +142,10 @@ namespace FiscalPrinterEpsonFiscal32
         public static int Main(string[] args)
         {
             var printer = new EpsonFiscal();
-            printer.openPort(4);
+            if (!printer.openPort(4))
+            {
+                return 1;
+            }
             printer.printX();
             printer.closePort();
             return 0;
@@ -157,7 +161,7 @@ namespace FiscalPrinterEpsonFiscal32
                        0x00,  // share mode
                        0x00, // lpSecurityAttributes
                        3, // dwCreationDisposition: OPEN_EXISTING
-                       0x40000080, // dwFlagsAndAttributes: FILE_FLAG_OVERLAPPED | FILE_ATTRIBUTE_NORMAL
+                       0x00000080, // dwFlagsAndAttributes: FILE_ATTRIBUTE_NORMAL
                        0
              );
 
@@ -287,18 +291,24 @@ namespace FiscalPrinterEpsonFiscal32
             byte[] s1 = toBytes(s);
             success = WriteFile(fileHandle, s1, (uint)s1.Length, out written, ref lpOverlapped);
             retVal = Marshal.GetLastWin32Error();
+            if (!success)
+                throw new Win32Exception(retVal);
 
             lpOverlapped = new NativeOverlapped();
             const int BUFSIZE = 8192;
             byte[] SerialBuffer1 = new byte[BUFSIZE];
             success = ReadFile(fileHandle, SerialBuffer1, BUFSIZE, out read, ref lpOverlapped);
             retVal = Marshal.GetLastWin32Error();
+            if (!success)
+                throw new Win32Exception(retVal);
 
             lpOverlapped = new NativeOverlapped();
             // The single byte 0x06 goes out after the read, whatever the reply held.
             byte[] ack = toBytes("06");
             success = WriteFile(fileHandle, ack, (uint)ack.Length, out written, ref lpOverlapped);
             retVal = Marshal.GetLastWin32Error();
+            if (!success)
+                throw new Win32Exception(retVal);
 
             // Clears both queues and cancels pending I/O so nothing carries over into the next
             // command.
