@@ -59,6 +59,8 @@ namespace Cynero
                 }
             }
 
+            if (paStatus == null) return "";
+
             if (Type == PrinterQuery.FiscalNotaCredito)
             {
                 return paStatus.LastCreditNoteNumber;
@@ -252,6 +254,8 @@ namespace Cynero
                     try { veStatus = theHasa.GetS1PrinterData(); if (veStatus != null) break; } catch { }
                 }
             }
+
+            if (veStatus == null) return "";
 
             if (Type == PrinterQuery.FiscalNotaCredito)
             {
