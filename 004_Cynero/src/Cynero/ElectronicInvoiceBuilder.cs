@@ -102,22 +102,22 @@ namespace Cynero
             if (cpbsCode != null)
                 item.codigoCPBS = cpbsCode;
             item.unidadMedida = unit;
-            item.cantidad = quantity.ToString("N6");
+            item.cantidad = quantity.ToString("F6");
             item.fechaFabricacion = "";
             item.fechaCaducidad = "";
             item.unidadMedidaCPBS = "";
             item.infoItem = "";
-            item.precioUnitario = unitPrice.ToString("N6");
+            item.precioUnitario = unitPrice.ToString("F6");
             // Throws DivideByZeroException when quantity is zero. Example: discount 3.00 over
             // quantity 4 gives 0.750000 per unit.
-            item.precioUnitarioDescuento = (discount / quantity).ToString("N6");
+            item.precioUnitarioDescuento = (discount / quantity).ToString("F6");
             // The unit discount is read back from the formatted text, so the price below uses the
             // same six-decimal value that is sent.
             decimal unitDiscount = decimal.Parse(item.precioUnitarioDescuento);
             // Example: unit price 10, unit discount 0.75, quantity 4 gives 9.250000 × 4.000000 =
             // 37.0000.
             decimal itemPrice = FenviNia.AppHelper.RoundAwayFromZeroTo(FenviNia.AppHelper.RoundAwayFromZeroTo(unitPrice - unitDiscount, 6) * FenviNia.AppHelper.RoundAwayFromZeroTo(quantity, 6), 4);
-            item.precioItem = itemPrice.ToString("N4");
+            item.precioItem = itemPrice.ToString("F4");
             this.netTotal += itemPrice;
             item.codigoGTIN = "";
             item.cantGTINCom = "";
@@ -128,9 +128,9 @@ namespace Cynero
             // Example: rate 7 on 37.0000 gives 2.59000 of tax and an item total of 39.59000.
             decimal itemTax = FenviNia.AppHelper.RoundAwayFromZeroTo(taxRate / new decimal(100) * itemPrice, 5);
             item.tasaITBMS = "0" + this.FindRateIndex(taxRate);
-            item.valorITBMS = itemTax.ToString("N5");
+            item.valorITBMS = itemTax.ToString("F5");
             decimal itemTotal = FenviNia.AppHelper.RoundAwayFromZeroTo(itemPrice + itemTax, 5);
-            item.valorTotal = itemTotal.ToString("N5");
+            item.valorTotal = itemTotal.ToString("F5");
             this.itemsTotal += itemTotal;
             this.taxTotal += itemTax;
             ++this.itemCount;
