@@ -70,9 +70,9 @@ namespace Cynero
                         foreach (var file in pendingFiles)
                         {
                             // Every pending .json needs a .cufe file with the same base name. If
-                            // it is missing, ReadAllText throws and no later file is sent in this
-                            // pass.
+                            // it is missing, the file is skipped in this pass.
                             string cufePath = FenviNia.AppHelper.AppDirectory + "\\Pa_UsoServicios\\CUFEData\\" + Path.GetFileNameWithoutExtension(file) + ".cufe";
+                            if (!File.Exists(cufePath)) { continue; }
                             string cufe = File.ReadAllText(cufePath);
                             // Cleared so the parsing below sees only this run's output.
                             FenviNia.AppHelper.LastCommandOutput = "";
@@ -110,9 +110,9 @@ namespace Cynero
                                     // beside it.
                                     File.Move(file, file + ".error");
                                     File.WriteAllText(file + ".error.txt", FenviNia.AppHelper.LastCommandOutput);
-                                    // COM_FISCAL is overwritten with lastError here, so this row
-                                    // no longer matches the CUFE afterwards.
-                                    FenviNia.AppHelper.ExecuteQuery(connection, "UPDATE TRANSACCMAESTRO SET ESTADO_FE = 3, COM_FISCAL = " + FenviNia.AppHelper.ToSqlLiteral(lastError) + " WHERE COM_FISCAL = " + FenviNia.AppHelper.ToSqlLiteral(cufe));
+                                    // COM_FISCAL takes this upload's own message, cut to 300 characters, so
+                                    // this row no longer matches the CUFE afterwards.
+                                    FenviNia.AppHelper.ExecuteQuery(connection, "UPDATE TRANSACCMAESTRO SET ESTADO_FE = 3, COM_FISCAL = " + FenviNia.AppHelper.ToSqlLiteral(Iris.InvoicePrintService.NormalizeDateText(message, 300)) + " WHERE COM_FISCAL = " + FenviNia.AppHelper.ToSqlLiteral(cufe));
                                 }
                             }
                             else
@@ -312,22 +312,22 @@ namespace Cynero
             document.listaItems[itemCount].codigo = Iris.InvoicePrintService.NormalizeDateText(FenviNia.AppHelper.ReplaceNonAlnum(code), 20);
             if (cpbsCode != null) { document.listaItems[itemCount].codigoCPBS = cpbsCode; }
             document.listaItems[itemCount].unidadMedida = unitOfMeasure;
-            document.listaItems[itemCount].cantidad = quantity.ToString("N6");
+            document.listaItems[itemCount].cantidad = quantity.ToString("F6");
             document.listaItems[itemCount].fechaFabricacion = "";
             document.listaItems[itemCount].fechaCaducidad = "";
             document.listaItems[itemCount].unidadMedidaCPBS = "";
             document.listaItems[itemCount].infoItem = "";
-            document.listaItems[itemCount].precioUnitario = unitPrice.ToString("N6");
+            document.listaItems[itemCount].precioUnitario = unitPrice.ToString("F6");
             // Quantity must not be zero, or this division throws. The per-unit discount is rounded
             // to six places here and parsed back below, so the line price is computed from the
             // same value that is sent.
-            document.listaItems[itemCount].precioUnitarioDescuento = (lineDiscount / quantity).ToString("N6");
+            document.listaItems[itemCount].precioUnitarioDescuento = (lineDiscount / quantity).ToString("F6");
             var unitDiscount = decimal.Parse(document.listaItems[itemCount].precioUnitarioDescuento);
             // Example: price 10, line discount 1 and quantity 3 give a unit discount of 0.333333.
             // Then (10 - 0.333333) × 3 = 29.000001, rounded to 29.0000. At 7% the tax is 2.03000
             // and the line total is 31.03000.
             var linePrice = FenviNia.AppHelper.RoundAwayFromZeroTo(FenviNia.AppHelper.RoundAwayFromZeroTo(unitPrice - unitDiscount, 6) * FenviNia.AppHelper.RoundAwayFromZeroTo(quantity, 6), 4);
-            document.listaItems[itemCount].precioItem = linePrice.ToString("N4");
+            document.listaItems[itemCount].precioItem = linePrice.ToString("F4");
             netTotal += linePrice;
             document.listaItems[itemCount].codigoGTIN = "";
             document.listaItems[itemCount].cantGTINCom = "";
@@ -337,9 +337,9 @@ namespace Cynero
             document.listaItems[itemCount].valorISC = "0.00";
             var lineTax = FenviNia.AppHelper.RoundAwayFromZeroTo((taxRate / 100) * linePrice, 5);
             document.listaItems[itemCount].tasaITBMS = "0" + FindRateIndex(taxRate);
-            document.listaItems[itemCount].valorITBMS = lineTax.ToString("N5");
+            document.listaItems[itemCount].valorITBMS = lineTax.ToString("F5");
             var lineTotal = FenviNia.AppHelper.RoundAwayFromZeroTo(linePrice + lineTax, 5);
-            document.listaItems[itemCount].valorTotal = lineTotal.ToString("N5"); //El total del item (total = precioItem + totalTax + totalISC)
+            document.listaItems[itemCount].valorTotal = lineTotal.ToString("F5"); //El total del item (total = precioItem + totalTax + totalISC)
             itemsTotal += lineTotal;
             taxTotal += lineTax;
             itemCount++;
