@@ -162,6 +162,20 @@ public class FiscalModelTests
     }
 
     [Fact]
+    public void AnItemWithLongNotesIsPrinted()
+    {
+        using (var device = new Device("configPrinter=TFHKA (PA) 2.0", "configPort=COM1"))
+        {
+            Item item = Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7");
+            item.Notes = Enumerable.Repeat(new string('N', 150), 8).ToArray();
+            device.Folder.Process("FACTURA0001.txt", Invoice("FAC-1", "00000001", "CLIENTE", new[] { item }, "0.00", "21.40", "EFECTIVO", "21.40"));
+
+            Assert.Equal("FAC-1", device.Folder.Status("FACTURA0001.TXT")[0]);
+            Assert.Contains("PRODUCTO UNO", device.Calls);
+        }
+    }
+
+    [Fact]
     public void InstallerProbeAndEpsonProgramReachTheStandIns()
     {
         using (var device = new Device())

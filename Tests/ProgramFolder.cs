@@ -70,7 +70,7 @@ sealed class ProgramFolder : IDisposable
 /// <summary>Invoice files in the layout InvoiceFileReader reads (one value a line, headers between).</summary>
 static class InvoiceFile
 {
-    internal struct Item { internal string Code, Description, Price, Quantity, Discount, Tax; }
+    internal struct Item { internal string Code, Description, Price, Quantity, Discount, Tax; internal string[] Notes; }
 
     internal static Item Line(string code, string description, string price, string quantity, string discount, string tax)
     {
@@ -84,7 +84,7 @@ static class InvoiceFile
         {
             yield return "ITEM " + n + ": CODIGO----"; yield return i.Code;
             yield return "ITEM " + n + ": DESCRIPCION"; yield return i.Description;
-            for (int k = 0; k < 9; k++) yield return "";
+            for (int k = 0; k < 9; k++) yield return i.Notes != null && k < i.Notes.Length ? i.Notes[k] : "";
             yield return "PRECIO"; yield return i.Price;
             yield return "CANTIDAD"; yield return i.Quantity;
             yield return "ITEM " + n + ": TOTAL------------------"; yield return i.Discount;

@@ -431,7 +431,7 @@ namespace Cynero {
             // a 90-character line becomes chunks of 38, 38 and 14. The outer increment moves past
             // the last chunk.
             for (int lineIndex = 2; lineIndex <= 9; lineIndex++) {
-                if (AppHelper.ToStringSafe(lines[lineIndex]).Length > DescriptionWidth) {
+                if (AppHelper.ToStringSafe(lines[lineIndex]).Length > DescriptionWidth && extraCount <= 18) {
                     string remaining = lines[lineIndex];
                     do {
                         extraLines[extraCount] = remaining;
@@ -440,7 +440,7 @@ namespace Cynero {
                         }
                         extraCount++;
                         remaining = extraLines[extraCount] = remaining.Substring(extraLines[extraCount - 1].Length, remaining.Length - extraLines[extraCount - 1].Length);
-                    } while (remaining.Length > DescriptionWidth);
+                    } while (remaining.Length > DescriptionWidth && extraCount < 19);
                 } else {
                     if (extraCount <= 19) {
                         extraLines[extraCount] = lines[lineIndex];
