@@ -336,6 +336,7 @@ namespace Cynero
             {
                 this.printer.LineaComentario(comentario);
             }
+            this.pendingComments.Clear();
             // Failures reading the document info are swallowed, and a null nif becomes empty. Only
             // CerrarCF's code decides the result.
             try
