@@ -348,6 +348,8 @@ namespace Cynero {
 						customerMunicipalityCode = string.Empty;
 					// Dashes are removed, so "05-001" becomes "05001".
 					customerData.MunicipalityCode = customerMunicipalityCode.Replace("-", string.Empty);
+					if (customerData.MunicipalityCode.Trim().Length >= 2)
+						customerData.DepartmentCode = customerData.MunicipalityCode.Trim().Substring(0, 2);
 				}
 				else
 				{
@@ -1186,7 +1188,7 @@ taxEntry.SchemeName = ResolveSchemeName(taxEntry.SchemeId, null);
 
 				var extensions = new System.Xml.Linq.XElement(sts + "DianExtensions");
 
-				string authNumber = !string.IsNullOrEmpty(ResolutionNumber) ? ResolutionNumber : headerData != null && headerData.ResolutionNumber != "" ? headerData.ResolutionNumber.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
+				string authNumber = !string.IsNullOrEmpty(ResolutionNumber) ? ResolutionNumber : headerData != null && !string.IsNullOrEmpty(headerData.ResolutionNumber) ? headerData.ResolutionNumber.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
 
 				if (!string.IsNullOrEmpty(authNumber))
 				{
