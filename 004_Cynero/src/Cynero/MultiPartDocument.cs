@@ -165,6 +165,7 @@ namespace Cynero
 
 				share			= (remaining == 1) ? payment : FenviNia.AppHelper.RoundAwayFromZeroTo(payment * part.runningTotal / (balance + payment), 2);
 				payment	= payment - share;
+				balance	= balance - (part.runningTotal - share);
 
 				part.Settings.ApplyPayment(share, part.runningTotal - share);
 				part.ComputeTotal(amount1, amount2, share, part.runningTotal - share, part.Settings.GetTaxTotal(), amount6, amount7, flag1, amount9, flag2, flag3, amount12, amount13, amount14, amount15);
