@@ -175,7 +175,7 @@ namespace Cynero
         internal override bool PrintTicket(string descripcion, string[] codInfo, List<string> notas, decimal base1, decimal porcentajeDescuento, decimal cantidad, string unidad, decimal tasa, decimal tmde, decimal igtfItem, bool anul, bool tax0, decimal servicio, decimal itbmt, string apl)
         {
             var qItem = new TFHKAItem();
-            qItem.Quantity = cantidad.ToString("N6");
+            qItem.Quantity = cantidad.ToString("F6");
             // A description may carry "$$$". The part before it becomes the code, normalised and
             // limited to 20. The part after becomes the unit, and "und" is used when there is
             // none.
@@ -185,23 +185,23 @@ namespace Cynero
             qItem.unitCBPS = "";
 
             //PRECIO
-            qItem.amountDiscount = porcentajeDescuento.ToString("N6");
-            qItem.baseAmount = base1.ToString("N6");
-            qItem.LineReference = base1.ToString("N6");
+            qItem.amountDiscount = porcentajeDescuento.ToString("F6");
+            qItem.baseAmount = base1.ToString("F6");
+            qItem.LineReference = base1.ToString("F6");
 
             //BRUTO
             var debAm = decimal.Parse(qItem.amountDiscount);
-            // The discount is parsed back from its N6 text, so the value subtracted is the one
+            // The discount is parsed back from its F6 text, so the value subtracted is the one
             // sent. Example: base 10.50, discount 0.50, quantity 2 gives (10.50 - 0.50) * 2 =
             // 20.0000.
             var netTot = AppHelper.RoundAwayFromZeroTo(AppHelper.RoundAwayFromZeroTo(base1 - debAm, 6) * AppHelper.RoundAwayFromZeroTo(cantidad, 6), 4);
-            qItem.USEJSON_total = netTot.ToString("N4");
+            qItem.USEJSON_total = netTot.ToString("F4");
 
             //ITBMS rateITBMS amountITBMS
             var THIS_AMOUNT_TAX = AppHelper.RoundAwayFromZeroTo(tasa / 100 * netTot, 5);
             // rateITBMS is the position returned by FindRateIndex plus one, not the rate itself.
             qItem.rateITBMS = (FindRateIndex(tasa) + 1).ToString();
-            qItem.amountITBMS = THIS_AMOUNT_TAX.ToString("N5");
+            qItem.amountITBMS = THIS_AMOUNT_TAX.ToString("F5");
 
             //ISC
             qItem.rateISC = "0.0000";
@@ -266,7 +266,7 @@ namespace Cynero
         {
             // The final discount is grossed up by the average tax ratio of the items. Example:
             // discount 2.00, tax 1.40, net 20.00 gives 2.00 + 2.00 * 0.07 = 2.14.
-            var THIS_DETAIL_DISCOUNT = (AppHelper.RoundAwayFromZeroTo(descuentoFinal, 2) + (AppHelper.RoundAwayFromZeroTo(descuentoFinal, 2) * (TotalIGV / TotalNeto)));
+            var THIS_DETAIL_DISCOUNT = (AppHelper.RoundAwayFromZeroTo(descuentoFinal, 2) + (AppHelper.RoundAwayFromZeroTo(descuentoFinal, 2) * (TotalNeto == 0 ? 0 : TotalIGV / TotalNeto)));
 
             //Datos totales
             inv.invoice.totals.amountNet = InvoicePrintService.FormatCursor(TotalNeto);
