@@ -44,6 +44,9 @@ namespace Cynero {
                     }
                 }
             }
+            if( PaStatus == null) {
+                return "";
+            }
             // Numeric counters are turned into strings, and any field not handled here gives an
             // empty string.
             if( type == PrinterCommand.CreditNoteNumber) { return "" + PaStatus.LastCreditNoteNumber; }
