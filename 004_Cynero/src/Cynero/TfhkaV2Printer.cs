@@ -34,9 +34,10 @@ namespace Cynero {
         internal override string GetField(PrinterCommand type) {
             FenviNia.AppHelper.WriteLog( "Status for " + (int)type);
             // S1 status and S2 counters are cached until ResetState clears both.
-            if ( VeStatus == null) {
-                // Up to four tries. Each try fetches only the part still null, and exceptions are
-                // ignored.
+            System.Exception lastError = null;
+            if ( VeStatus == null || VeCounters == null) {
+                // Up to four tries. Each try fetches only the part still null, and the last
+                // exception is kept.
                 for( int attempt = 0 ; attempt < 4 ; ++attempt) {
                     try {
                         if( VeStatus == null) { VeStatus = VePrinter.GetS1PrinterData(); }
@@ -45,10 +46,12 @@ namespace Cynero {
                             break;
                         }
                     }
-                    catch {
+                    catch( System.Exception ex) {
+                        lastError = ex;
                     }
                 }
             }
+            if( VeStatus == null) { throw new System.InvalidOperationException( "The printer status could not be read.", lastError); }
             if( type == PrinterCommand.CreditNoteNumber) { return "" + VeStatus.LastCreditNoteNumber; }
             if (type == PrinterCommand.DebitNoteNumber) { return "" + VeStatus.LastDebitNoteNumber; }
             if( type == PrinterCommand.InvoiceNumber) { return "" + VeStatus.LastInvoiceNumber; }
@@ -61,6 +64,7 @@ namespace Cynero {
                 return "" + info.Model;
             }
             // Payment and article counts come from the S2 counters, not the S1 status.
+            if( VeCounters == null && ( type == PrinterCommand.PaymentsMade || type == PrinterCommand.ArticleCount)) { throw new System.InvalidOperationException( "The printer counters could not be read.", lastError); }
             if( type == PrinterCommand.PaymentsMade) { return "" + VeCounters.NumberPaymentsMade; }
             if( type == PrinterCommand.ArticleCount) { return "" + VeCounters.QuantityArticles; }
             return "";
