@@ -30,6 +30,7 @@ namespace Cynero
 		internal override bool SaveReceipt(string buyerName, string buyerId, string text1, string affectedInvoice, DateTime issueDate, string text2, string documentNumber, string text3, bool flag1, bool flag2, PrinterStatus idType, decimal value)
 		{
 			root = new TKVenRoot();
+			taxBases.Clear();
 			document = (root.documentoElectronico = new TKVenDocumentoElectronico());
 			header = new TKVenEncabezado();
 			// Removes periods and non-breaking spaces and lower-cases the time, so "03:15:20 p.
@@ -337,7 +338,7 @@ namespace Cynero
 		}
 
 		/// <summary>
-		/// Tries the invariant culture, then commas as the decimal point, then the current culture.
+		/// Tries the current culture, then commas as the decimal point, then the invariant culture.
 		/// Null, blank or unparseable text gives 0.
 		/// </summary>
 		private static decimal ParseAmount(string value)
@@ -351,7 +352,7 @@ namespace Cynero
 			{
 				return new decimal(0);
 			}
-			if (decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out var result))
+			if (decimal.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out var result))
 			{
 				return result;
 			}
@@ -360,7 +361,7 @@ namespace Cynero
 			{
 				return result;
 			}
-			if (decimal.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out result))
+			if (decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
 			{
 				return result;
 			}
