@@ -84,7 +84,7 @@ namespace FenviNia
 
         private IEnumerable<thisEntry> Parse_Object(object objInput)
         {
-            foreach (FieldInfo fieldInfo in objInput.GetType().GetFields())
+            foreach (FieldInfo fieldInfo in objInput.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 yield return new thisEntry { myKey = fieldInfo.Name, entryValue = fieldInfo.GetValue(objInput) };
             }
