@@ -48,6 +48,21 @@ public class InvoicePrintServiceTests
     }
 
     [Fact]
+    public void TheTotalsCurrencyAndRateGoToTheNote()
+    {
+        using (var folder = new ProgramFolder(FormatMode))
+        {
+            try
+            {
+                folder.Process("FACTURA0007.txt", Invoice("FAC-7", "00000007", "CLIENTE", OneItem, "0.00", "23.20 MONEDA:USD TASA:2", "EFECTIVO", "23.20"));
+
+                Assert.Contains(". En USD  es 11.60 con Tasa de Cambio de 2", Receipt());
+            }
+            finally { Cynero.VenezuelaInvoice.exchangeRateUsd = 0; }
+        }
+    }
+
+    [Fact]
     public void CreditAndDebitNotesAndReturnsAreAnswered()
     {
         using (var folder = new ProgramFolder(FormatMode))

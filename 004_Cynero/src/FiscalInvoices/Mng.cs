@@ -161,6 +161,7 @@ namespace FiscalInvoices
                     // value otherwise.
                     VenezuelaInvoice.exchangeRateUsd = d;
                     sarColombiaNote += rates[1].Replace("MONEDA:", ". En ").Replace("TASA:", " es " + (aotFields.GrandTotal / decimal.Parse(AppHelper.ExtractBetween(s + " ", "TASA:", " "))).ToString("N2") + " con Tasa de Cambio de ");
+                    aotFields.Notes = sarColombiaNote;
                 }
 
                 // PAGOS
@@ -335,7 +336,7 @@ namespace FiscalInvoices
                         {
                             item.SurchargeAmount = int.Parse(item.Quantity) * item.UnitPrice * int.Parse(item.DiscountRate) / 100;
                             aotFields.SurchargeTotal += item.SurchargeAmount;
-                            item.SurchargeRate = int.Parse(item.DiscountRate);
+                            item.SurchargeRate = int.Parse(item.DiscountRate) / 100m;
                             item.DiscountRate = "0";
                         }
                         else if (item.ExciseAmount == 0)
