@@ -42,7 +42,7 @@ namespace Cynero
             return es; 
         }
 
-        string memVv = "";
+        string closingMessage = "";
         List<string> _linMBE = new List<string>();
 
         internal BematechPrinter(bool _isVenezo)
@@ -122,7 +122,7 @@ namespace Cynero
                 s = "1";            // En caso de no usar DF se usa numero de control del TFHKA
 
 
-            memVv = "";
+            closingMessage = "";
             if (q.Length > 18)
                 q = q.Substring(0, 18);
             string[] sPlit;
@@ -150,7 +150,7 @@ namespace Cynero
             if(f.Replace("-", "").Replace(".", "").Replace(" ", "") == "")
                 return;
 
-            memVv = memVv + f + "; ";
+            closingMessage = closingMessage + f + "; ";
         }
 
         internal override string GetRateLabel(int f)
@@ -258,10 +258,10 @@ namespace Cynero
         internal override bool IsValidRate(decimal f)
         {
             for (int i = 0; i < 20; i++)
-                memVv = memVv.Replace("  ", " ");
-            memVv = AppHelper.KeepAlphanumeric(memVv);
+                closingMessage = closingMessage.Replace("  ", " ");
+            closingMessage = AppHelper.RemoveControlCharacters(closingMessage);
             if (Header != "")
-                memVv = InvoicePrintService.NormalizeDateText(memVv, 285);
+                closingMessage = InvoicePrintService.NormalizeDateText(closingMessage, 285);
 
 
 
@@ -272,9 +272,9 @@ namespace Cynero
                 longBarQR = 1;
             }
             if (Header != "")
-                retorno = BemaFI32.Bematech_FI_FinalizaCierreCuponCodigoBarrasMFD(memVv, "CODE128", Header, longBarQR, 1, 2, 0, 5, 4, 5);
+                retorno = BemaFI32.Bematech_FI_FinalizaCierreCuponCodigoBarrasMFD(closingMessage, "CODE128", Header, longBarQR, 1, 2, 0, 5, 4, 5);
             else
-                retorno = BemaFI32.Bematech_FI_CierraCupon("H", "D", "$", "0000", "0000", memVv);
+                retorno = BemaFI32.Bematech_FI_CierraCupon("H", "D", "$", "0000", "0000", closingMessage);
 
             Header = "";
 

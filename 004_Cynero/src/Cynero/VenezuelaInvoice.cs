@@ -91,7 +91,7 @@ namespace Cynero
 			if (Terminal != "")
 			{
 				header.comprador.correo = new List<string>();
-				header.comprador.correo.Add(AppHelper.KeepAlphanumeric(Terminal));
+				header.comprador.correo.Add(AppHelper.RemoveControlCharacters(Terminal));
 				header.comprador.notificar = "Si";
 			}
 			header.totales = new TKVenTotales();

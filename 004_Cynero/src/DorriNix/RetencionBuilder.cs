@@ -225,7 +225,7 @@ namespace DorriNix
 
             if ((correo != "") && (correo != null))
             {
-                ret.documentoElectronico.encabezado.sujetoRetenido.correo = new List<string> { FenviNia.AppHelper.KeepAlphanumeric(correo) };
+                ret.documentoElectronico.encabezado.sujetoRetenido.correo = new List<string> { FenviNia.AppHelper.RemoveControlCharacters(correo) };
             }
 
             ret.documentoElectronico.encabezado.sujetoRetenido.otrosEnvios = null;

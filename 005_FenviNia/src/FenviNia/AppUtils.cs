@@ -1072,7 +1072,7 @@ namespace FenviNia {
 			return true;
 		}
 
-		internal static string KeepAlphanumeric(string text) {
+		internal static string RemoveControlCharacters(string text) {
 			return FilterCharacters(text, true, false);
 		}
 
@@ -1510,7 +1510,7 @@ namespace FenviNia {
 			text = text.Replace("\\", "-SLASHPROCESS-");
 			text = text.Replace("\r", "' + char(13) + '");
 			text = text.Replace("\n", "' + char(10) + '");
-			return "'" + KeepAlphanumeric(text) + "'";
+			return "'" + RemoveControlCharacters(text) + "'";
 		}
 
 		internal static object NullIfDbNull(object value) {
