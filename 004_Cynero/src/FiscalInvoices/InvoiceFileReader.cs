@@ -75,7 +75,7 @@ namespace FiscalInvoices
                 if (bifRetencionesPresent)
                 {
                     int iRetIndexAtLine = listSplit_NET.IndexOf("RETENCIONES----------------------------") + 1;
-                    dCrcIgtfPayForRetentions = decY(listSplit_NET[iRetIndexAtLine]);
+                    dCrcIgtfPayForRetentions = ParseDecimal(listSplit_NET[iRetIndexAtLine]);
                     // Header and value are both removed (same index twice), so the retention block
                     // does not shift the tail offsets.
                     listSplit_NET.RemoveAt(iRetIndexAtLine - 1);
@@ -92,7 +92,7 @@ namespace FiscalInvoices
                     aotFields.IgtfTotal = decimal.Parse(listSplit_NET[listSplit_NET.Count - 2]);
 
                     // Each pass removes the line at Count-2, so six passes drop the six lines
-                    // before the last one and keep the final line. This must run before iHasMuni
+                    // before the last one and keep the final line. This must run before iLineCount
                     // is taken, so the tail offsets match a file without IGTF data.
                     for (int i = 0; i < 6; i++)
                         listSplit_NET.RemoveAt(listSplit_NET.Count - 2);
@@ -124,7 +124,7 @@ namespace FiscalInvoices
 
                 // All tail fields are read as offsets from this count, so it must be taken after
                 // the retention and IGTF lines are removed.
-                int iHasMuni = listSplit_NET.Count;
+                int iLineCount = listSplit_NET.Count;
                 aotFields.IssueDate = listSplit_NET[7 + (bifEPrinter ? 4 : 0)] + " " + listSplit_NET[8 + (bifEPrinter ? 4 : 0)];
                 aotFields.Notes = sarColombiaNote;
                 aotFields.Address = listSplit_NET[10 + (bifEPrinter ? 6 : 0)];
@@ -133,25 +133,25 @@ namespace FiscalInvoices
 
                 // A "*" marks the value as a discount; otherwise it is the net amount. The other
                 // field is zeroed.
-                string snoIGTF = listSplit_NET[iHasMuni - 44];  //adquirido
+                string snoIGTF = listSplit_NET[iLineCount - 44];  //adquirido
                 if (snoIGTF.Contains("*"))
                 {
-                    aotFields.DiscountAmount = decY(snoIGTF.Replace("*", ""));
+                    aotFields.DiscountAmount = ParseDecimal(snoIGTF.Replace("*", ""));
                     aotFields.NetAmount = 0;
                 }
                 else
                 {
-                    aotFields.NetAmount = decY(snoIGTF);
+                    aotFields.NetAmount = ParseDecimal(snoIGTF);
                     aotFields.DiscountAmount = 0;
                 }
-                string s = listSplit_NET[iHasMuni - 36];
+                string s = listSplit_NET[iLineCount - 36];
                 // Inserting "---" before MONEDA: lets the split separate the total from the
                 // currency part. Example: "150.00 MONEDA:USD TASA:36.5" gives total 150.00 and
                 // rate 36.5, and the note states 150.00 / 36.5 = 4.11 with that rate. A rate of 0
                 // throws and the read fails.
                 s = s.Replace("MONEDA:", "---MONEDA:");
                 string[] rates = AppHelper.SplitNonEmpty(s, "---");
-                aotFields.GrandTotal = decY(rates[0].Trim());
+                aotFields.GrandTotal = ParseDecimal(rates[0].Trim());
 
                 // nota Colombia
                 if (rates.Length >= 2)
@@ -178,20 +178,20 @@ namespace FiscalInvoices
                 // Payment blocks sit three lines apart, from Count-33 to Count-6. The amount is on
                 // the given line and the name on the line above; the padding guarantees all ten
                 // exist.
-                aotFields.Payments[0] = readPayField_row(listSplit_NET, iHasMuni - 33, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[1] = readPayField_row(listSplit_NET, iHasMuni - 30, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[2] = readPayField_row(listSplit_NET, iHasMuni - 27, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[3] = readPayField_row(listSplit_NET, iHasMuni - 24, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[4] = readPayField_row(listSplit_NET, iHasMuni - 21, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[5] = readPayField_row(listSplit_NET, iHasMuni - 18, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[6] = readPayField_row(listSplit_NET, iHasMuni - 15, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[7] = readPayField_row(listSplit_NET, iHasMuni - 12, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[8] = readPayField_row(listSplit_NET, iHasMuni - 9, bifForceMuniMasCalled, bifFPru);
-                aotFields.Payments[9] = readPayField_row(listSplit_NET, iHasMuni - 6, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[0] = readPayField_row(listSplit_NET, iLineCount - 33, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[1] = readPayField_row(listSplit_NET, iLineCount - 30, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[2] = readPayField_row(listSplit_NET, iLineCount - 27, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[3] = readPayField_row(listSplit_NET, iLineCount - 24, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[4] = readPayField_row(listSplit_NET, iLineCount - 21, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[5] = readPayField_row(listSplit_NET, iLineCount - 18, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[6] = readPayField_row(listSplit_NET, iLineCount - 15, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[7] = readPayField_row(listSplit_NET, iLineCount - 12, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[8] = readPayField_row(listSplit_NET, iLineCount - 9, bifForceMuniMasCalled, bifFPru);
+                aotFields.Payments[9] = readPayField_row(listSplit_NET, iLineCount - 6, bifForceMuniMasCalled, bifFPru);
                 aotFields.RetentionTotal = dCrcIgtfPayForRetentions;
                 // Count-4 holds the fee total and Count-2 the document id.
-                aotFields.FeeTotal = decY(listSplit_NET[iHasMuni - 4]);
-                aotFields.id = listSplit_NET[iHasMuni - 2];
+                aotFields.FeeTotal = ParseDecimal(listSplit_NET[iLineCount - 4]);
+                aotFields.id = listSplit_NET[iLineCount - 2];
                 bool bifExtraMaskMode = false;
                 if (ConfigForm.GetSetting(ConfigForm.configPrinterKey) == "TFHKA Digital (VE)")
                 {
@@ -297,7 +297,7 @@ namespace FiscalInvoices
                     // Quantity stays text. It is parsed with decimal.Parse here and with int.Parse
                     // further down, so the free-item branch needs a whole number.
                     item.Quantity = listSplit_NET[iOFF_STAR + 16] + "";
-                    item.UnitPrice = item.BasePrice = decY(listSplit_NET[iOFF_STAR + 14]);
+                    item.UnitPrice = item.BasePrice = ParseDecimal(listSplit_NET[iOFF_STAR + 14]);
                     item.IsFree = 0;
                     item.HasSurcharge = 0;
                     // A GRATIS total is replaced in the list by unit price times quantity, and the
@@ -307,11 +307,11 @@ namespace FiscalInvoices
                         listSplit_NET[iOFF_STAR + 18] = "" + (item.UnitPrice * decimal.Parse(item.Quantity));
                         item.IsFree = 1;
                     }
-                    item.LineTotal = decY(listSplit_NET[iOFF_STAR + 18]);
+                    item.LineTotal = ParseDecimal(listSplit_NET[iOFF_STAR + 18]);
                     item.DiscountRate = listSplit_NET[iOFF_STAR + 20];
                     if (bifHasTax2Node)
                     {
-                        item.ExciseAmount = decY(listSplit_NET[iOFF_STAR + 22]);
+                        item.ExciseAmount = ParseDecimal(listSplit_NET[iOFF_STAR + 22]);
                         aotFields.ExciseTotal += item.ExciseAmount;
                         // Each tax block present shifts the item by 2 lines. When excise is
                         // present, the surcharge read at +22 is 2 lines further down.
@@ -319,7 +319,7 @@ namespace FiscalInvoices
                     }
                     if (bifHasTax3Node)
                     {
-                        item.SurchargeAmount = decY(listSplit_NET[iOFF_STAR + 22]);
+                        item.SurchargeAmount = ParseDecimal(listSplit_NET[iOFF_STAR + 22]);
                         aotFields.SurchargeTotal += item.SurchargeAmount;
                         // The rate is a fraction of quantity times price: 1.50 / (3 x 5) = 0.1. A
                         // zero quantity or price throws and the whole read fails.
@@ -377,14 +377,14 @@ namespace FiscalInvoices
         /// </summary>
         private static PaymentEntry readPayField_row(List<string> arrNumbers, int iIndex, bool bifMuni, bool bifEPrinter)
         {
-            PaymentEntry p = new PaymentEntry(decY(arrNumbers[iIndex]), arrNumbers[iIndex - 1], bifMuni, bifEPrinter);
+            PaymentEntry p = new PaymentEntry(ParseDecimal(arrNumbers[iIndex]), arrNumbers[iIndex - 1], bifMuni, bifEPrinter);
             return p;
         }
         /// <summary>
         /// decimal.Parse uses the current culture, so the file's decimal separator must match the
         /// machine's. An empty line throws.
         /// </summary>
-        private static decimal decY(string str)
+        private static decimal ParseDecimal(string str)
         {
             return decimal.Parse(str);
         }

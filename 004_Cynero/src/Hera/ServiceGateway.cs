@@ -10,12 +10,12 @@ using System.Xml;
 namespace Hera
 {
 	/// <summary>
-	/// Zips, signs and sends the DIAN document for WebServiceBridge: bfb runs the named operation
-	/// (zipXml, signXml, sendDocument), bfc and bff hand its result back as bytes or text.
+	/// Zips, signs and sends the DIAN document for WebServiceBridge: Invoke runs the named operation
+	/// (zipXml, signXml, sendDocument), AsBytes and AsText hand its result back as bytes or text.
 	/// </summary>
 	internal static class ServiceGateway
 	{
-		internal static object bfb(string method, object[] args)
+		internal static object Invoke(string method, object[] args)
 		{
 			switch (method)
 			{
@@ -29,12 +29,12 @@ namespace Hera
 			throw new ArgumentException("Operación desconocida: " + method);
 		}
 
-		internal static byte[] bfc(object result)
+		internal static byte[] AsBytes(object result)
 		{
 			return (byte[])result;
 		}
 
-		internal static string bff(object result)
+		internal static string AsText(object result)
 		{
 			return (string)result;
 		}

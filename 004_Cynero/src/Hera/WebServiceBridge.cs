@@ -6,7 +6,7 @@ namespace Hera
 	{
 		internal static byte[] ZipXml(string xml, string fileName)
 		{
-			return ServiceGateway.bfc(ServiceGateway.bfb("zipXml", new object[]
+			return ServiceGateway.AsBytes(ServiceGateway.Invoke("zipXml", new object[]
 			{
 				xml,
 				fileName
@@ -15,7 +15,7 @@ namespace Hera
 
 		internal static string SignXml(string xml, string certificate, string password, DateTime signingDate)
 		{
-			return ServiceGateway.bff(ServiceGateway.bfb("signXml", new object[]
+			return ServiceGateway.AsText(ServiceGateway.Invoke("signXml", new object[]
 			{
 				xml,
 				certificate,
@@ -26,7 +26,7 @@ namespace Hera
 
 		internal static string SendDocument(byte[] content, string fileName, string user, string password, string target)
 		{
-			return ServiceGateway.bff(ServiceGateway.bfb("sendDocument", new object[]
+			return ServiceGateway.AsText(ServiceGateway.Invoke("sendDocument", new object[]
 			{
 				content,
 				fileName,
