@@ -190,13 +190,13 @@ namespace Cynero
             // counter starts at zero.
             this.document.totalesSubTotales.listaFormaPago[this.paymentCount].formaPagoFact = paymentCode;
             this.document.totalesSubTotales.listaFormaPago[this.paymentCount].descFormaPago = paymentDescription;
-            this.document.totalesSubTotales.listaFormaPago[this.paymentCount].valorCuotaPagada = InvoicePrintService.FormatCursor((object)amount);
+            this.document.totalesSubTotales.listaFormaPago[this.paymentCount].valorCuotaPagada = InvoicePrintService.FormatCursor(amount);
             this.receivedTotal += amount;
-            this.document.totalesSubTotales.totalValorRecibido = InvoicePrintService.FormatCursor((object)this.receivedTotal);
+            this.document.totalesSubTotales.totalValorRecibido = InvoicePrintService.FormatCursor(this.receivedTotal);
             // Change is received minus invoiceTotal, so ComputeTotal must run first. It stays
             // negative until the payments cover the total. Example: total 39.59, paid 20 then 20
             // gives -19.59, then 0.41.
-            this.document.totalesSubTotales.vuelto = InvoicePrintService.FormatCursor((object)(FenviNia.AppHelper.RoundAwayFromZeroTo(this.receivedTotal, 2) - FenviNia.AppHelper.RoundAwayFromZeroTo(this.invoiceTotal, 2)));
+            this.document.totalesSubTotales.vuelto = InvoicePrintService.FormatCursor(FenviNia.AppHelper.RoundAwayFromZeroTo(this.receivedTotal, 2) - FenviNia.AppHelper.RoundAwayFromZeroTo(this.invoiceTotal, 2));
             ++this.paymentCount;
             return true;
         }
@@ -211,23 +211,23 @@ namespace Cynero
             // tax 2.59 gives ratio 0.07 and 5.35.
             decimal globalDiscount = discount + discount * taxRatio;
             this.document.totalesSubTotales.totalPrecioNeto = FenviNia.AppHelper.RoundAwayFromZeroTo(this.netTotal, 2).ToString();
-            this.document.totalesSubTotales.totalITBMS = InvoicePrintService.FormatCursor((object)this.taxTotal);
+            this.document.totalesSubTotales.totalITBMS = InvoicePrintService.FormatCursor(this.taxTotal);
             this.document.totalesSubTotales.totalISC = "0.00";
-            this.document.totalesSubTotales.totalMontoGravado = InvoicePrintService.FormatCursor((object)this.taxTotal);
-            this.document.totalesSubTotales.totalDescuento = InvoicePrintService.FormatCursor((object)globalDiscount);
+            this.document.totalesSubTotales.totalMontoGravado = InvoicePrintService.FormatCursor(this.taxTotal);
+            this.document.totalesSubTotales.totalDescuento = InvoicePrintService.FormatCursor(globalDiscount);
             this.document.totalesSubTotales.totalAcarreoCobrado = "";
             this.document.totalesSubTotales.valorSeguroCobrado = "";
-            this.document.totalesSubTotales.totalFactura = InvoicePrintService.FormatCursor((object)total);
+            this.document.totalesSubTotales.totalFactura = InvoicePrintService.FormatCursor(total);
             this.document.totalesSubTotales.tiempoPago = "1";
             this.document.totalesSubTotales.nroItems = this.itemCount.ToString();
-            this.document.totalesSubTotales.totalTodosItems = InvoicePrintService.FormatCursor((object)this.itemsTotal);
+            this.document.totalesSubTotales.totalTodosItems = InvoicePrintService.FormatCursor(this.itemsTotal);
             // The discount entry is added only when the grossed-up discount is non-zero.
             if (globalDiscount != 0M)
             {
                 this.document.totalesSubTotales.listaDescBonificacion = new listaDescBonificacion();
                 this.document.totalesSubTotales.listaDescBonificacion.Add(new DescuentoBonificacion());
                 this.document.totalesSubTotales.listaDescBonificacion[0].descDescuento = "Descuento Global";
-                this.document.totalesSubTotales.listaDescBonificacion[0].montoDescuento = InvoicePrintService.FormatCursor((object)globalDiscount);
+                this.document.totalesSubTotales.listaDescBonificacion[0].montoDescuento = InvoicePrintService.FormatCursor(globalDiscount);
             }
             // Always returns zero.
             return 0M;
@@ -290,7 +290,7 @@ namespace Cynero
                 this.document.datosTransaccion.cliente.tipoContribuyente = "";
                 this.document.datosTransaccion.cliente.tipoIdentificacion = "01";
             }
-            checkDigit = FenviNia.AppHelper.ToStringSafe((object)checkDigit);
+            checkDigit = FenviNia.AppHelper.ToStringSafe(checkDigit);
             // A tax ID like "X DV 12" supplies the check digit when none was passed separately.
             if (checkDigit == "" && taxId != "")
             {
@@ -347,7 +347,7 @@ namespace Cynero
                 this.document.datosTransaccion.cliente.digitoVerificadorRUC = "00";
             this.document.datosTransaccion.cliente.razonSocial = customerName;
             this.document.datosTransaccion.cliente.correoElectronico1 = this.Terminal == "" ? (string)null : this.Terminal;
-            if (FenviNia.AppHelper.ToStringSafe((object)this.document.datosTransaccion.cliente.correoElectronico1) != "" && this.ClientId != "")
+            if (FenviNia.AppHelper.ToStringSafe(this.document.datosTransaccion.cliente.correoElectronico1) != "" && this.ClientId != "")
             {
                 // This runs when an email is present, including for final consumers and
                 // foreigners. KeepDigits drops any "y" added above.
@@ -379,7 +379,7 @@ namespace Cynero
             {
                 this.document.totalesSubTotales.retencion = new retencion();
                 this.document.totalesSubTotales.retencion.codigoRetencion = customerType == PrinterStatus.Government ? "2" : "4";
-                this.document.totalesSubTotales.retencion.montoRetencion = InvoicePrintService.FormatCursor((object)retention) ?? "";
+                this.document.totalesSubTotales.retencion.montoRetencion = InvoicePrintService.FormatCursor(retention) ?? "";
             }
             return true;
         }
@@ -403,7 +403,7 @@ namespace Cynero
         {
             string message = "";
             // Demo configuration selects the test endpoint, otherwise production is used.
-            return FenviNia.AppHelper.SendRequest<PanamaDocumentResult>((!Norletia.ConfigForm.IsDemoConfig() ? "get://api.facturafacil.com.pa/api/gateway/wp/prod" : "get://backend-qa-api.facturafacil.com.pa/api/gateway/wp/test") + "/checkRUC/" + Norletia.ConfigForm.GetTfhkaPassword() + "/" + taxId + "/N", (object)null, "", false, out message);
+            return FenviNia.AppHelper.SendRequest<PanamaDocumentResult>((!Norletia.ConfigForm.IsDemoConfig() ? "get://api.facturafacil.com.pa/api/gateway/wp/prod" : "get://backend-qa-api.facturafacil.com.pa/api/gateway/wp/test") + "/checkRUC/" + Norletia.ConfigForm.GetTfhkaPassword() + "/" + taxId + "/N", null, "", false, out message);
         }
 
         internal override string ToPrintableText(string taxId)
@@ -432,7 +432,7 @@ namespace Cynero
                 // Change is recomputed from the stored texts. A negative result means the payments
                 // fall short of the invoice total.
                 decimal change = decimal.Parse(this.document.totalesSubTotales.totalValorRecibido) - decimal.Parse(this.document.totalesSubTotales.totalFactura);
-                this.document.totalesSubTotales.vuelto = InvoicePrintService.FormatCursor((object)change);
+                this.document.totalesSubTotales.vuelto = InvoicePrintService.FormatCursor(change);
                 if (this.document.totalesSubTotales.vuelto.IndexOf("-") != -1)
                 {
                     // The shortfall is added to the first payment and to the received total so the
@@ -454,7 +454,7 @@ namespace Cynero
                 {
                     HttpRequestMessageProperty requestMessageProperty = new HttpRequestMessageProperty();
                     requestMessageProperty.Headers["X-FF-Source"] = "LANSATO";
-                    OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = (object)requestMessageProperty;
+                    OperationContext.Current.OutgoingMessageProperties[HttpRequestMessageProperty.Name] = requestMessageProperty;
                     enviarResponse = serviceClient.Enviar(Norletia.ConfigForm.GetTfhkaToken(), Norletia.ConfigForm.GetTfhkaPassword(), this.document);
                 }
                 // The send counts as accepted only with a CUFE and a non-empty QR. Otherwise the
