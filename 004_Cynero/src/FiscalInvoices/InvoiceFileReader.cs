@@ -29,7 +29,7 @@ namespace FiscalInvoices
                 // below matches either variant.
                 sarSnapshot = sarSnapshot.Replace("FECHA EXPIRACION SEQUENCIA--------------------------", "FECHA EXPIRACION SEQUENCIA-------------");
 
-                // (2) asegurar que siempre hayan 10 formas de pagos. ---------
+                // asegurar que siempre hayan 10 formas de pagos. ---------
 
                 int iForma_de_pagoCount = AppHelper.CountOccurrences(sarSnapshot, "FORMA DE PAGO--------------------------");
                 // Pads the text to exactly 10 payment blocks, inserted before the CAMBIO header.
@@ -44,17 +44,17 @@ namespace FiscalInvoices
                 }
                 sarSnapshot = sarSnapshot.Replace("CAMBIO---------------------------------", sarBlank_lines + "CAMBIO---------------------------------");
 
-                // (3) Leer Observaciones
+                // Leer Observaciones
                 string sarOBSERVACIONES = AppHelper.ExtractBetween(sarSnapshot, "OBSERVACIONES--------------------------\r\n", "FIN OBSERVACIONES----------------------\r\n");
                 // The whole notes block is cut from the text, so later line positions do not
                 // depend on how many note lines it had.
                 sarSnapshot = sarSnapshot.Replace("OBSERVACIONES--------------------------\r\n" + sarOBSERVACIONES + "FIN OBSERVACIONES----------------------\r\n", "");
 
-                // (4) Leer FECHA EXPIRACION SEQUENCIA (y remover)
+                // Leer FECHA EXPIRACION SEQUENCIA (y remover)
                 string sarMaskDueDate = AppHelper.ExtractBetween(sarSnapshot, "FECHA EXPIRACION SEQUENCIA-------------\r\n", "\r\n");
                 sarSnapshot = sarSnapshot.Replace("FECHA EXPIRACION SEQUENCIA-------------\r\n" + sarMaskDueDate + "\r\n", "");
 
-                // (5) Darle a observaciones el campo de fecha separado por ::
+                // Darle a observaciones el campo de fecha separado por ::
                 if (sarMaskDueDate != "")
                     sarOBSERVACIONES += "-FECHAMASTER::" + sarMaskDueDate;
 
@@ -110,7 +110,7 @@ namespace FiscalInvoices
                 if (bifEPrinter)
                     ReadFacturaFile_Col(listSplit_NET, aotFields, aotDocument.IsSupportDocument);
 
-                // (4) facturas ----------------------------------
+                // facturas ----------------------------------
 
                 aotFields.CustomerName = listSplit_NET[3];
                 aotFields.Reference = listSplit_NET[1];
