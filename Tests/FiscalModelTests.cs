@@ -72,6 +72,22 @@ public class FiscalModelTests
         }
     }
 
+    /// <summary>Hasar opens the receipt with its date as dd/MM/yyyy, Bematech (VE) asks for the Z count, and Tremol sells a free item.</summary>
+    [Theory]
+    [InlineData("Hasar 1120", "10.00", "21.40", @"AbrirComprobanteFiscal\(CLIENTE DE PRUEBA, .*, \d\d/\d\d/\d{4}, \d\d:\d\d, ")]
+    [InlineData("Bematech (VE)", "10.00", "21.40", @"BemaFi32 NumeroReducciones\(\)")]
+    [InlineData("Tremol (PA)", "0.00", "0.00", @"SellArticle\(P001, PRODUCTO UNO *, , , , 65, 0, 0, 2, 0\)")]
+    public void JournalCarriesTheDateTheZCountAndAFreeItem(string model, string price, string total, string call)
+    {
+        using (var device = new Device("configPrinter=" + model, "configPort=COM1"))
+        {
+            Item[] items = { Line("P001", "PRODUCTO UNO", price, "2", "0.00", "7") };
+            device.Folder.Process("FACTURA0001.txt", Invoice("FAC-1", "00000001", "CLIENTE DE PRUEBA", items, "0.00", total, "EFECTIVO", total));
+
+            Assert.Matches(call, device.Calls);
+        }
+    }
+
     const string HkaPaJournal = "SendCmd(!000000042500003000P001 UNO)|SendCmd( 000000011000002000P002 DOS)|SendCmd(\"000000065000001000P003 TRES)"
         + "|SendCmd(205000000002299)|SendCmd(d1000000042500001000P001 DEVOLUCION)|SendCmd(205000000000455)";
     const string HasarJournal = "ImprimirItem(UNO        , 3, 4.25, 7, )|ImprimirItem(DOS        , 2, 1.1, 0, )|ImprimirItem(TRES        , 1, 6.5, 10, )"

@@ -315,11 +315,11 @@ namespace Cynero
         internal override int CountItems(PrinterOption f)
         {
             string numeroDocumento = "      ";
-            if (Customer == PrinterOption.TCF)
+            if (f == PrinterOption.TCF)
                 retorno = BemaFI32.Bematech_FI_NumeroComprobanteFiscal(ref numeroDocumento);
             else
             {
-                if (Customer == PrinterOption.Z)
+                if (f == PrinterOption.Z)
                     retorno = BemaFI32.Bematech_FI_NumeroReducciones(ref numeroDocumento);
                 else
                     retorno = BemaFI32.Bematech_FI_ContadorNotaDeCreditoMFD(ref numeroDocumento);

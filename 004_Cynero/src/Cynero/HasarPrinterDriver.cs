@@ -146,7 +146,7 @@ namespace Cynero
                 Header = "";
             }
             if (Header != "") HasarPrinter.ImprimirCodigoDeBarras(TiposDeCodigoDeBarras.tdcb128, Header, ConfigForm.IsFlagSet("showCBNumbers"));
-            HasarPrinter.AbrirComprobanteFiscal(customerName, taxId, address, reference, date.ToString("dd//MM//yyyy"), date.ToString("HH:mm"), documentType);
+            HasarPrinter.AbrirComprobanteFiscal(customerName, taxId, address, reference, date.ToString("dd/MM/yyyy"), date.ToString("HH:mm"), documentType);
             HasarPrinter.DescripcionesLargas = true;
             buyerId = "";
             return HasPrinterError2();

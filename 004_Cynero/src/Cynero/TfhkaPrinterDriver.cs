@@ -117,8 +117,9 @@ namespace Cynero
         }
         internal override void PrintHeader()
         {
-            int status = 0;
-            while (status != 4)
+            // Waits up to 20 × 250 ms, about 5 seconds, for the printer to stand by.
+            int status = 0, attempt = 0;
+            while (status != 4 && attempt++ < 20)
             {
                 device.getPrinterStatus();
                 status = device.getPrinterStatus().PrinterStatusCode;

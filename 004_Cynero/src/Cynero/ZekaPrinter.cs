@@ -149,7 +149,7 @@ namespace Cynero
                 }
             }
 
-            _fp.SellArticle(f, q[1], q[2], q[3], q[4], ae, 0, (double)s, (double)u, (double)(-t * 100 / (s * u)) );
+            _fp.SellArticle(f, q[1], q[2], q[3], q[4], ae, 0, (double)s, (double)u, (double)(s * u == 0 ? 0 : -t * 100 / (s * u)) );
             _fp.GetErrorString(_fp.errorCode, 0);
 
             if(_fp.errorCode == 0)
