@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -111,6 +113,28 @@ public class EInvoiceTests
             folder.Process("FACTURA0001.txt", Electronic("FAC-0001", "00000001", "CLIENTE", items, "0.00", "230700.00", "06EFECTIVO", "230700.00"));
 
             Assert.Contains("\"tax_exclusive_amount\":182000", server.LastRequest);
+        }
+    }
+
+    /// <summary>With a global discount each tax total is its rate of the discounted base (an invoice, and a support document).</summary>
+    [Theory]
+    [InlineData("FELCOLOMBIA", "FACTURA0001.txt")]
+    [InlineData("Fc. Elec. Colombia", "FACTURA_SUPPORT0001.txt")]
+    public void ColombianTaxWithAGlobalDiscountIsTheRateOfTheDiscountedBase(string model, string name)
+    {
+        using (var server = new EInvoiceServer(8089))
+        using (var folder = Folder(server, model))
+        {
+            Item[] items = { Line("P001", "IVA", "100000.00", "1", "0.00", "19"), Line("P002", "EXENTO", "20000.00", "1", "0.00", "0") };
+            string[] document = Electronic("FAC-0001", "00000001", "CLIENTE", items, "*11900.00", "127100.00", "06EFECTIVO", "127100.00");
+            document[9] = "15/03/2024";
+            document[14] = "11001";
+            folder.Process(name, document);
+
+            var taxes = Regex.Matches(server.LastRequest, "\"tax_amount\":([0-9.]+),\"taxable_amount\":([0-9.]+)").Cast<Match>()
+                .Select(tax => new[] { decimal.Parse(tax.Groups[1].Value, CultureInfo.InvariantCulture), decimal.Parse(tax.Groups[2].Value, CultureInfo.InvariantCulture) });
+            Assert.Contains(taxes, tax => tax[1] < 100000m);
+            Assert.All(taxes, tax => Assert.Equal(Math.Round(tax[1] * 0.19m, 2), tax[0]));
         }
     }
 

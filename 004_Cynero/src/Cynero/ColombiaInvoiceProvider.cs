@@ -488,7 +488,7 @@ namespace Cynero
                 if (total.USEJSON_percent != 0)
                 {
                     total.taxable_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(factor * total.taxable_amount, 2);
-                    total.tax_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(factor * total.taxable_amount * (total.USEJSON_percent / 100), 2);
+                    total.tax_amount = FenviNia.AppHelper.RoundAwayFromZeroTo(total.taxable_amount * (total.USEJSON_percent / 100), 2);
                 }
             }
 
@@ -521,7 +521,7 @@ namespace Cynero
 
                 FenviNia.AppHelper.EnableTls12();
                 FacturaColombiaSyncroResult result = FenviNia.AppHelper.SendRequest<FacturaColombiaSyncroResult>(
-            (useOwnServer ? "https://api.dian-gateway.example" : "http://test-gateway.example:81")
+            (useOwnServer ? "https://api.dian-gateway.example" : "https://test-gateway.example:81")
             + "/api/ubl2.1/"
             + (invoice.credit_note_lines != null ? "sd-credit-note" : "support-document"),
             invoice, ConfigForm.GetSetting("elecColToken"), false, out response);

@@ -434,7 +434,7 @@ namespace Cynero
                 if (taxTotal.USEJSON_percent != 0m)
                 {
                     taxTotal.taxable_amount = AppHelper.RoundAwayFromZeroTo(num3 * taxTotal.taxable_amount, 2);
-                    taxTotal.tax_amount = AppHelper.RoundAwayFromZeroTo(num3 * taxTotal.taxable_amount * (taxTotal.USEJSON_percent / 100m), 2);
+                    taxTotal.tax_amount = AppHelper.RoundAwayFromZeroTo(taxTotal.taxable_amount * (taxTotal.USEJSON_percent / 100m), 2);
                 }
                 else
                 {
@@ -472,7 +472,7 @@ namespace Cynero
                     this.invoice.USEJSON_notes = this.Memo;
                 }
                 AppHelper.EnableTls12();
-                FacturaColombiaSyncroResult facturaColombiaSyncroResult = AppHelper.SendRequest<FacturaColombiaSyncroResult>(((this.useNewEndpoint ? "https://api.einvoice-primary.example" : "http://einvoice-legacy.example:81") + "/api/ubl2.1/") + ((this.invoice.debit_note_lines != null) ? "debit-note" : ((this.invoice.credit_note_lines != null) ? "credit-note" : "invoice")) + (ConfigForm.IsDemoConfig() ? "/no_test_set_id" : ""), this.invoice, ConfigForm.GetSetting("elecColToken"), false, out notice);
+                FacturaColombiaSyncroResult facturaColombiaSyncroResult = AppHelper.SendRequest<FacturaColombiaSyncroResult>(((this.useNewEndpoint ? "https://api.einvoice-primary.example" : "https://einvoice-legacy.example:81") + "/api/ubl2.1/") + ((this.invoice.debit_note_lines != null) ? "debit-note" : ((this.invoice.credit_note_lines != null) ? "credit-note" : "invoice")) + (ConfigForm.IsDemoConfig() ? "/no_test_set_id" : ""), this.invoice, ConfigForm.GetSetting("elecColToken"), false, out notice);
                 if (facturaColombiaSyncroResult == null)
                 {
                     string text;
