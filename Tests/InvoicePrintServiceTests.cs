@@ -48,6 +48,19 @@ public class InvoicePrintServiceTests
     }
 
     [Fact]
+    public void TaxInclusiveGlobalDiscountCarriesItsRatesTax()
+    {
+        using (var folder = new ProgramFolder(FormatMode, "configCountry=GT"))
+        {
+            Item[] items = { Line("P001", "GRAVADO", "10.00", "2", "0.00", "12") };
+            folder.Process("FACTURA0002.txt", Invoice("FAC-0002", "00000002", "CLIENTE", items, "*2.00", "20.40", "EFECTIVO", "20.40"));
+
+            // The discount's net share, 1.83, with 12 % of it.
+            Assert.Contains("DESC GLOB 12.0%            B/.     -2.05", Receipt());
+        }
+    }
+
+    [Fact]
     public void TheTotalsCurrencyAndRateGoToTheNote()
     {
         using (var folder = new ProgramFolder(FormatMode))

@@ -257,7 +257,7 @@ namespace Cynero
                             discountSum += Settings.BaseByRate[bucket];
                             if (PricesIncludeTax) {
                                 discountLabel = "DESC GLOB " + (TaxAccumulator.BucketPercent(bucket).ToString()).PadLeft(2, ' ') + "%";
-                                WriteAmountLine(discountLabel, -(Settings.BaseByRate[bucket] + (PricesIncludeTax ? Settings.BaseByRate[bucket] * bucket / 100 : 0)), false);
+                                WriteAmountLine(discountLabel, -(Settings.BaseByRate[bucket] + (PricesIncludeTax ? Settings.BaseByRate[bucket] * TaxAccumulator.ToRate(bucket) : 0)), false);
                                 PrintAmountLine("", "%", -(Settings.BaseByRate[bucket] * 100 / amountBeforeDiscount).RoundAwayFromZeroTo(0));
                             }
                         }
