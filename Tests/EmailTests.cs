@@ -12,8 +12,8 @@ public class EmailTests
     static string[] Send(string name, string recipients, out bool kept)
     {
         string mail = Path.Combine(Path.GetTempPath(), "mail-" + Guid.NewGuid().ToString("N"));
-        using (new SmtpServer(587, mail))
-        using (var folder = new ProgramFolder(FormatMode, "smtpHost=127.0.0.1", "smtpSender=facturas@example.test"))
+        using (new SmtpServer(587, mail, SmtpServer.DefaultCertificate, "clave"))
+        using (var folder = new ProgramFolder(FormatMode, "smtpHost=127.0.0.1", "smtpSender=facturas@example.test", "smtpPassword=clave"))
         {
             folder.Process(name, "PARA", recipients, "ASUNTO", "Factura FAC-0001", "CUERPO", "Estimado cliente,", "<b>Total: 23.20</b>");
             kept = File.Exists(Path.Combine(folder.Salida, name));

@@ -1074,6 +1074,7 @@ namespace Iris
         sc.Port = 587;
         sc.DeliveryMethod = SmtpDeliveryMethod.Network;
         sc.UseDefaultCredentials = false;
+        sc.Credentials = new System.Net.NetworkCredential(ConfigForm.GetSetting("smtpSender"), ConfigForm.GetSetting("smtpPassword"));
         MailMessage mm = new MailMessage();
         mm.From = new MailAddress(ConfigForm.GetSetting("smtpSender"));
         string[] toAdd = AppHelper.SplitNonEmpty(ou.Title, ";");
