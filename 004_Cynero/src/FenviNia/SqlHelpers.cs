@@ -318,7 +318,7 @@ namespace FenviNia {
 		}
 		string BuildInsert()
 		{
-            if (!replaceExisting)
+            if (!replaceExisting || rows.Count == 0)
 			{
                 rows.Add(this);
 			}

@@ -54,6 +54,9 @@ namespace Iris
             string[] ss = AppHelper.SplitNonEmpty(ConfigForm.GetSetting(ConfigForm.CurrencySymbolsKey), "[,]");
             string[] tt = AppHelper.SplitNonEmpty(ConfigForm.GetSetting(ConfigForm.BaseSymbolsKey), "[,]");
             Rates.Clear();
+            RateCodes.Clear();
+            RateValues.Clear();
+            RateDescriptions.Clear();
 
             for (int i = 0; i < ss.Length; i++)
             {
@@ -70,7 +73,7 @@ namespace Iris
                     {
                         string url = "http://finance.yahoo.com/d/quotes.csv?e=.csv&f=sl1d1t1&s=" + currencyFromSymbol + tt[i] + "=X";
                         string s = wc.DownloadString(url);
-                        defaultRate = exchangeRate = decimal.Parse(AppHelper.SplitNonEmpty(s, ",")[1]);
+                        defaultRate = exchangeRate = decimal.Parse(AppHelper.SplitNonEmpty(s, ",")[1], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -78,9 +81,9 @@ namespace Iris
                         // that value with tasaChange_Backup.
                         if (ConfigForm.IsFlagSet("monAlwaysDB"))
                         {
-                            rawData = "" + ConfigForm.tasaChange_Backup;
+                            rawData = ConfigForm.tasaChange_Backup.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         }
-                        defaultRate = exchangeRate = decimal.Parse(rawData);
+                        defaultRate = exchangeRate = decimal.Parse(rawData, System.Globalization.CultureInfo.InvariantCulture);
 
                         // A zero rate is left uninverted to avoid a division by zero.
                         if (ConfigForm.IsFlagSet(ConfigForm.InvertRateKey) && exchangeRate != 0) exchangeRate = 1 / exchangeRate;

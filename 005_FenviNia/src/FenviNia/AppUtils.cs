@@ -912,7 +912,7 @@ namespace FenviNia {
 		}
 
 		internal static string ToSqlInList(System.Collections.Generic.IEnumerable<string> values) {
-			string joined = JoinStrings(values, "', '");
+			string joined = JoinStrings(System.Linq.Enumerable.Select(values, value => value.Replace("'", "''")), "', '");
 			if (joined == "") {
 				return joined;
 			}
