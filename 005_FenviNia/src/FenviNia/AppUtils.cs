@@ -912,11 +912,11 @@ namespace FenviNia {
 		}
 
 		internal static string ToSqlInList(System.Collections.Generic.IEnumerable<string> values) {
-			string joined = JoinStrings(System.Linq.Enumerable.Select(values, value => value.Replace("'", "''")), "', '");
+			string joined = JoinStrings(System.Linq.Enumerable.Select(values, ToSqlLiteral), ", ");
 			if (joined == "") {
 				return joined;
 			}
-			return "('" + joined + "')";
+			return "(" + joined + ")";
 		}
 
 		internal static string JoinStrings(System.Collections.Generic.IEnumerable<string> values, string separator) {
