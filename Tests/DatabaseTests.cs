@@ -89,6 +89,34 @@ public class DatabaseTests
     }
 
     [Fact]
+    public void ScriptsLastBatchRunsWithoutAClosingGo()
+    {
+        using (var folder = new ProgramFolder())
+        using (var db = new Database(folder.Root))
+        {
+            string script = Path.Combine(folder.Root, "script.sql");
+            File.WriteAllText(script, "INSERT INTO TASACAMBIO (Tasa, Fecha) VALUES (1, '2024-01-01')\r\nGO\r\nINSERT INTO TASACAMBIO (Tasa, Fecha) VALUES (2, '2024-01-02')\r\n");
+            using (DbConnection connection = AppHelper.OpenConnection(InvoicePrintService.BuildDefaultConnectionString()))
+                Assert.True(AppHelper.ExecuteScriptFile(connection, script, false));
+
+            Assert.Equal(2, db.Query("SELECT Tasa FROM TASACAMBIO").Rows.Count);
+        }
+    }
+
+    [Fact]
+    public void DocumentsArePrintedWhenTheTaxTableCannotBeRead()
+    {
+        using (var folder = new ProgramFolder("configPrinter=" + Cynero.PrinterModels.FormatMode, "useDatabase=1"))
+        using (var db = new Database(folder.Root))
+        {
+            db.Execute("DROP TABLE BASEIMPUESTOS");
+            folder.Process("FACTURA0010.txt", Invoice("FAC-0010", "00000010", "CLIENTE", new[] { Line("P001", "PRODUCTO", "10.00", "1", "0.00", "16") }, "0.00", "11.60", "EFECTIVO", "11.60"));
+
+            Assert.Contains("FACTURA #00000010", File.ReadAllText(ProgramFolder.PrintFile));
+        }
+    }
+
+    [Fact]
     public void IncludedTaxesAndTheDatabaseRateReachTheService()
     {
         using (var folder = new ProgramFolder("configPrinter=" + Cynero.PrinterModels.FormatMode, "useDatabase=1", "tasaChange=DB"))

@@ -40,6 +40,7 @@ public class EInvoiceTests
     [InlineData("Factura Facil", "8-8-1")]
     [InlineData("DigiFac Panama", "8-8-1")]
     [InlineData("DigiFac Dominicana", "01-010203")]
+    [InlineData("DigiFac Dominicana", "")]
     [InlineData("TFHKA Digital (VE)", "8-8-1")]
     [InlineData("SATCOM", "8-8-1")]
     [InlineData("Fc. Elec. WEBPOS", "8-8-1")]

@@ -178,6 +178,19 @@ public class FiscalModelTests
     }
 
     [Fact]
+    public void BematechPrintsTheNonFiscalCopyAsOneReportOfLines()
+    {
+        using (var device = new Device("configPrinter=Bematech (VE)", "configPort=COM1"))
+        {
+            Item[] items = { Line("P001", "PRODUCTO UNO", "10.00", "2", "0.00", "7") };
+            device.Folder.Process("NFFACTURA0001.txt", Invoice("FAC-1", "00000001", "CLIENTE", items, "0.00", "21.40", "EFECTIVO", "21.40"));
+
+            Assert.Contains("P001\nPRODUCTO UNO\n", device.Calls);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(device.Calls, "CierraInformeGerencial"));
+        }
+    }
+
+    [Fact]
     public void AnItemWithLongNotesIsPrinted()
     {
         using (var device = new Device("configPrinter=TFHKA (PA) 2.0", "configPort=COM1"))

@@ -57,6 +57,12 @@ public class InvoicePrintServiceTests
 
             // The discount's net share, 1.83, with 12 % of it.
             Assert.Contains("DESC GLOB 12.0%            B/.     -2.05", Receipt());
+
+            // The unit price and the line carry their own tax, the item discount its own, and the paid total is the whole.
+            items[0].Discount = "1.00";
+            folder.Process("FACTURA0003.txt", Invoice("FAC-0003", "00000003", "CLIENTE", items, "0.00", "21.28", "EFECTIVO", "21.28"));
+            Assert.Contains("2 x 11.20                  B/.     22.40\nDESCUENTO:                 B/.     -1.12", Receipt());
+            Assert.DoesNotContain("PENDIENTE", Receipt());
         }
     }
 

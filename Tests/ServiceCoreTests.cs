@@ -40,6 +40,20 @@ public class SettingsTests
     }
 }
 
+public class ChildProcessTests
+{
+    [Fact]
+    public void ChildThatFillsItsErrorPipeOrReadsItsInputEnds()
+    {
+        Task<int> captured = Task.Run(() => AppHelper.RunAndCapture("/bin", "sh", "-c \"head -c 200000 /dev/zero >&2; echo done\""));
+        Assert.True(captured.Wait(30000));
+        Assert.Equal("done\n", AppHelper.LastCommandOutput);
+
+        Task<int> logged = Task.Run(() => AppHelper.RunProcessLogged("/bin/", "sh", "-c \"cat; head -c 200000 /dev/zero >&2\""));
+        Assert.True(logged.Wait(30000));
+    }
+}
+
 public class PromptAnswer
 {
     public string USEJSON_number { get; set; }

@@ -64,12 +64,12 @@ namespace Cynero
 
         internal override void PrintRawLine(string f)
         {
-            List<string> vd = AppHelper.ChunkString(f, 618);
+            List<string> vd = AppHelper.ChunkString(f, 617);
             foreach (string h in vd)
             {
-                if ((_linMBE[_linMBE.Count - 1] + h).Length > 618)
+                if ((_linMBE[_linMBE.Count - 1] + h + "\n").Length > 618)
                     _linMBE.Add("");
-                _linMBE.Add(h);
+                _linMBE[_linMBE.Count - 1] += h + "\n";
             }
         }
 
@@ -78,8 +78,8 @@ namespace Cynero
             foreach (string h in _linMBE)
             {
                 BemaFI32.Bematech_FI_ImprimeInformeGerencialMFD(h);
-                BemaFI32.Bematech_FI_CierraInformeGerencial();
             }
+            BemaFI32.Bematech_FI_CierraInformeGerencial();
             _linMBE.Clear();
         }
 

@@ -227,9 +227,9 @@ namespace Cynero
 
         internal override bool PrintZReport()
         {
-            SendCatPosCommand(Commander.CAT_CbPrintZReport, "Z");
+            string[] result = SendCatPosCommand(Commander.CAT_CbPrintZReport, "Z");
             OpenCashDrawer();
-            return true;
+            return result != null;
         }
 
         internal override string GetReceiptNumber()

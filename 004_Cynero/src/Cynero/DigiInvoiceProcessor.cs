@@ -222,10 +222,10 @@ namespace Cynero
                         case PrinterStatus.DOCNCFBScrpD:
                             {
                                 invoice.Buyer.TaxID = "NO_APLICA";
-                                if (Station != "" && Station != "--")
+                                if (FenviNia.AppHelper.SplitNonEmpty(Station, "-").Length > 1)
                                 {
-                                    // Station must contain "-" with a second part of at least two
-                                    // characters. Otherwise the index or Substring throws.
+                                    // Station needs a second part of at least two characters;
+                                    // a shorter one makes Substring throw.
                                     // Example: "A-010203" gives district "010203" and state
                                     // "010000".
                                     Station = FenviNia.AppHelper.SplitNonEmpty(Station, "-")[1];
@@ -256,9 +256,12 @@ namespace Cynero
                                 {
                                     ClientId = "y" + ClientId;
                                 }
-                                Station = FenviNia.AppHelper.SplitNonEmpty(Station, "-")[1];
-                                invoice.Buyer.AddressInfo.State = Station.Substring(0, 2) + "0000";
-                                invoice.Buyer.AddressInfo.District = Station.Replace("-", "");
+                                if (FenviNia.AppHelper.SplitNonEmpty(Station, "-").Length > 1)
+                                {
+                                    Station = FenviNia.AppHelper.SplitNonEmpty(Station, "-")[1];
+                                    invoice.Buyer.AddressInfo.State = Station.Substring(0, 2) + "0000";
+                                    invoice.Buyer.AddressInfo.District = Station.Replace("-", "");
+                                }
                                 invoice.Buyer.AddressInfo.Country = "DO";
                             }
                             break;

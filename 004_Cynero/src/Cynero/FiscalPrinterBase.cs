@@ -646,7 +646,7 @@ namespace Cynero {
             return sent;
         }
         /// <summary>
-        /// Finishes the document. Exceptions are logged and swallowed, and the result is
+        /// Finishes the document. An exception is logged and gives false; otherwise the result is
         /// paymentsAccepted.
         /// </summary>
         internal override bool IsValidRate(decimal rate) {
@@ -680,6 +680,7 @@ namespace Cynero {
                 System.Threading.Thread.Sleep(2000);
             } catch (Exception ex) {
                 AppHelper.WriteLog(ex.Message);
+                return false;
             }
             return paymentsAccepted;
         }

@@ -17,6 +17,7 @@ namespace Cynero
         private string currencySymbol;
         private decimal itemTaxTotal;
         internal bool isOrder;
+        private bool pricesIncludeTax;
         internal decimal lastTotal;
         internal decimal runningTotal;
         internal decimal taxTotal;
@@ -190,7 +191,7 @@ namespace Cynero
             // In tax-inclusive mode item prices and discounts show with tax added, and the totals
             // section prints one subtotal and no per-rate tax lines. This applies in Guatemala
             // always and in Chile only without a tax id.
-            PricesIncludeTax = Norletia.Country.GetCurrentCountry() == Norletia.Country.Guatemala || (Norletia.Country.GetCurrentCountry() == Norletia.Country.Chile && taxId == "");
+            pricesIncludeTax = Norletia.Country.GetCurrentCountry() == Norletia.Country.Guatemala || (Norletia.Country.GetCurrentCountry() == Norletia.Country.Chile && taxId == "");
             return true;
         }
 
@@ -239,7 +240,7 @@ namespace Cynero
             // percentages.
             decimal amountBeforeDiscount = runningTotal;
             lastTotal = runningTotal;
-            if (PricesIncludeTax) {
+            if (pricesIncludeTax) {
                 WriteAmountLine("SUBTOTAL:", runningTotal + surcharge, false);
             }
             decimal discountSum = 0;
@@ -255,21 +256,21 @@ namespace Cynero
                         if (Settings.BaseByRate[bucket] != 0) {
                             runningTotal -= Settings.BaseByRate[bucket];
                             discountSum += Settings.BaseByRate[bucket];
-                            if (PricesIncludeTax) {
+                            if (pricesIncludeTax) {
                                 discountLabel = "DESC GLOB " + (TaxAccumulator.BucketPercent(bucket).ToString()).PadLeft(2, ' ') + "%";
-                                WriteAmountLine(discountLabel, -(Settings.BaseByRate[bucket] + (PricesIncludeTax ? Settings.BaseByRate[bucket] * TaxAccumulator.ToRate(bucket) : 0)), false);
+                                WriteAmountLine(discountLabel, -(Settings.BaseByRate[bucket] + (pricesIncludeTax ? Settings.BaseByRate[bucket] * TaxAccumulator.ToRate(bucket) : 0)), false);
                                 PrintAmountLine("", "%", -(Settings.BaseByRate[bucket] * 100 / amountBeforeDiscount).RoundAwayFromZeroTo(0));
                             }
                         }
                     }
-                    if (!PricesIncludeTax && amountBeforeDiscount != 0) {
+                    if (!pricesIncludeTax && amountBeforeDiscount != 0) {
                         // The percentage prints with its sign. A 10.00 discount on 200.00 shows
                         // "DESC GLOB -5%".
                         totalDiscountLabel = "DESC GLOB " + (-(discountSum * 100 / amountBeforeDiscount)).RoundAwayFromZeroTo(0) + "%";
                         WriteAmountLine(totalDiscountLabel, -discountSum, false);
                     }
                 }
-                if (!PricesIncludeTax) {
+                if (!pricesIncludeTax) {
                     WriteAmountLine("SUBTOTAL:", runningTotal, false);
                 }
             } else {
@@ -277,7 +278,7 @@ namespace Cynero
                 // "Descuentos+Rebajas".
                 runningTotal -= globalDiscount;
             }
-            if (!PricesIncludeTax) {
+            if (!pricesIncludeTax) {
                 string rateSuffix = "";
                 if (Norletia.Country.GetCurrentCountry() == Norletia.Country.Honduras) {
                     WriteAmountLine(Iris.InvoicePrintService.NormalizeDateText("Importe Exonerado", 22), 0, false);
@@ -348,7 +349,7 @@ namespace Cynero
                 WriteAmountLine("Descuentos+Rebajas:", globalDiscount + discountTotal, false);
             }
             if (!serviceOnly) {
-                if (Norletia.ConfigForm.IsServiceChargeShown(serviceEnabled, serviceOverride) && PricesIncludeTax) {
+                if (Norletia.ConfigForm.IsServiceChargeShown(serviceEnabled, serviceOverride) && pricesIncludeTax) {
                     WriteAmountLine(Norletia.ConfigForm.IsFlagSet("askPOSPropina") ? "% LEY" : "SERVICIO VOLUNTARIO:", serviceAmount, false);
                 }
                 bool suggestedServiceAdded = false;
@@ -436,7 +437,7 @@ namespace Cynero
             runningTotal += (lineAmount - discount);
             var lineTax = ((lineAmount - discount) * taxRate / 100).RoundAwayFromZeroTo(2);
             itemTaxTotal += lineTax;
-            var displayPrice = unitPrice + (PricesIncludeTax ? lineTax : 0);
+            var displayPrice = unitPrice + (pricesIncludeTax ? (unitPrice * taxRate / 100).RoundAwayFromZeroTo(2) : 0);
             string quantityText = Iris.InvoicePrintService.ReadCursorText(quantity).Replace(".0", "") + " x " + (!Norletia.ConfigForm.IsFlagSet("useCommaThousand") ? Iris.InvoicePrintService.FormatCursor(displayPrice) : displayPrice.ToString("N2", new CultureInfo("en-US")));
             string description = descriptionParts.Length > 1 ? descriptionParts[1] : "";
             int part;
@@ -481,10 +482,10 @@ namespace Cynero
                 }
                 if (ShouldShowValues()) {
                     if (proxyPrinter == null && !UseLocalPrinter || (IsDirty || UseLocalPrinter)) {
-                        WriteAmountLine(quantityText, lineAmount + (PricesIncludeTax ? lineTax : 0), false);
+                        WriteAmountLine(quantityText, lineAmount + (pricesIncludeTax ? (lineAmount * taxRate / 100).RoundAwayFromZeroTo(2) : 0), false);
                         if (discount != 0) {
                             decimal discountTax = (discount * taxRate / 100).RoundAwayFromZeroTo(2);
-                            WriteAmountLine("DESCUENTO:", -(discount + (PricesIncludeTax ? discountTax : 0)), false);
+                            WriteAmountLine("DESCUENTO:", -(discount + (pricesIncludeTax ? discountTax : 0)), false);
                             if (lineAmount != 0) {
                                 // The discount percentage is skipped for zero-amount lines to
                                 // avoid dividing by zero.

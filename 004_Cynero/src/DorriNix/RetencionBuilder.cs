@@ -291,7 +291,7 @@ namespace DorriNix
 
         private static string mapTipoDocumentoIva(bool isCreder)
         {
-            // 01 = Factura, 02 = Nota de Débito (cargo ND)
+            // 01 = Factura, 02 = Nota de Crédito
             if (isCreder)
             {
                 return "02";
@@ -302,7 +302,7 @@ namespace DorriNix
 
         private static string mapTipoDocumentoIslr(bool isCreder)
         {
-            // 01 = Factura, 02 = Nota de Débito (cargo ND)
+            // 01 = Factura, 02 = Nota de Crédito
             if (isCreder)
             {
                 return "02";

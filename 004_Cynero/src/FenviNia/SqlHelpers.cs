@@ -49,7 +49,7 @@ namespace FenviNia {
 		}
 		internal ConditionBuilder WhereEquals(string column,decimal value)
 		{
-			AddEquality(column,Convert.ToString(value));
+			AddEquality(column,Convert.ToString(value,System.Globalization.CultureInfo.InvariantCulture));
 			return this;
 		}
 		internal ConditionBuilder WhereEquals(TextColumn column,string value)
@@ -267,7 +267,7 @@ namespace FenviNia {
 		}
 		internal RecordBuilder Set(string column,decimal value)
 		{
-			SetValue(column,Convert.ToString(value));
+			SetValue(column,Convert.ToString(value,System.Globalization.CultureInfo.InvariantCulture));
 			return this;
 		}
 		internal RecordBuilder Set(string column,DateTime value)
@@ -318,7 +318,7 @@ namespace FenviNia {
 		}
 		string BuildInsert()
 		{
-            if (!replaceExisting || rows.Count == 0)
+            if (!rows.Contains(this) && (!replaceExisting || rows.Count == 0))
 			{
                 rows.Add(this);
 			}
@@ -396,7 +396,7 @@ namespace FenviNia {
 						}
 						else
 						{
-							saved = AppHelper.ExecuteCommand(connection,transaction,insertSql,false);
+							saved = AppHelper.ExecuteCommand(connection,transaction,insertSql,false,parameters);
 						}
 					}
 				}
@@ -410,14 +410,17 @@ namespace FenviNia {
 					{
 						if (transaction == null)
 						{
-							AppHelper.ExecuteQueryRaw(connection,updateSql, parameters);
+							saved = AppHelper.ExecuteQueryWithParams(connection,updateSql, parameters);
 						}
 						else
 						{
-							AppHelper.ExecuteCommand(connection,transaction,updateSql,true);
+							saved = AppHelper.ExecuteCommand(connection,transaction,updateSql,true,parameters);
 						}
 					}
-					saved = true;
+					else
+					{
+						saved = true;
+					}
 				}
 			}
 			return saved;

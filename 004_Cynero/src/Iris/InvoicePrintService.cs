@@ -295,7 +295,7 @@ namespace Iris
 
       if (ReadComFileOverride)
       {
-        comSour = File.ReadAllText(AppHelper.AppDirectory + "COM");
+        comSour = File.ReadAllText(AppHelper.AppDirectory + "\\COM");
       }
       printerTypeOverride = "";
       if (comSour == "" && InstallerForm.IsSerialFiscalModel(sour))
@@ -475,7 +475,14 @@ namespace Iris
 
         if (co != null)
         {
-          TaxDataTables.LoadIncludedTaxes(co);
+          try
+          {
+            TaxDataTables.LoadIncludedTaxes(co);
+          }
+          catch (Exception e)
+          {
+            AppHelper.ShowNotification("Ocurrió un error: " + e.Message, true);
+          }
           co.Close();
         }
         IsFirstRun = false;

@@ -166,9 +166,10 @@ namespace FenviNia {
 			process.Start();
 			System.IO.StreamReader output = process.StandardOutput;
 			System.IO.StreamReader error = process.StandardError;
+			System.Threading.Tasks.Task<string> errorText = error.ReadToEndAsync();
 			LastCommandOutput = output.ReadToEnd();
 			if (LastCommandOutput == "") {
-				LastCommandOutput = error.ReadToEnd();
+				LastCommandOutput = errorText.Result;
 			}
 			process.WaitForExit();
 			return process.ExitCode;
@@ -242,6 +243,8 @@ namespace FenviNia {
 			StackTrace trace = new StackTrace();
 			LogMessage(trace.ToString());
 			process.Start();
+			process.StandardInput.Close();
+			process.StandardError.ReadToEndAsync();
 			System.IO.StreamReader output = process.StandardOutput;
 			output.ReadToEnd();
 			process.WaitForExit();
@@ -1235,7 +1238,7 @@ namespace FenviNia {
 		}
 
 		internal static int CurrentCompactTime() {
-			return int.Parse(System.DateTime.Now.ToString("00MMddhhmm"));
+			return int.Parse(System.DateTime.Now.ToString("00MMddHHmm"));
 		}
 
 		internal static string[] ReadLinesOrEmpty(string path) {
@@ -1325,11 +1328,16 @@ namespace FenviNia {
 			}
 		}
 
-		internal static bool ExecuteCommand(DbConnection connection, DbTransaction transaction, string sql, bool reportErrors) {
+		internal static bool ExecuteCommand(DbConnection connection, DbTransaction transaction, string sql, bool reportErrors, System.Collections.Generic.Dictionary<string, string> parameters = null) {
 			LastError = "";
 			sql = sql.Replace("-SLASHPROCESS-", UseDoubleBackslash ? "\\\\" : "\\");
 			DbCommand command = DbCommands.CreateCommand(sql, connection, transaction);
 			command.CommandType = System.Data.CommandType.Text;
+			if (parameters != null) {
+				foreach (string name in parameters.Keys) {
+					DbCommands.AddParameter(command, name, DbCommands.GetStringDbType(connection), -1, parameters[name]);
+				}
+			}
 			string error = "";
 			int retries = 6;
 			while (true) {
@@ -1379,6 +1387,11 @@ namespace FenviNia {
 				} else {
 					batch += "\r\n" + trimmed;
 				}
+			}
+			if (!eachLine && batch.Trim() != "") {
+				SuppressQueryErrors = true;
+				Norletia.InstallerForm.ReservedFlag = true;
+				success = ExecuteQuery(connection, batch) && success;
 			}
 			return success;
 		}
